@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker type with no members.
+/// </summary>
+public class AnchDownTriger : MonoBehaviour {
+	
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker type with no members.
+/// </summary>
+public class AnchUPTriger : MonoBehaviour {
+	
+
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class MysteryBoxViewManger : MonoBehaviour {
+	
+	void Start () {
+		 
+	}	
+	
+	void Update () {
+		
+	}
+}

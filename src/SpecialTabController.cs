@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker subtype that adds nothing to TabController.
+/// </summary>
+public class SpecialTabController : TabController
+{
+}

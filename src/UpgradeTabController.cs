@@ -1,0 +1,11 @@
+using UnityEngine;
+using Spine.Unity;
+using Spine;
+using TabTale;
+
+/// <summary>
+/// Marker subtype that adds nothing to TabController.
+/// </summary>
+public class UpgradeTabController : TabController
+{
+}
