@@ -156,6 +156,8 @@ namespace UnityEngine
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
+        public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
     }
 
     public sealed class AnimationState
@@ -269,7 +271,8 @@ namespace UnityEngine
         public void Clear(bool withChildren) { particleCount = 0; if (withChildren) foreach (var c in Children()) c.Clear(false); }
         public void Simulate(float t) { }
         public void Emit(int count) { particleCount += count; }
-        public bool IsAlive() => isPlaying || particleCount > 0;
+        public bool IsAlive() => IsAlive(true);
+        public bool IsAlive(bool withChildren) => isPlaying || particleCount > 0 || (withChildren && Children().Any(c => c.IsAlive(false)));
         IEnumerable<ParticleSystem> Children() => gameObject.GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this);
     }
 

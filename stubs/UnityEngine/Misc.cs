@@ -29,12 +29,36 @@ namespace UnityEngine.Profiling
 
 namespace UnityEngine.Analytics
 {
+    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+
+    /// <summary>Events are logged, not sent.</summary>
+    public static class Analytics
+    {
+        public static bool enabled { get; set; } = true;
+        public static AnalyticsResult CustomEvent(string customEventName)
+        { Debug.Log("Analytics event: " + customEventName); return AnalyticsResult.Ok; }
+        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        {
+            var parts = new List<string>();
+            if (eventData != null) foreach (var kv in eventData) parts.Add(kv.Key + "=" + kv.Value);
+            Debug.Log("Analytics event: " + customEventName + " {" + string.Join(", ", parts) + "}");
+            return AnalyticsResult.Ok;
+        }
+    }
 }
 
 namespace UnityEngine.Purchasing
 {
+    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
 }
 
 namespace UnityEditor
 {
+    /// <summary>Editor state: this is a player, never the editor.</summary>
+    public static class EditorApplication
+    {
+        public static bool isPlaying => true;
+        public static bool isPaused { get; set; }
+    }
 }

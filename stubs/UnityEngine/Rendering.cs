@@ -168,6 +168,7 @@ namespace UnityEngine
         /// <summary>Kept for the scripts written against the sprite-mask plugin this component replaces: no-ops.</summary>
         public void updateMask() { }
         public void updateSprites() { }
+        public void update() { }
     }
 
     public class MeshRenderer : Renderer { }
