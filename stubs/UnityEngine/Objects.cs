@@ -144,12 +144,22 @@ namespace UnityEngine
         {
             if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
             { Debug.LogError("AddComponent: invalid component type " + componentType); return null; }
-            foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null && !req.IsAbstract) AddComponent(req);
+            foreach (var req in Required(componentType)) if (GetComponent(req) == null) AddComponent(req);
             var c = AddComponentNoLifecycle(componentType);
             if (c is MonoBehaviour mb && activeInHierarchy) Engine.AwakeAndEnable(mb);
             return c;
+        }
+        static IEnumerable<Type> Required(Type componentType)
+        {
+            foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                    if (req != null && !req.IsAbstract) yield return req;
+        }
+        /// <summary>Adds required components first (as the engine does), without running any lifecycle.</summary>
+        internal Component AddComponentWithRequiredNoLifecycle(Type type)
+        {
+            foreach (var req in Required(type)) if (GetComponent(req) == null) AddComponentWithRequiredNoLifecycle(req);
+            return AddComponentNoLifecycle(type);
         }
         internal Component AddComponentNoLifecycle(Type type)
         {
