@@ -37,18 +37,16 @@ namespace UnityEngine
     {
         internal int m_Name, m_FullPath, m_Tag;
         internal float m_Length, m_NormalizedTime, m_Speed;
-        internal bool m_Loop;
         public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_Name || h == m_FullPath; }
         public bool IsTag(string tag) => Animator.StringToHash(tag) == m_Tag;
         public int shortNameHash => m_Name;
         public int fullPathHash => m_FullPath;
-        [Obsolete] public int nameHash => m_FullPath;
+        public int nameHash => m_FullPath;
         public int tagHash => m_Tag;
         public float length => m_Length;
         public float normalizedTime => m_NormalizedTime;
         public float speed => m_Speed;
         public float speedMultiplier => 1f;
-        public bool loop => m_Loop;
     }
 
     public struct AnimatorClipInfo
@@ -137,7 +135,7 @@ namespace UnityEngine
             int h = StringToHash(m_state ?? "");
             return new AnimatorStateInfo
             {
-                m_Name = h, m_FullPath = StringToHash("Base Layer." + (m_state ?? "")), m_Length = len, m_Speed = speed,
+                m_Name = h, m_Tag = 0, m_FullPath = StringToHash("Base Layer." + (m_state ?? "")), m_Length = len, m_Speed = speed,
                 m_NormalizedTime = m_state == null ? 0f : (Time.time - m_stateStart) * speed / len
             };
         }
@@ -248,13 +246,13 @@ namespace UnityEngine
     {
         bool m_playing, m_paused;
         public float duration { get; set; } = 5f;
-        [Obsolete] public float startLifetime { get; set; } = 5f;
-        [Obsolete] public float startSpeed { get; set; } = 5f;
-        [Obsolete] public float startSize { get; set; } = 1f;
-        [Obsolete] public Color startColor { get; set; } = Color.white;
-        [Obsolete] public bool loop { get; set; } = true;
-        [Obsolete] public float playbackSpeed { get; set; } = 1f;
-        [Obsolete] public bool enableEmission { get; set; } = true;
+        public float startLifetime { get; set; } = 5f;
+        public float startSpeed { get; set; } = 5f;
+        public float startSize { get; set; } = 1f;
+        public Color startColor { get; set; } = Color.white;
+        public bool loop { get; set; } = true;
+        public float playbackSpeed { get; set; } = 1f;
+        public bool enableEmission { get; set; } = true;
         public int particleCount { get; private set; }
         public float time { get; set; }
         public bool isPlaying => m_playing && !m_paused;

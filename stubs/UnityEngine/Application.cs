@@ -18,7 +18,8 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
+        /// <summary>A release player build.</summary>
+        public static bool isDebugBuild => false;
         public static void Log(object message) => Write(LogType.Log, message, null);
         public static void Log(object message, Object context) => Write(LogType.Log, message, context);
         public static void LogWarning(object message) => Write(LogType.Warning, message, null);
@@ -74,7 +75,7 @@ namespace UnityEngine
         public static string productName => "Game";
         public static string companyName => "Company";
         public static string identifier => "com.company.game";
-        [Obsolete] public static string bundleIdentifier => identifier;
+        public static string bundleIdentifier => identifier;
         public static string unityVersion => "5.6.0f3";
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isEditor => false;
@@ -104,14 +105,14 @@ namespace UnityEngine
         public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
 
-        [Obsolete] public static void LoadLevel(string name) => SceneManager.LoadScene(name, LoadSceneMode.Single);
-        [Obsolete] public static void LoadLevel(int index) => SceneManager.LoadScene(index, LoadSceneMode.Single);
-        [Obsolete] public static void LoadLevelAdditive(string name) => SceneManager.LoadScene(name, LoadSceneMode.Additive);
-        [Obsolete] public static AsyncOperation LoadLevelAsync(string name) => SceneManager.LoadSceneAsync(name, LoadSceneMode.Single);
-        [Obsolete] public static AsyncOperation LoadLevelAsync(int index) => SceneManager.LoadSceneAsync(index, LoadSceneMode.Single);
-        [Obsolete] public static AsyncOperation LoadLevelAdditiveAsync(string name) => SceneManager.LoadSceneAsync(name, LoadSceneMode.Additive);
-        [Obsolete] public static string loadedLevelName => SceneManager.GetActiveScene().name;
-        [Obsolete] public static int loadedLevel => SceneManager.GetActiveScene().buildIndex;
+        public static void LoadLevel(string name) => SceneManager.LoadScene(name, LoadSceneMode.Single);
+        public static void LoadLevel(int index) => SceneManager.LoadScene(index, LoadSceneMode.Single);
+        public static void LoadLevelAdditive(string name) => SceneManager.LoadScene(name, LoadSceneMode.Additive);
+        public static AsyncOperation LoadLevelAsync(string name) => SceneManager.LoadSceneAsync(name, LoadSceneMode.Single);
+        public static AsyncOperation LoadLevelAsync(int index) => SceneManager.LoadSceneAsync(index, LoadSceneMode.Single);
+        public static AsyncOperation LoadLevelAdditiveAsync(string name) => SceneManager.LoadSceneAsync(name, LoadSceneMode.Additive);
+        public static string loadedLevelName => SceneManager.GetActiveScene().name;
+        public static int loadedLevel => SceneManager.GetActiveScene().buildIndex;
 
     }
 

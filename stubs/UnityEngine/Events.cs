@@ -22,13 +22,10 @@ namespace UnityEngine.Events
         protected void RemoveDelegate(Delegate d) { int i = m_listeners.LastIndexOf(d); if (i >= 0) m_listeners.RemoveAt(i); }
         public void RemoveAllListeners() => m_listeners.Clear();
         public int GetPersistentEventCount() => 0;
+        /// <summary>Calls the listeners in order; an exception propagates to the caller, as in the engine.</summary>
         protected void InvokeAll(Action<Delegate> call)
         {
-            foreach (var d in m_listeners.ToArray())
-            {
-                try { call(d); }
-                catch (Exception e) { Debug.LogException(e); }
-            }
+            foreach (var d in m_listeners.ToArray()) call(d);
         }
     }
 

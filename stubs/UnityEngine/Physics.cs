@@ -35,9 +35,8 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        internal Collider m_Collider;
-        public Collider collider => m_Collider;
-        public Transform transform => m_Collider != null ? m_Collider.transform : null;
+        public Collider collider { get; internal set; }
+        public Transform transform => collider != null ? collider.transform : null;
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
@@ -45,14 +44,13 @@ namespace UnityEngine
 
     public struct RaycastHit2D
     {
-        internal Collider2D m_Collider;
-        public Collider2D collider => m_Collider;
-        public Transform transform => m_Collider != null ? m_Collider.transform : null;
+        public Collider2D collider { get; internal set; }
+        public Transform transform => collider != null ? collider.transform : null;
         public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
         public float distance { get; set; }
         public float fraction { get; set; }
-        public static implicit operator bool(RaycastHit2D hit) => hit.m_Collider != null;
+        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public static class Physics

@@ -70,7 +70,7 @@ namespace UnityEngine
             }
             return t;
         }
-        [Obsolete] public Transform FindChild(string n) => Find(n);
+        public Transform FindChild(string n) => Find(n);
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
         public int GetSiblingIndex() => m_parent != null ? m_parent.m_children.IndexOf(this) : (m_gameObject.m_scene?.roots.IndexOf(m_gameObject) ?? 0);
         public void SetSiblingIndex(int index)
