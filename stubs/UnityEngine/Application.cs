@@ -256,6 +256,21 @@ namespace UnityEngine
         public static bool touchSupported => true;
     }
 
+    /// <summary>Web request: this machine has no network, so every request is done at once with an error and a blank texture.</summary>
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        public WWW(string url) { this.url = url; Debug.LogWarning("WWW: no network, request to " + url + " failed"); }
+        public string url { get; }
+        public bool isDone => true;
+        public float progress => 1f;
+        public string error => "Cannot connect to destination host";
+        public string text => "";
+        public byte[] bytes => new byte[0];
+        public Texture2D texture => new Texture2D(8, 8) { name = "" };
+        public override bool keepWaiting => false;
+        public void Dispose() { }
+    }
+
     public static class Handheld
     {
         public static bool PlayFullScreenMovie(string path) { Debug.Log("Handheld.PlayFullScreenMovie: " + path); return true; }

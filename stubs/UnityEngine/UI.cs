@@ -282,6 +282,27 @@ namespace UnityEngine.UI
         public virtual void OnEndDrag(PointerEventData eventData) { }
     }
 
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class LayoutGroup : UIBehaviour
+    {
+        [SerializeField] internal RectOffset m_Padding = new RectOffset();
+        [SerializeField] internal TextAnchor m_ChildAlignment;
+        public RectOffset padding { get => m_Padding; set => m_Padding = value; }
+        public TextAnchor childAlignment { get => m_ChildAlignment; set => m_ChildAlignment = value; }
+    }
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        [SerializeField] internal float m_Spacing;
+        [SerializeField] internal bool m_ChildForceExpandWidth = true, m_ChildForceExpandHeight = true, m_ChildControlWidth = true, m_ChildControlHeight = true;
+        public float spacing { get => m_Spacing; set => m_Spacing = value; }
+        public bool childForceExpandWidth { get => m_ChildForceExpandWidth; set => m_ChildForceExpandWidth = value; }
+        public bool childForceExpandHeight { get => m_ChildForceExpandHeight; set => m_ChildForceExpandHeight = value; }
+        public bool childControlWidth { get => m_ChildControlWidth; set => m_ChildControlWidth = value; }
+        public bool childControlHeight { get => m_ChildControlHeight; set => m_ChildControlHeight = value; }
+    }
+    /// <summary>Keeps its settings; children are not laid out.</summary>
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
     public class Shadow : UIBehaviour
     {
         [SerializeField] internal Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
