@@ -145,7 +145,8 @@ namespace UnityEngine
             var key = (type, name, argCount);
             if (s_methods.TryGetValue(key, out var m)) return m;
             const BindingFlags f = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (var t = type; t != null && t.Assembly != typeof(Engine).Assembly; t = t.BaseType)
+            // Script messages are looked up on the scripts' own classes, below the engine's types.
+            for (var t = type; t != null && !(t.Namespace ?? "").StartsWith("UnityEngine"); t = t.BaseType)
             {
                 m = t.GetMethods(f).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == argCount && !x.IsGenericMethodDefinition);
                 if (m != null) break;
