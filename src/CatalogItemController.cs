@@ -2,7 +2,6 @@ using Stores;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
-using Zenject;
 
 public class CatalogItemController : TabTale.GameView
 {

@@ -5,9 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using strange.extensions.injector.api;
 using RSG;
-using RSG.Promises;
-using GameScreenScripts;
-using ToolKit.Systems.Extension;
 
 /// <summary>
 /// Builds the catalogue items on the first init and only refreshes them on later inits.

@@ -1,4 +1,3 @@
-using GameScreenScripts;
 using strange.extensions.injector.api;
 using TabTale;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using RSG;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenject;
 using TabTale.Publishing;
 
 public class CoinItemController : ItemController

@@ -1,4 +1,3 @@
-using GameScreenScripts;
 using RSG;
 using strange.extensions.injector.api;
 using TabTale;

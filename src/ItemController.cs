@@ -3,7 +3,6 @@ using System;
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenject;
 
 /// <summary>
 /// Base shop entry: stores the group, item and purchase callback; clicking passes the group to that

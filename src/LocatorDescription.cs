@@ -1,5 +1,4 @@
 using System;
-using BasicSerializer;
 using UnityEngine;
 using TabTale;
 

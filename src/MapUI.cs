@@ -9,7 +9,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using DeltaDNA;
 using UIMap;
-using TMPro;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TabTale;
-using DG.Tweening;
 using System.Linq;
 
 /// <summary>

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using TabTale;
-using DG.Tweening;
 using UnityEngine.Purchasing;
 
 /// <summary>

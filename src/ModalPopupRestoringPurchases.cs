@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using TabTale;
-using DG.Tweening;
 using UnityEngine.Purchasing;
 
 /// <summary>

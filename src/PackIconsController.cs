@@ -3,7 +3,6 @@ using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 using System.Collections.Generic;
-using Zenject;
 using Stores;
 
 /// <summary>

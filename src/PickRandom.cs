@@ -1,6 +1,5 @@
 using UnityEngine;
 using RSG;
-using Ultimate;
 
 /// <summary>
 /// Sets a random idle variation index and fires "pick_next_state" on entering its state.

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using strange.extensions.signal.impl;
 using System.Collections.Generic;
 using System.Collections;
-using ScreenLoader;
 
 public class UIMap : GameView
 {

@@ -1,9 +1,6 @@
-using strange.extensions.solutions.mediation.impl;
 using UnityEngine;
 
 #if UNITY_EDITOR || DEBUG
-using Slash.Unity.DataBind.Core.Data;
-using LiveSpreadSheetImporter;
 using UnityEditor;
 #endif
 using Stores;

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// A finished swipe; only its direction is read.
+/// </summary>
+public class SwipeInfo
+{
+    public Vector2 direction;
+
+    public SwipeInfo(Vector2 direction)
+    {
+        this.direction = direction;
+    }
+}
