@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
-using Game;
 using System.Linq;
 
 /// <summary>

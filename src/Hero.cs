@@ -341,7 +341,7 @@ public class Hero : TabTale.GameView {
 	
 	void OnPowerFinished(Powerup pow) {
 		if(pow.powerType == PowerupConfigData.Type.LASAGNA) {
-			foreach(Patron patron in Game.game.allPatrons) {
+			foreach(Transform patron in Game.game.allPatrons) {
 				_loopPatron = patron.GetComponent<Patron>();
 				if(_loopPatron != null) {
 					if(_loopPatron.isModifiedAngryDelay) {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TabTale;
-using GameDefinitions;
 
 /// <summary>
 /// A named patron and where it is placed in the level.

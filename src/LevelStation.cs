@@ -38,7 +38,7 @@ public class LevelStation : GameView
     bool useNewUI;
 
 
-    [Injection.Inject]
+    [Inject]
     public IGUIManager GuiManager { get; set; }
 
     public void SetMapUI(MapUI m)

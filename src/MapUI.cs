@@ -3,12 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using TabTale;
-using Game;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using DeltaDNA;
-using UIMap;
+using static UIMap;
 using Random = UnityEngine.Random;
 
 /// <summary>

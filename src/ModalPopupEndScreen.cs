@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Common;
 using Common.Signal;
 using Common.Views.MVCS;
-using Game;
+using static Game;
 using UnityEngine;
 using strange.extensions.signal.impl;
 using Common.ResourceSystem;
@@ -237,8 +237,8 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 		}
 	
 
-		LevelData levelData = Game.Game.game.levelData;
-		LevelConfigData levelConfig = Game.Game.game.level;
+		LevelData levelData = Game.game.levelData;
+		LevelConfigData levelConfig = Game.game.level;
 		GameElementData stars = levelStateModel.GetLevelProgress(levelConfig.id, LevelProgress.LEVEL_STARS);
 		int oldEarnedStars = stars.value;
 
@@ -256,19 +256,19 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 		}
 
 		loseObjective1Text.text = string.Format (GameDefinitions.objectives [GameDefinitions.GameModes.BASIC], levelConfig.oneStarScore);
-		loseObjective1CheckmarkImage.sprite = Game.Game.game.mealsEaten >= levelConfig.oneStarScore ? yesCheckmark : noCheckmark;
-		if (Game.Game.game.level.gameMode == GameDefinitions.GameModes.EVENT_MODE) 
+		loseObjective1CheckmarkImage.sprite = Game.game.mealsEaten >= levelConfig.oneStarScore ? yesCheckmark : noCheckmark;
+		if (Game.game.level.gameMode == GameDefinitions.GameModes.EVENT_MODE) 
 		{
 			loseObjective1Text.transform.parent.gameObject.SetActive (false);
 		}
 		string objective = string.Empty;
 		if (GameDefinitions.objectives.TryGetValue (levelConfig.gameMode, out objective)) 
 		{
-			if (Game.Game.game.level.gameMode == GameDefinitions.GameModes.COMPLETE_X_GRAFFITI) 
+			if (Game.game.level.gameMode == GameDefinitions.GameModes.COMPLETE_X_GRAFFITI) 
 			{
 				loseObjective2Text.text = string.Format (objective, levelConfig.minFinishedPhases);
 			} 
-			else if (Game.Game.game.level.gameMode == GameDefinitions.GameModes.ANGER_X_CLIENTS) 
+			else if (Game.game.level.gameMode == GameDefinitions.GameModes.ANGER_X_CLIENTS) 
 			{
 				loseObjective2Text.text = string.Format (levelConfig.minAngeredClients > 1 ? objective : "Spray to activate {0} alarm", levelConfig.minAngeredClients);
 			} 
@@ -277,7 +277,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 				loseObjective2Text.text = objective;
 			}
 
-			loseObjective2CheckmarkImage.sprite = Game.Game.game.levelRequirementsMet() ? yesCheckmark : noCheckmark;
+			loseObjective2CheckmarkImage.sprite = Game.game.levelRequirementsMet() ? yesCheckmark : noCheckmark;
 			// Basic mode shows only objective 1, so the second row is hidden.
 			loseObjective2Text.gameObject.transform.parent.gameObject.SetActive (levelConfig.gameMode != GameDefinitions.GameModes.BASIC);
 		}
@@ -295,10 +295,10 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 			earnedCoinsText.gameObject.transform.parent.gameObject.SetActive (false);
 			totalEarnedStars = levelData.currentStarIndex;
 
-			localScore = Game.Game.game.score + Game.Game.game.colectedBonusScore;
+			localScore = Game.game.score + Game.game.colectedBonusScore;
 
-			int oldSoftCurrencyCollected = Game.Game.game.CalculateEarnedSoftCurrency(oldEarnedStars);
-			int newSoftCurrencyCollected = Game.Game.game.CalculateEarnedSoftCurrency(totalEarnedStars);
+			int oldSoftCurrencyCollected = Game.game.CalculateEarnedSoftCurrency(oldEarnedStars);
+			int newSoftCurrencyCollected = Game.game.CalculateEarnedSoftCurrency(totalEarnedStars);
 
 			// votes is indexed by star count and must have an entry for every value from 0 to 3.
 			winGrade.text = GameDefinitions.votes[totalEarnedStars];
@@ -331,11 +331,11 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 
 	public void OnClickHandlerNextLevel()
 	{
-		if (Array.IndexOf(Game.Game.game.AnalyticAllowedLevelsEndScreen, Game.Game.game.level.id) > -1) {
-			analytics.TutorialStepCompleteEvent("level_" + Game.Game.game.level.id + "_end_popup_clicked_next");
+		if (Array.IndexOf(Game.game.AnalyticAllowedLevelsEndScreen, Game.game.level.id) > -1) {
+			analytics.TutorialStepCompleteEvent("level_" + Game.game.level.id + "_end_popup_clicked_next");
 		}
 
-		analytics.UIInteractionEvent("NEXT_LEVEL", Game.Game.game.level.id);
+		analytics.UIInteractionEvent("NEXT_LEVEL", Game.game.level.id);
 	
 		StartAnimationOut(ActionAfterAnimOut.NEXT_LEVEL);
 
@@ -345,8 +345,8 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 
 	public void OnClickHandlerRestart()
 	{
-		if (Array.IndexOf(Game.Game.game.AnalyticAllowedLevelsEndScreen, Game.Game.game.level.id) > -1) {
-			analytics.TutorialStepCompleteEvent("level_" + Game.Game.game.level.id + "_end_popup_clicked_restart_after_success");
+		if (Array.IndexOf(Game.game.AnalyticAllowedLevelsEndScreen, Game.game.level.id) > -1) {
+			analytics.TutorialStepCompleteEvent("level_" + Game.game.level.id + "_end_popup_clicked_restart_after_success");
 		}
 
 		StartAnimationOut (ActionAfterAnimOut.RESTART);
@@ -360,8 +360,8 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 
 	public void OnClickHandlerRetry()
 	{
-		if (Array.IndexOf(Game.Game.game.AnalyticAllowedLevelsEndScreen, Game.Game.game.level.id) > -1) {
-			analytics.TutorialStepCompleteEvent("level_" + Game.Game.game.level.id + "_end_popup_clicked_restart_after_fail");
+		if (Array.IndexOf(Game.game.AnalyticAllowedLevelsEndScreen, Game.game.level.id) > -1) {
+			analytics.TutorialStepCompleteEvent("level_" + Game.game.level.id + "_end_popup_clicked_restart_after_fail");
 		}
 
 		StartAnimationOut (ActionAfterAnimOut.RETRY);
@@ -422,7 +422,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 
 		MapConfigData mapConfig = mapConfigModel.GetMapConfigById("Default");
 
-		int levelIndex = mapConfig.levelNames.IndexOf(Game.Game.game.level.id);
+		int levelIndex = mapConfig.levelNames.IndexOf(Game.game.level.id);
 
 		generalServices.SetFbRewardsOnNotconnectedPart(notConnectedPart.rewardSoftCurrencyNumberText,notConnectedPart.rewardHardCurrencyNumberText,notConnectedPart.rewardTokenImgHolder,notConnectedPart.rewardTokenNumberText,notConnectedPart.rewardUnlockItemImageHolder,notConnectedPart.rewardUnlockItemText);
 		levelFriendsLeaderboardView.CheckLoginAndShowleaderboard (levelIndex);
@@ -570,7 +570,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 	/// on the first tick.
 	/// </summary>
 	private void WaitToEnableStar() {
-		if (Game.Game.game.level.id == "1" || Game.Game.game.level.gameMode == GameDefinitions.GameModes.BELLY_RUMBLE) {
+		if (Game.game.level.id == "1" || Game.game.level.gameMode == GameDefinitions.GameModes.BELLY_RUMBLE) {
 			totalEarnedStars = 3;
 		}
 		dealyBetweenEnablinStar -= Time.deltaTime;
@@ -612,9 +612,9 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 
 				// Order matters: the outfit modifier is applied before the doubler. For example,
 				// 40 collected + 10 star bonus = 50; with the doubler that becomes 100.
-				totalSoftCurrencyCollected = Game.Game.game.softCurrencyCollectedInLevel + bonusWinCoinsByStars;
+				totalSoftCurrencyCollected = Game.game.softCurrencyCollectedInLevel + bonusWinCoinsByStars;
 
-				if(Game.Game.game.activeOutfit != null)
+				if(Game.game.activeOutfit != null)
 				{
 					totalSoftCurrencyCollected = outfitService.GetModedTotalSoftCurrency((int)totalSoftCurrencyCollected);
 				}
@@ -685,7 +685,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 			earnedCoinsText.text = totalSoftCurrencyCollected.ToString("N00");
 			updater -= QuicklyCountUpCoins;
 
-			if (Game.Game.game.level.id == "1")
+			if (Game.game.level.id == "1")
 			{
 				analytics.TutorialStepCompleteEvent("level_1_coins_collected");
 			}

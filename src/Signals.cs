@@ -463,3 +463,21 @@ public class TutorialClickOnFirstDoorInCorridorStart : Signal {}
 
 //LEVEL COMPLETED
 public class LevelCompletedMapUI : Signal {}
+
+//HUD, HERO, CORRIDOR DOORS AND COSTUMES
+public class RefreshHudButtons : Signal {}
+public class ForceHeroToSafeZone : Signal {}
+public class OnDoorUnlocked : Signal {}
+public class OnCostumeUnlocked : Signal {}
+public class UpdateCharacterIcon : Signal {}
+
+namespace TabTale
+{
+    //MYSTERY BOXES: a box item to open, the opened box with its prize, and its prize doubled
+    public class OpenMysteryBoxSignal : Signal<ItemConfigData> {}
+    public class MysteryBoxOpenedSignal : Signal<MysteryBoxData> {}
+    public class DoubleUpMysteryBoxSignal : Signal<MysteryBoxData> {}
+
+    // the number of a level the player has just won for the first time
+    public class FirstWinInLevelSignal : Signal<int> {}
+}

@@ -1,0 +1,9 @@
+namespace TabTale
+{
+	/// <summary>
+	/// Drives the level's cleaners.
+	/// </summary>
+	public interface ICleanerManager
+	{
+	}
+}
