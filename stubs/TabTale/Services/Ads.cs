@@ -46,7 +46,7 @@ namespace TabTale
 		{
 			base.Dispatch(reward);
 			Debug.Log("Rewarded video requested: no ad is ready, not watched");
-			resultSignal.Dispatch(false, reward);
+			if (resultSignal != null) resultSignal.Dispatch(false, reward);
 		}
 	}
 
@@ -70,7 +70,7 @@ namespace TabTale
 		{
 			base.Dispatch();
 			Debug.Log("Interstitial requested: no ad is ready, not shown");
-			doneSignal.Dispatch(new LocationResult { location = "interstitial", success = false });
+			if (doneSignal != null) doneSignal.Dispatch(new LocationResult { location = "interstitial", success = false });
 		}
 	}
 
