@@ -42,16 +42,26 @@ namespace TabTale
 		public override string ToString() { return type + ":" + key + "=" + value; }
 	}
 
+	/// <summary>What the text value of a property stands for.</summary>
+	public enum PropertyType
+	{
+		Text,
+		Number,
+		Bool,
+		Image
+	}
+
 	[Serializable]
 	public class GenericPropertyData : ICloneable
 	{
 		public string id = string.Empty;
+		public PropertyType type;
 		public string value = string.Empty;
 
 		public GenericPropertyData() { }
-		public GenericPropertyData(string id, string value) { this.id = id; this.value = value; }
+		public GenericPropertyData(string id, string value, PropertyType type = PropertyType.Text) { this.id = id; this.value = value; this.type = type; }
 
-		public GenericPropertyData Clone() { return new GenericPropertyData(id, value); }
+		public GenericPropertyData Clone() { return new GenericPropertyData(id, value, type); }
 		object ICloneable.Clone() { return Clone(); }
 
 		public override string ToString() { return id + "=" + value; }
@@ -88,6 +98,46 @@ namespace TabTale
 		internal static List<GenericPropertyData> Properties(List<GenericPropertyData> list) { return list == null ? new List<GenericPropertyData>() : list.Clone(); }
 		internal static List<AssetData> Assets(List<AssetData> list) { return list == null ? new List<AssetData>() : list.Clone(); }
 		internal static string Join<T>(IEnumerable<T> items) { return items == null ? "[]" : "[" + string.Join(", ", items) + "]"; }
+	}
+
+	/// <summary>An item given or taken, as reported to analytics.</summary>
+	[Serializable]
+	public class TransactionItemData
+	{
+		public int itemAmount;
+		public string itemName = string.Empty;
+		public string itemType = string.Empty;
+
+		public TransactionItemData() { }
+
+		public TransactionItemData(int itemAmount, string itemName, string itemType)
+		{
+			this.itemAmount = itemAmount;
+			this.itemName = itemName;
+			this.itemType = itemType;
+		}
+
+		public override string ToString() { return itemName + " x" + itemAmount + " (" + itemType + ")"; }
+	}
+
+	/// <summary>A virtual currency given or taken, as reported to analytics.</summary>
+	[Serializable]
+	public class VirtualCurrencyData
+	{
+		public int virtualCurrencyAmount;
+		public string virtualCurrencyName = string.Empty;
+		public string virtualCurrencyType = string.Empty;
+
+		public VirtualCurrencyData() { }
+
+		public VirtualCurrencyData(int virtualCurrencyAmount, string virtualCurrencyName, string virtualCurrencyType)
+		{
+			this.virtualCurrencyAmount = virtualCurrencyAmount;
+			this.virtualCurrencyName = virtualCurrencyName;
+			this.virtualCurrencyType = virtualCurrencyType;
+		}
+
+		public override string ToString() { return virtualCurrencyName + " x" + virtualCurrencyAmount + " (" + virtualCurrencyType + ")"; }
 	}
 
 	public enum ItemType

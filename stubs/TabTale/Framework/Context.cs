@@ -4,6 +4,7 @@
 using strange.extensions.context.impl;
 using strange.extensions.injector.api;
 using UnityEngine;
+using Common.Signal;
 
 namespace TabTale
 {
@@ -25,13 +26,13 @@ namespace TabTale
 		/// <summary>Dispatches StartSignal, when the context binds it, once every binding is made.</summary>
 		public virtual void Launch()
 		{
-			if (injectionBinder.GetBinding<StartSignal>() != null) injectionBinder.GetInstance<StartSignal>().Dispatch();
+			injectionBinder.DispatchIfBound<StartSignal>();
 		}
 
 		/// <summary>Dispatches OnDestroySignal, when the context binds it, as the context goes.</summary>
 		public override void OnRemove()
 		{
-			if (injectionBinder.GetBinding<OnDestroySignal>() != null) injectionBinder.GetInstance<OnDestroySignal>().Dispatch();
+			injectionBinder.DispatchIfBound<OnDestroySignal>();
 			base.OnRemove();
 		}
 

@@ -8,6 +8,7 @@ using strange.extensions.command.impl;
 using strange.extensions.mediation.impl;
 using strange.extensions.signal.impl;
 using UnityEngine;
+using Common.Views.MVCS;
 
 namespace TabTale
 {
@@ -113,15 +114,45 @@ namespace TabTale
 
 	/// <summary>
 	/// The script base of the game's views: registered with (and injected by) its context in Awake,
-	/// before the subclass's own Awake body runs after its base.Awake() call.
+	/// before the subclass's own Awake body runs after its base.Awake() call. Its signal listeners
+	/// (AddListeners) are added once it is injected and while it is enabled, and removed
+	/// (RemoveListeners) when it is disabled or destroyed.
 	/// </summary>
 	public class GameView : View
 	{
-		protected override void Awake() { base.Awake(); }
-		protected override void Start() { base.Start(); }
-		protected virtual void OnEnable() { }
-		protected virtual void OnDisable() { }
-		protected override void OnDestroy() { base.OnDestroy(); }
+		readonly ListenerSwitch _listeners = new ListenerSwitch();
+
+		protected override void Awake()
+		{
+			base.Awake();
+			Listen(true);
+		}
+
+		protected override void Start()
+		{
+			base.Start();
+			Listen(true);
+		}
+
+		protected virtual void OnEnable() { Listen(true); }
+
+		protected virtual void OnDisable() { Listen(false); }
+
+		protected override void OnDestroy()
+		{
+			Listen(false);
+			base.OnDestroy();
+		}
+
+		protected virtual void AddListeners() { }
+
+		protected virtual void RemoveListeners() { }
+
+		void Listen(bool on)
+		{
+			if (on && !registeredWithContext) return;
+			_listeners.Set(on, AddListeners, RemoveListeners);
+		}
 	}
 
 	/// <summary>The game's commands: injected with the logger, tagged by their class name.</summary>

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using UnityEngine;
+using Common.ResourceSystem;
 
 namespace TabTale
 {
@@ -87,13 +88,13 @@ namespace TabTale
 			if (!_initialized) InitLocalDB();
 			string table = new T().GetTableName();
 			var rows = new List<T>();
-			var asset = Resources.Load<TextAsset>(ConfigFolder + "/" + table);
-			if (asset == null)
+			var text = ResourceLoader.LoadText(ConfigFolder + "/" + table);
+			if (text == null)
 			{
 				Debug.LogWarning("GameDB: no table file Resources/" + ConfigFolder + "/" + table + ".json; " + typeof(T).Name + " has no rows");
 				return rows;
 			}
-			using (var doc = JsonDocument.Parse(asset.text))
+			using (var doc = JsonDocument.Parse(text))
 			{
 				var root = doc.RootElement;
 				if (root.ValueKind == JsonValueKind.Object && root.TryGetProperty("rows", out var inner)) root = inner;
@@ -199,8 +200,8 @@ namespace TabTale
 				if (File.Exists(file)) data = JsonUtility.FromJson<T>(File.ReadAllText(file));
 				else
 				{
-					var initial = Resources.Load<TextAsset>(StateFolder + "/" + name);
-					if (initial != null) data = JsonUtility.FromJson<T>(initial.text);
+					var initial = ResourceLoader.LoadText(StateFolder + "/" + name);
+					if (initial != null) data = JsonUtility.FromJson<T>(initial);
 				}
 			}
 			catch (Exception e)

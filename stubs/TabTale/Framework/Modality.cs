@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Common.ResourceSystem;
 
 namespace TabTale
 {
@@ -52,6 +53,8 @@ namespace TabTale
 		public event Action OpenHandlerEvent;
 		/// <summary>Raised once the popup is closed.</summary>
 		public event Action CloseHandlerEvent;
+		/// <summary>Raised with the handle after CloseHandlerEvent, once everything about the close is done.</summary>
+		public event Action<IModalHandle> CloseCompleteEvent;
 
 		public virtual void DeliverData(GameObject popup) { }
 
@@ -65,6 +68,7 @@ namespace TabTale
 		{
 			AppModalView = null;
 			if (CloseHandlerEvent != null) CloseHandlerEvent();
+			if (CloseCompleteEvent != null) CloseCompleteEvent(this);
 		}
 
 		public override string ToString() { return "[Modal " + PrefabPath + "]"; }
@@ -212,12 +216,8 @@ namespace TabTale
 			if (popup == null)
 			{
 				pooled = false;
-				var prefab = Resources.Load<GameObject>(handle.PrefabPath);
-				if (prefab == null)
-				{
-					Debug.LogError("ModalityManager: no popup prefab at Resources/" + handle.PrefabPath);
-					return;
-				}
+				var prefab = ResourceLoader.LoadPrefab(handle.PrefabPath, "ModalityManager");
+				if (prefab == null) return;
 				popup = UnityEngine.Object.Instantiate(prefab, Root(), false);
 				popup.name = prefab.name;
 			}

@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Common.ResourceSystem;
 
 namespace TabTale
 {
@@ -33,12 +34,8 @@ namespace TabTale
 			Pool pool;
 			if (!_pools.TryGetValue(path, out pool))
 			{
-				var prefab = Resources.Load<GameObject>(path);
-				if (prefab == null)
-				{
-					Debug.LogError("ObjectPool: no prefab at Resources/" + path);
-					return false;
-				}
+				var prefab = ResourceLoader.LoadPrefab(path, "ObjectPool");
+				if (prefab == null) return false;
 				_pools[path] = pool = new Pool { key = path, prefab = prefab };
 			}
 			Fill(pool, count);

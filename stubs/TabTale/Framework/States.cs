@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Linq;
 using strange.extensions.signal.impl;
 using UnityEngine;
+using Common.Utils;
 
 namespace TabTale
 {
@@ -16,7 +17,7 @@ namespace TabTale
 	{
 		public abstract string GetStateName();
 		public virtual string ToLogString() { return JsonUtility.ToJson(this); }
-		public IStateData Clone() { return JsonUtility.FromJson<T>(JsonUtility.ToJson(this)); }
+		public IStateData Clone() { return JsonCopy.Of((T)this); }
 	}
 
 	// ---- game ----
@@ -143,11 +144,19 @@ namespace TabTale
 
 	// ---- currency ----
 
+	/// <summary>An amount of one currency the player has (its key is the currency name).</summary>
+	[Serializable]
+	public class PlayerStateCurrency : GameElementData
+	{
+		public PlayerStateCurrency() { type = GameElementType.Currency; }
+		public PlayerStateCurrency(string currency, int amount) : base(GameElementType.Currency, currency, amount) { }
+	}
+
 	[Serializable]
 	public class CurrencyStateData : StateData<CurrencyStateData>
 	{
-		/// <summary>One Currency element per currency name (e.g. SOFT, HARD) with the amount owned.</summary>
-		public List<GameElementData> currencies = new List<GameElementData>();
+		/// <summary>One entry per currency name (e.g. SOFT, HARD) with the amount owned.</summary>
+		public List<PlayerStateCurrency> currencies = new List<PlayerStateCurrency>();
 		public override string GetStateName() { return "currencyState"; }
 
 		public int GetAmount(string currency)
@@ -162,31 +171,31 @@ namespace TabTale
 		/// <summary>Dispatched with a copy of the currencies after every change.</summary>
 		public readonly Signal<CurrencyStateData> updateCurrencySignal = new Signal<CurrencyStateData>();
 
-		GameElementData Find(string currency, bool create)
+		PlayerStateCurrency Find(string currency, bool create)
 		{
 			var c = _data.currencies.FirstOrDefault(x => x.key == currency);
 			if (c == null && create)
 			{
-				c = new GameElementData(GameElementType.Currency, currency, 0);
+				c = new PlayerStateCurrency(currency, 0);
 				_data.currencies.Add(c);
 			}
 			return c;
 		}
 
 		/// <summary>A copy of the currency's amount (0 for one never given).</summary>
-		public GameElementData GetCurrency(Enum currency) { return GetCurrency(currency.ToString()); }
+		public PlayerStateCurrency GetCurrency(Enum currency) { return GetCurrency(currency.ToString()); }
 
-		public GameElementData GetCurrency(string currency)
+		public PlayerStateCurrency GetCurrency(string currency)
 		{
 			var c = Find(currency, false);
-			return new GameElementData(GameElementType.Currency, currency, c != null ? c.value : 0);
+			return new PlayerStateCurrency(currency, c != null ? c.value : 0);
 		}
 
 		public int GetCurrencyAmount(Enum currency) { return GetCurrencyAmount(currency.ToString()); }
 
 		public int GetCurrencyAmount(string currency) { return _data.GetAmount(currency); }
 
-		public List<GameElementData> GetAllCurrencies() { return _data.currencies.Select(c => c.Clone()).ToList(); }
+		public List<PlayerStateCurrency> GetAllCurrencies() { return _data.currencies.Select(c => new PlayerStateCurrency(c.key, c.value)).ToList(); }
 
 		public bool IncreaseCurrency(Enum currency, int amount) { return IncreaseCurrency(currency.ToString(), amount); }
 
@@ -671,7 +680,7 @@ namespace TabTale
 		public bool SetSharedStateItem(RelationshipStateData relationship)
 		{
 			_data.relationships.RemoveAll(r => r.id == relationship.id);
-			_data.relationships.Add(JsonUtility.FromJson<RelationshipStateData>(JsonUtility.ToJson(relationship)));
+			_data.relationships.Add(JsonCopy.Of(relationship));
 			return Save();
 		}
 
@@ -712,7 +721,7 @@ namespace TabTale
 		public RelationshipScoreStateData GetSharedStateItem(string levelId)
 		{
 			var item = _data.levels.FirstOrDefault(l => l.id == levelId);
-			return item != null ? JsonUtility.FromJson<RelationshipScoreStateData>(JsonUtility.ToJson(item)) : null;
+			return item != null ? JsonCopy.Of(item) : null;
 		}
 
 		public List<RelationshipScoreStateData> GetAllSharedState() { return ((RelationshipScoresStateData)_data.Clone()).levels; }
@@ -720,7 +729,7 @@ namespace TabTale
 		public bool SetSharedStateItem(RelationshipScoreStateData item)
 		{
 			_data.levels.RemoveAll(l => l.id == item.id);
-			_data.levels.Add(JsonUtility.FromJson<RelationshipScoreStateData>(JsonUtility.ToJson(item)));
+			_data.levels.Add(JsonCopy.Of(item));
 			return Save();
 		}
 	}
@@ -758,7 +767,7 @@ namespace TabTale
 		public RequestStateData GetRequest(string id)
 		{
 			var r = _data.requests.FirstOrDefault(x => x.id == id);
-			return r != null ? JsonUtility.FromJson<RequestStateData>(JsonUtility.ToJson(r)) : null;
+			return r != null ? JsonCopy.Of(r) : null;
 		}
 
 		/// <summary>Adds a request (or replaces the one with its id).</summary>
@@ -766,7 +775,7 @@ namespace TabTale
 		{
 			if (string.IsNullOrEmpty(request.id)) request.id = Guid.NewGuid().ToString("N");
 			_data.requests.RemoveAll(r => r.id == request.id);
-			_data.requests.Add(JsonUtility.FromJson<RequestStateData>(JsonUtility.ToJson(request)));
+			_data.requests.Add(JsonCopy.Of(request));
 			return Save();
 		}
 
@@ -814,14 +823,14 @@ namespace TabTale
 		public EventStateData GetEvent(string id)
 		{
 			var e = _data.events.FirstOrDefault(x => x.id == id);
-			return e != null ? JsonUtility.FromJson<EventStateData>(JsonUtility.ToJson(e)) : null;
+			return e != null ? JsonCopy.Of(e) : null;
 		}
 
 		/// <summary>Adds the event (or replaces the one with its id).</summary>
 		public bool SetEvent(EventStateData data)
 		{
 			_data.events.RemoveAll(e => e.id == data.id);
-			_data.events.Add(JsonUtility.FromJson<EventStateData>(JsonUtility.ToJson(data)));
+			_data.events.Add(JsonCopy.Of(data));
 			return Save();
 		}
 
