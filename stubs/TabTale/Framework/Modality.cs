@@ -391,8 +391,8 @@ namespace TabTale
 			data.onResult = index =>
 			{
 				if (promise.CurState != RSG.PromiseState.Pending) return;
-				if (handle.IsOpen) modalityManager.Close(handle);
 				promise.Resolve(index);
+				if (handle.IsOpen) modalityManager.Close(handle);
 			};
 			handle.CloseHandlerEvent += () => data.onResult(-1);
 			modalityManager.Add(handle, false, true);
