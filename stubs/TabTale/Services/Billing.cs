@@ -39,6 +39,7 @@ namespace TabTale
 	public class BillingService : IBillingService
 	{
 		[Inject] public PurchasedIAPSignal purchasedIAPSignal { get; set; }
+		[Inject] public IAPConfigModel iapConfigModel { get; set; }
 
 		/// <summary>Test switch: when true a purchase answers PURCHASE; false (unpaid) by default.</summary>
 		public bool Paid { get; set; }
@@ -51,12 +52,14 @@ namespace TabTale
 			purchasesRestoredSignal.Dispatch(false);
 		}
 
+		/// <summary>Buys the IAP of that config id; the result names the product by the id the store knows it by.</summary>
 		public IPromise<PurchaseIAPResult> PurchaseItem(string iapId)
 		{
+			var config = iapConfigModel.GetConfig(iapId);
 			var result = new PurchaseIAPResult
 			{
 				result = Paid ? PurchaseIAPResultType.PURCHASE : PurchaseIAPResultType.CANCEL,
-				purchasedItem = new PurchasedItemData { id = iapId }
+				purchasedItem = new PurchasedItemData { id = config != null && !string.IsNullOrEmpty(config.purchaseId) ? config.purchaseId : iapId }
 			};
 			Debug.Log("Purchase " + iapId + ": " + result.result);
 			if (Paid) purchasedIAPSignal.Dispatch(result);
