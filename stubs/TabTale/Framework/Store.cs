@@ -67,7 +67,9 @@ namespace TabTale
 
 	/// <summary>
 	/// Buys items: checks the restrictions and the price, takes the currency (or asks the billing
-	/// service for real money) and gives the item; a purchase that fails changes nothing.
+	/// service for real money) and gives the item; a purchase that fails changes nothing. A pack's
+	/// PackCost item paid with real money is given (with its group) by the handler of the store's
+	/// PurchasedIAPSignal, not here.
 	/// </summary>
 	public class StoreManager : IStoreManager
 	{
@@ -148,7 +150,14 @@ namespace TabTale
 			purchase.Then(res =>
 			{
 				if (res != null && res.result == PurchaseIAPResultType.PURCHASE)
-					promise.Resolve(Grant(sold, given, groupId, new List<GameElementData>()));
+				{
+					// A pack's cost item bought with real money is given, with its group, by whoever handles the
+					// store's PurchasedIAPSignal (the game's PurchaseItemGroupCommand); anything else is given here.
+					if (sold.itemType == ItemType.PackCost)
+						promise.Resolve(new BuyItemResult(BuyItemResultCode.Success, sold.id, "given through PurchasedIAPSignal") { groupId = groupId });
+					else
+						promise.Resolve(Grant(sold, given, groupId, new List<GameElementData>()));
+				}
 				else
 					promise.Resolve(new BuyItemResult(BuyItemResultCode.InAppPurchaseFailed, sold.id, res != null ? res.result.ToString() : "no answer") { groupId = groupId });
 			}).Catch(e =>
