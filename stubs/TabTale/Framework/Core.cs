@@ -32,6 +32,7 @@ namespace TabTale
 				if (_instance == null)
 				{
 					var go = new GameObject("GameApplication");
+					go.hideFlags = HideFlags.HideInHierarchy;
 					UnityEngine.Object.DontDestroyOnLoad(go);
 					_instance = go.AddComponent<GameApplication>();
 				}

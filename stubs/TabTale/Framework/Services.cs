@@ -409,10 +409,13 @@ namespace TabTale
 		[Inject] public IInjectionBinder injectionBinder { get; set; }
 		[Inject] public AchievementsConfigModel achievementsConfigModel { get; set; }
 
-		static Type s_modelType;
+		static List<Type> s_candidates;
 		IAchievementStateModel _model;
 
-		/// <summary>The state model the context binds for IAchievementStateModel (found by that interface).</summary>
+		/// <summary>
+		/// The achievement state model the context binds: the bound type that implements
+		/// IAchievementStateModel, else the one with its methods (GetAchievementTrackerData...).
+		/// </summary>
 		public IAchievementStateModel Model
 		{
 			get
@@ -420,16 +423,37 @@ namespace TabTale
 				if (_model != null) return _model;
 				if (injectionBinder.GetBinding(typeof(IAchievementStateModel)) != null)
 					return _model = (IAchievementStateModel)injectionBinder.GetInstance(typeof(IAchievementStateModel));
-				if (s_modelType == null)
-					s_modelType = AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
-						.FirstOrDefault(t => !t.IsAbstract && !t.IsInterface && typeof(IAchievementStateModel).IsAssignableFrom(t));
-				if (s_modelType == null || injectionBinder.GetBinding(s_modelType) == null)
+				if (s_candidates == null) s_candidates = FindModelTypes();
+				var type = s_candidates.FirstOrDefault(t => injectionBinder.GetBinding(t) != null);
+				if (type == null)
 				{
-					Debug.LogError("AchievementTracker: no bound state model implements IAchievementStateModel");
+					Debug.LogError("AchievementTracker: the context binds no achievement state model");
 					return null;
 				}
-				return _model = (IAchievementStateModel)injectionBinder.GetInstance(s_modelType);
+				var model = injectionBinder.GetInstance(type);
+				return _model = model as IAchievementStateModel ?? new AchievementStateModelAdapter(model);
 			}
+		}
+
+		static List<Type> FindModelTypes()
+		{
+			var types = AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
+				.Where(t => t.IsClass && !t.IsAbstract && t != typeof(AchievementStateModelAdapter)).ToList();
+			return types.Where(t => typeof(IAchievementStateModel).IsAssignableFrom(t))
+				.Concat(types.Where(t => { var m = t.GetMethod("GetAchievementTrackerData", new[] { typeof(string) }); return m != null && m.ReturnType == typeof(AchievementTrackerData); }))
+				.Distinct().ToList();
+		}
+
+		/// <summary>Calls a model's achievement methods by their names, for a model that does not declare the interface.</summary>
+		class AchievementStateModelAdapter : IAchievementStateModel
+		{
+			readonly object _target;
+			public AchievementStateModelAdapter(object target) { _target = target; }
+			object Call(string name, params object[] args) { return _target.GetType().GetMethod(name, args.Select(a => a.GetType()).ToArray()).Invoke(_target, args); }
+			public AchievementTrackerData GetAchievementTrackerData(string id) { return (AchievementTrackerData)Call("GetAchievementTrackerData", id); }
+			public bool SaveAchievementProgress() { return (bool)Call("SaveAchievementProgress"); }
+			public int GetAchievementProgress(string id) { return (int)Call("GetAchievementProgress", id); }
+			public bool GetAchievementStatus(string id) { return (bool)Call("GetAchievementStatus", id); }
 		}
 
 		/// <summary>Adds progress; answers true when this completes the achievement.</summary>
