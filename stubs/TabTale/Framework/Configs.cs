@@ -274,7 +274,6 @@ namespace TabTale
 	public class RewardConfigData : IConfigData
 	{
 		public string id = string.Empty;
-		public string name = string.Empty;
 		/// <summary>True: collecting gives one of its reward items, picked by weight; false: all of them.</summary>
 		public bool randomPick;
 
@@ -315,7 +314,6 @@ namespace TabTale
 		public string id = string.Empty;
 		/// <summary>The product id the store knows the purchase by.</summary>
 		public string purchaseId = string.Empty;
-		public bool consumable = true;
 
 		public string GetTableName() { return "iap_config"; }
 		public string GetId() { return id; }
@@ -339,16 +337,15 @@ namespace TabTale
 		public IConfigData Clone() { return (LeaderboardConfigData)MemberwiseClone(); }
 	}
 
-	/// <summary>A prize of an event: given when the event score reaches value.</summary>
+	/// <summary>A prize of an event, reached at an event score of value.</summary>
 	[Serializable]
 	public class EventPrizeData : ICloneable
 	{
 		public int value;
-		public List<GameElementData> rewards = new List<GameElementData>();
 
-		public EventPrizeData Clone() { return new EventPrizeData { value = value, rewards = ConfigCopy.Elements(rewards) }; }
+		public EventPrizeData Clone() { return new EventPrizeData { value = value }; }
 		object ICloneable.Clone() { return Clone(); }
-		public override string ToString() { return value + ":" + ConfigCopy.Join(rewards); }
+		public override string ToString() { return value.ToString(); }
 	}
 
 	/// <summary>A row of event_config: a timed event and its score prizes.</summary>
@@ -356,7 +353,6 @@ namespace TabTale
 	public class EventConfigData : IConfigData
 	{
 		public string id = string.Empty;
-		public string name = string.Empty;
 		public List<EventPrizeData> progressionPrizes = new List<EventPrizeData>();
 
 		public string GetTableName() { return "event_config"; }
@@ -377,7 +373,6 @@ namespace TabTale
 	public class AchievementConfigData : IConfigData
 	{
 		public string id = string.Empty;
-		public string name = string.Empty;
 		public int target = 1;
 		public List<GameElementData> rewards = new List<GameElementData>();
 
@@ -437,11 +432,6 @@ namespace TabTale
 			return item != null && item.properties != null ? item.properties : new List<GenericPropertyData>();
 		}
 
-		public GenericPropertyData GetProperty(string id, string propertyId)
-		{
-			return GetProperties(id).FirstOrDefault(p => p.id == propertyId);
-		}
-
 		public List<AssetData> GetAssets(string id)
 		{
 			var item = GetItem(id);
@@ -451,12 +441,6 @@ namespace TabTale
 		public AssetData GetAsset(string id, string assetId)
 		{
 			return GetAssets(id).FirstOrDefault(a => a.id == assetId);
-		}
-
-		public List<GameElementData> GetCosts(string id)
-		{
-			var item = GetItem(id);
-			return item != null && item.costs != null ? item.costs : new List<GameElementData>();
 		}
 
 		public List<GameElementData> GetRestrictions(string id)
@@ -476,12 +460,6 @@ namespace TabTale
 		{
 			var group = GetConfig(groupId);
 			return group != null && group.items != null ? new List<string>(group.items) : new List<string>();
-		}
-
-		/// <summary>The groups that list the item.</summary>
-		public List<ItemGroupConfigData> GetGroupsOfItem(string itemId)
-		{
-			return _configs.Where(g => g.items != null && g.items.Contains(itemId)).ToList();
 		}
 	}
 

@@ -119,7 +119,6 @@ namespace TabTale
 			BindShared<FirstWinInLevelSignal>();
 			BindShared<EnergyChargeCompleteSignal>();
 			BindShared<MysteryBoxOpenedSignal>();
-			BindShared<AchievementCompletedSignal>();
 			// A signal bound already belongs to a context still alive, whose commands run on it.
 			if (BindShared<CollectGameElementsSignal>() != null) commandBinder.Bind<CollectGameElementsSignal>().To<CollectGameElementsCommand>();
 			if (BindShared<OpenMysteryBoxSignal>() != null) commandBinder.Bind<OpenMysteryBoxSignal>().To<OpenMysteryBoxCommand>();

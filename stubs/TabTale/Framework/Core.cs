@@ -52,7 +52,6 @@ namespace TabTale
 	public interface ITTLogger
 	{
 		void Log(string tag, string message);
-		void LogWarning(string tag, string message);
 		void LogError(string tag, string message);
 	}
 
@@ -60,7 +59,6 @@ namespace TabTale
 	public class TTLogger : ITTLogger
 	{
 		public void Log(string tag, string message) { Debug.Log(Format(tag, message)); }
-		public void LogWarning(string tag, string message) { Debug.LogWarning(Format(tag, message)); }
 		public void LogError(string tag, string message) { Debug.LogError(Format(tag, message)); }
 		static string Format(string tag, string message) { return "[" + tag + "] " + message; }
 	}
@@ -109,8 +107,6 @@ namespace TabTale
 		}
 
 		public static bool HasKey(string key) { return PlayerPrefs.HasKey(key); }
-
-		public static void DeleteKey(string key) { PlayerPrefs.DeleteKey(key); }
 	}
 
 	/// <summary>

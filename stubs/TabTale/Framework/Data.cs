@@ -47,8 +47,6 @@ namespace TabTale
 
 		public float GetRandom() { return UnityEngine.Random.Range(min, max); }
 
-		public bool Contains(float value) { return value >= min && value <= max; }
-
 		public Range Clone() { return new Range(min, max); }
 
 		public override string ToString() { return "[" + min + ", " + max + "]"; }
@@ -127,11 +125,6 @@ namespace TabTale
 		{
 			return _configs.FirstOrDefault(x => x.GetId() == id);
 		}
-
-		public List<T> GetAllConfigs()
-		{
-			return _configs.ToList();
-		}
 	}
 
 	/// <summary>
@@ -157,13 +150,6 @@ namespace TabTale
 		/// <summary>A copy of the current data.</summary>
 		public T GetData() { return (T)_data.Clone(); }
 
-		/// <summary>Replaces the data with a copy of the given one and saves it.</summary>
-		public bool SetData(T data)
-		{
-			_data = (T)data.Clone();
-			return Save();
-		}
-
 		/// <summary>Writes the data to its state file.</summary>
 		public virtual bool Save()
 		{
@@ -181,13 +167,6 @@ namespace TabTale
 				Debug.LogError("StateModel: cannot save " + StateName + ": " + e.Message);
 				return false;
 			}
-		}
-
-		/// <summary>Forgets the saved state and goes back to the initial one.</summary>
-		public void Reset()
-		{
-			if (File.Exists(FilePath)) File.Delete(FilePath);
-			_data = Load();
 		}
 
 		T Load()

@@ -148,14 +148,6 @@ namespace TabTale
 
 		/// <summary>A popup takes the back press, so it does not reach the screens below it.</summary>
 		public virtual bool HandleBackButtonPress() { return true; }
-
-		/// <summary>Closes this popup through the modality manager.</summary>
-		public virtual void CloseModal()
-		{
-			var view = GetComponentInParent<AppModalView>();
-			if (view != null) view.Close();
-			else Destroy(gameObject);
-		}
 	}
 
 	public interface IModalityManager
@@ -168,8 +160,6 @@ namespace TabTale
 		void Close(IModalHandle handle);
 		void CloseAll();
 		bool IsModalPresent { get; }
-		IModalHandle TopModal { get; }
-		int ModalCount { get; }
 	}
 
 	/// <summary>Opens popups from their prefab path under a modal root in the active scene and keeps their stack.</summary>
@@ -192,10 +182,6 @@ namespace TabTale
 		readonly List<Entry> _stack = new List<Entry>();
 
 		public bool IsModalPresent { get { Prune(); return _stack.Count > 0; } }
-
-		public int ModalCount { get { Prune(); return _stack.Count; } }
-
-		public IModalHandle TopModal { get { Prune(); return _stack.Count > 0 ? _stack[_stack.Count - 1].handle : null; } }
 
 		public void Add(IModalHandle handle, bool unique = false, bool overlay = false)
 		{
@@ -319,8 +305,6 @@ namespace TabTale
 	{
 		readonly List<IBackButtonListener> _listeners = new List<IBackButtonListener>();
 
-		public int ListenerCount { get { Prune(); return _listeners.Count; } }
-
 		public void AddListener(IBackButtonListener listener)
 		{
 			if (listener == null) return;
@@ -367,7 +351,6 @@ namespace TabTale
 	{
 		/// <summary>Opens a dialog with a message and buttons, answering the index of the button pressed.</summary>
 		RSG.IPromise<int> ShowDialog(string title, string message, params string[] buttons);
-		bool IsDialogOpen { get; }
 	}
 
 	/// <summary>Shows messages in the dialog popup (Resources/Prefabs/Popup/GeneralDialog, a GeneralDialogView); logs them as well.</summary>
@@ -377,10 +360,6 @@ namespace TabTale
 
 		[Inject]
 		public IModalityManager modalityManager { get; set; }
-
-		AppModalHandle<GeneralDialogData> _open;
-
-		public bool IsDialogOpen { get { return _open != null && _open.IsOpen; } }
 
 		public RSG.IPromise<int> ShowDialog(string title, string message, params string[] buttons)
 		{
@@ -396,7 +375,6 @@ namespace TabTale
 			};
 			handle.CloseHandlerEvent += () => data.onResult(-1);
 			modalityManager.Add(handle, false, true);
-			_open = handle;
 			if (!handle.IsOpen) promise.Resolve(-1);
 			return promise;
 		}

@@ -142,14 +142,6 @@ namespace TabTale
 			return RemoveFromPool(go.name);
 		}
 
-		public int FreeCount(string key)
-		{
-			Pool pool;
-			if (!_pools.TryGetValue(key, out pool)) return 0;
-			pool.Prune();
-			return pool.free.Count;
-		}
-
 		GameObject Allocate(Pool pool)
 		{
 			pool.Prune();

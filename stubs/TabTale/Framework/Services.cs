@@ -79,11 +79,6 @@ namespace TabTale
 			return Sources(layer).Any(s => s.isPlaying && s.clip != null && s.clip.name == clipName);
 		}
 
-		public bool IsClipPlaying(IList<string> clipNames, SoundLayer layer = SoundLayer.Main)
-		{
-			return clipNames != null && clipNames.Any(n => IsClipPlaying(n, layer));
-		}
-
 		public void StopSoundLayer(SoundLayer layer)
 		{
 			foreach (var s in Sources(layer)) s.Stop();
@@ -186,8 +181,6 @@ namespace TabTale
 	public class ServerTime
 	{
 		public DateTime GetLocalTime() { return DateTime.Now; }
-		public DateTime GetUtcTime() { return DateTime.UtcNow; }
-		public long GetUnixTime() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
 	}
 
 	// ---- energy ----
@@ -259,17 +252,6 @@ namespace TabTale
 
 		public bool IsEnergyFull { get { return Energy >= MaxEnergy; } }
 
-		/// <summary>Time left until the next charge (zero when full).</summary>
-		public TimeSpan TimeToNextCharge
-		{
-			get
-			{
-				if (IsEnergyFull) return TimeSpan.Zero;
-				var left = energyStateModel.ChargeStart.AddSeconds(EnergyChargeSeconds) - DateTime.UtcNow;
-				return left < TimeSpan.Zero ? TimeSpan.Zero : left;
-			}
-		}
-
 		/// <summary>Takes energy; nothing changes (false) when there is not enough.</summary>
 		public bool ConsumeEnergy(int amount = 1)
 		{
@@ -291,9 +273,6 @@ namespace TabTale
 			if (full && notify) energyChargeCompleteSignal.Dispatch();
 			return saved;
 		}
-
-		/// <summary>Fills the energy.</summary>
-		public bool RefillEnergy() { return ChargeEnergy(MaxEnergy); }
 
 		/// <summary>Adds the charges due since the charge in progress started.</summary>
 		public void Refresh()
@@ -491,16 +470,12 @@ namespace TabTale
 		}
 	}
 
-	/// <summary>Dispatched with the id of an achievement when it gets done.</summary>
-	public class AchievementCompletedSignal : Signal<string> { }
-
 	/// <summary>The game's entry to achievements: progress, completion and the rewards of the config.</summary>
 	public class AchievementManager
 	{
 		[Inject] public AchievementTracker tracker { get; set; }
 		[Inject] public AchievementsConfigModel achievementsConfigModel { get; set; }
 		[Inject] public CollectGameElementsSignal collectGameElementsSignal { get; set; }
-		[Inject] public AchievementCompletedSignal achievementCompletedSignal { get; set; }
 
 		public void IncreaseProgress(string id, int amount)
 		{
@@ -512,16 +487,11 @@ namespace TabTale
 			if (tracker.Complete(id)) Completed(id);
 		}
 
-		public int GetProgress(string id) { return tracker.Model != null ? tracker.Model.GetAchievementProgress(id) : 0; }
-
-		public bool IsDone(string id) { return tracker.Model != null && tracker.Model.GetAchievementStatus(id); }
-
 		void Completed(string id)
 		{
 			Debug.Log("Achievement done: " + id);
 			var config = achievementsConfigModel.GetAchievement(id);
 			if (config != null && config.rewards != null && config.rewards.Count > 0) collectGameElementsSignal.Dispatch(config.rewards.Clone());
-			achievementCompletedSignal.Dispatch(id);
 		}
 	}
 }

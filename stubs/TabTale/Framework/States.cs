@@ -42,9 +42,6 @@ namespace TabTale
 			_data.lastLaunchTime = now;
 			Save();
 		}
-
-		public int GetLaunchCount() { return _data.launchCount; }
-		public bool IsFirstLaunch() { return _data.launchCount <= 1; }
 	}
 
 	// ---- inventory ----
@@ -90,8 +87,6 @@ namespace TabTale
 			var item = Find(id);
 			return item != null ? item.quantity : 0;
 		}
-
-		public List<ItemData> GetAllItems() { return _data.items.Select(i => i.Clone()).ToList(); }
 
 		public List<ItemData> GetItemsInUse() { return _data.items.Where(i => i.inUse && i.quantity > 0).Select(i => i.Clone()).ToList(); }
 
@@ -195,8 +190,6 @@ namespace TabTale
 
 		public int GetCurrencyAmount(string currency) { return _data.GetAmount(currency); }
 
-		public List<PlayerStateCurrency> GetAllCurrencies() { return _data.currencies.Select(c => new PlayerStateCurrency(c.key, c.value)).ToList(); }
-
 		public bool IncreaseCurrency(Enum currency, int amount) { return IncreaseCurrency(currency.ToString(), amount); }
 
 		public bool IncreaseCurrency(GameElementData element) { return element != null && IncreaseCurrency(element.key, element.value); }
@@ -280,8 +273,6 @@ namespace TabTale
 			return new GameElementData(GameElementType.State, key, p != null ? p.value : 0);
 		}
 
-		public List<GameElementData> GetAllProgress() { return _data.progress.Select(p => p.Clone()).ToList(); }
-
 		public bool SetProgress(string key, int value)
 		{
 			var p = _data.progress.FirstOrDefault(x => x.key == key);
@@ -337,8 +328,6 @@ namespace TabTale
 			return level != null ? level.Clone() : new LevelStateData { id = levelId };
 		}
 
-		public bool HasLevel(string levelId) { return _data.levels.Any(l => l.id == levelId); }
-
 		public List<LevelStateData> GetAllLevels() { return _data.levels.Select(l => l.Clone()).ToList(); }
 
 		public GameElementData GetLevelProgress(string levelId, Enum key) { return GetLevelProgress(levelId, key.ToString()); }
@@ -376,7 +365,6 @@ namespace TabTale
 		/// <summary>Progress keys whose level value keeps the highest result rather than the last.</summary>
 		public List<string> keepHighest = new List<string>();
 		public List<GameElementData> currencyEarned = new List<GameElementData>();
-		public string startTime = string.Empty;
 		public override string GetStateName() { return "matchState"; }
 	}
 
@@ -402,17 +390,10 @@ namespace TabTale
 		/// <summary>The level id of the current (or last) match.</summary>
 		public string GetLevel() { return _data.levelId; }
 
-		public int GetScore() { return _data.score; }
-
 		/// <summary>Starts a new match in the level: a playing match with no score, progress or earnings yet.</summary>
 		public void StartMatchInLevel(string levelId)
 		{
-			_data = new MatchStateData
-			{
-				levelId = levelId,
-				status = MatchStatus.Playing,
-				startTime = DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture)
-			};
+			_data = new MatchStateData { levelId = levelId, status = MatchStatus.Playing };
 			Save();
 		}
 
@@ -435,12 +416,6 @@ namespace TabTale
 			_data.keepHighest.Remove(name);
 			if (keepHighest) _data.keepHighest.Add(name);
 			Save();
-		}
-
-		public GameElementData GetProgress(Enum key)
-		{
-			var p = _data.progress.FirstOrDefault(x => x.key == key.ToString());
-			return new GameElementData(GameElementType.State, key.ToString(), p != null ? p.value : 0);
 		}
 
 		/// <summary>Adds currency earned in the match; it is credited when the match is won.</summary>
@@ -505,8 +480,6 @@ namespace TabTale
 	public class SettingsStateData : StateData<SettingsStateData>
 	{
 		public bool noAds;
-		public bool notifications = true;
-		public string language = string.Empty;
 		public override string GetStateName() { return "settingsState"; }
 	}
 
@@ -517,22 +490,6 @@ namespace TabTale
 		public bool SetNoAds(bool noAds)
 		{
 			_data.noAds = noAds;
-			return Save();
-		}
-
-		public bool IsNotificationsEnabled() { return _data.notifications; }
-
-		public bool SetNotificationsEnabled(bool enabled)
-		{
-			_data.notifications = enabled;
-			return Save();
-		}
-
-		public string GetLanguage() { return _data.language; }
-
-		public bool SetLanguage(string language)
-		{
-			_data.language = language ?? string.Empty;
 			return Save();
 		}
 	}
@@ -556,15 +513,11 @@ namespace TabTale
 
 		public string GetPlayerId() { return _data.playerId; }
 		public string GetPlayerName() { return _data.playerName; }
-		public string GetFacebookId() { return _data.facebookId; }
 
 		/// <summary>The player's picture, as an asset whose value is its url.</summary>
 		public AssetData GetProfileImage() { return new AssetData("profileImage", _data.profileImageUrl); }
 
-		public bool SetPlayerId(string id) { _data.playerId = id ?? string.Empty; return Save(); }
 		public bool SetPlayerName(string name) { _data.playerName = name ?? string.Empty; return Save(); }
-		public bool SetFacebookId(string id) { _data.facebookId = id ?? string.Empty; return Save(); }
-		public bool SetProfileImage(string url) { _data.profileImageUrl = url ?? string.Empty; return Save(); }
 	}
 
 	// ---- rewards ----
@@ -596,17 +549,6 @@ namespace TabTale
 			c.lastClaimTime = DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture);
 			return Save();
 		}
-
-		public bool IsRewardClaimed(string rewardConfigId, string rewardItemId = null)
-		{
-			return GetClaimCount(rewardConfigId, rewardItemId) > 0;
-		}
-
-		/// <summary>How often the reward item (any item of the config when null) was claimed.</summary>
-		public int GetClaimCount(string rewardConfigId, string rewardItemId = null)
-		{
-			return _data.claimed.Where(x => x.rewardConfigId == rewardConfigId && (rewardItemId == null || x.rewardItemId == rewardItemId)).Sum(x => x.count);
-		}
 	}
 
 	// ---- rate us ----
@@ -614,30 +556,11 @@ namespace TabTale
 	[Serializable]
 	public class RateUsStateData : StateData<RateUsStateData>
 	{
-		public bool rated;
-		public int timesShown;
-		public string lastShownTime = string.Empty;
 		public override string GetStateName() { return "rateUsState"; }
 	}
 
 	public class RateUsStateModel : StateModel<RateUsStateData>
 	{
-		public bool IsRated() { return _data.rated; }
-
-		public bool SetRated()
-		{
-			_data.rated = true;
-			return Save();
-		}
-
-		public int GetTimesShown() { return _data.timesShown; }
-
-		public bool MarkShown()
-		{
-			_data.timesShown++;
-			_data.lastShownTime = DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture);
-			return Save();
-		}
 	}
 
 	// ---- friends, their scores and requests (filled by the social sync) ----
@@ -669,20 +592,6 @@ namespace TabTale
 		public string GetFriendName(string id) { return Friend(id).name; }
 		public string GetFriendImage(string id) { return Friend(id).image; }
 		public int GetFriendMaxLevel(string id) { return Friend(id).maxLevel; }
-
-		/// <summary>Replaces the friends list (after a sync).</summary>
-		public bool SetAllSharedState(List<RelationshipStateData> relationships)
-		{
-			_data.relationships = ((RelationshipsStateData)new RelationshipsStateData { relationships = relationships ?? new List<RelationshipStateData>() }.Clone()).relationships;
-			return Save();
-		}
-
-		public bool SetSharedStateItem(RelationshipStateData relationship)
-		{
-			_data.relationships.RemoveAll(r => r.id == relationship.id);
-			_data.relationships.Add(JsonCopy.Of(relationship));
-			return Save();
-		}
 
 		RelationshipStateData Friend(string id)
 		{
@@ -723,15 +632,6 @@ namespace TabTale
 			var item = _data.levels.FirstOrDefault(l => l.id == levelId);
 			return item != null ? JsonCopy.Of(item) : null;
 		}
-
-		public List<RelationshipScoreStateData> GetAllSharedState() { return ((RelationshipScoresStateData)_data.Clone()).levels; }
-
-		public bool SetSharedStateItem(RelationshipScoreStateData item)
-		{
-			_data.levels.RemoveAll(l => l.id == item.id);
-			_data.levels.Add(JsonCopy.Of(item));
-			return Save();
-		}
 	}
 
 	public enum RequestStatus
@@ -750,7 +650,6 @@ namespace TabTale
 		public string receiver = string.Empty;
 		public RequestType type;
 		public RequestStatus status;
-		public string time = string.Empty;
 	}
 
 	[Serializable]
@@ -763,21 +662,6 @@ namespace TabTale
 	public class RequestStateModel : StateModel<RequestsStateData>
 	{
 		public List<RequestStateData> GetAllSharedState() { return ((RequestsStateData)_data.Clone()).requests; }
-
-		public RequestStateData GetRequest(string id)
-		{
-			var r = _data.requests.FirstOrDefault(x => x.id == id);
-			return r != null ? JsonCopy.Of(r) : null;
-		}
-
-		/// <summary>Adds a request (or replaces the one with its id).</summary>
-		public bool AddRequest(RequestStateData request)
-		{
-			if (string.IsNullOrEmpty(request.id)) request.id = Guid.NewGuid().ToString("N");
-			_data.requests.RemoveAll(r => r.id == request.id);
-			_data.requests.Add(JsonCopy.Of(request));
-			return Save();
-		}
 
 		/// <summary>Marks a new request as seen.</summary>
 		public bool MarkReceivedRequest(string id) { return SetStatus(id, RequestStatus.Received); }
@@ -801,10 +685,7 @@ namespace TabTale
 	public class EventStateData
 	{
 		public string id = string.Empty;
-		public string name = string.Empty;
 		public int score;
-		public string startTime = string.Empty;
-		public string endTime = string.Empty;
 
 		public override string ToString() { return "[EventStateData id=" + id + " score=" + score + "]"; }
 	}
@@ -818,34 +699,6 @@ namespace TabTale
 
 	public class EventStateModel : StateModel<EventsStateData>
 	{
-		public List<EventStateData> GetAllEvents() { return ((EventsStateData)_data.Clone()).events; }
-
-		public EventStateData GetEvent(string id)
-		{
-			var e = _data.events.FirstOrDefault(x => x.id == id);
-			return e != null ? JsonCopy.Of(e) : null;
-		}
-
-		/// <summary>Adds the event (or replaces the one with its id).</summary>
-		public bool SetEvent(EventStateData data)
-		{
-			_data.events.RemoveAll(e => e.id == data.id);
-			_data.events.Add(JsonCopy.Of(data));
-			return Save();
-		}
-
-		public bool SetEventScore(string id, int score)
-		{
-			var e = _data.events.FirstOrDefault(x => x.id == id);
-			if (e == null) return false;
-			e.score = score;
-			return Save();
-		}
-
-		public bool RemoveEvent(string id)
-		{
-			return _data.events.RemoveAll(e => e.id == id) > 0 && Save();
-		}
 	}
 
 	// ---- achievements ----

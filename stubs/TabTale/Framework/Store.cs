@@ -50,8 +50,6 @@ namespace TabTale
 			this.message = message;
 		}
 
-		public bool IsSuccess { get { return resultCode == BuyItemResultCode.Success; } }
-
 		public override string ToString()
 		{
 			return "[BuyItemResult " + resultCode + " item=" + itemId + (groupId != null ? " group=" + groupId : "") + (message != "" ? " " + message : "") + "]";
@@ -62,7 +60,6 @@ namespace TabTale
 	{
 		IPromise<BuyItemResult> BuyItem(string itemId, CurrencyType currencyType = CurrencyType.AutoDetect);
 		IPromise<BuyItemResult> BuyItemGroup(string groupId, CurrencyType currencyType = CurrencyType.AutoDetect);
-		bool CanAfford(string itemId);
 	}
 
 	/// <summary>
@@ -117,12 +114,6 @@ namespace TabTale
 				given = new List<ItemConfigData> { sold };
 			}
 			return Buy(sold, given, currencyType, groupId);
-		}
-
-		public bool CanAfford(string itemId)
-		{
-			var item = itemConfigModel.GetItem(itemId);
-			return item != null && currencyStateModel.CanAfford(item.costs ?? new List<GameElementData>());
 		}
 
 		IPromise<BuyItemResult> Buy(ItemConfigData sold, List<ItemConfigData> given, CurrencyType currencyType, string groupId)
@@ -207,8 +198,6 @@ namespace TabTale
 			}
 			return met;
 		}
-
-		public bool VerifyRestriction(GameElementData restriction) { return Amount(restriction) >= restriction.value; }
 
 		int Amount(GameElementData r)
 		{
