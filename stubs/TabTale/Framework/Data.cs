@@ -73,10 +73,14 @@ namespace TabTale
 	public class GameDB
 	{
 		public const string ConfigFolder = "Config";
+		readonly Dictionary<string, string> _tables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		bool _initialized;
 
+		/// <summary>Reads every table file of Resources/Config.</summary>
 		public void InitLocalDB()
 		{
+			_tables.Clear();
+			foreach (var table in Resources.LoadAll<TextAsset>(ConfigFolder)) _tables[table.name] = table.text;
 			_initialized = true;
 		}
 
@@ -86,8 +90,8 @@ namespace TabTale
 			if (!_initialized) InitLocalDB();
 			string table = new T().GetTableName();
 			var rows = new List<T>();
-			var text = ResourceLoader.LoadText(ConfigFolder + "/" + table);
-			if (text == null)
+			string text;
+			if (!_tables.TryGetValue(table, out text))
 			{
 				Debug.LogWarning("GameDB: no table file Resources/" + ConfigFolder + "/" + table + ".json; " + typeof(T).Name + " has no rows");
 				return rows;
@@ -95,7 +99,6 @@ namespace TabTale
 			using (var doc = JsonDocument.Parse(text))
 			{
 				var root = doc.RootElement;
-				if (root.ValueKind == JsonValueKind.Object && root.TryGetProperty("rows", out var inner)) root = inner;
 				if (root.ValueKind != JsonValueKind.Array)
 				{
 					Debug.LogError("GameDB: " + table + ".json is not a JSON array of rows");
