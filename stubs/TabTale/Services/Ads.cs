@@ -17,7 +17,6 @@ namespace TabTale.Publishing
 	/// <summary>The ad plug-in's answer for one ad placement; success is false when nothing was shown.</summary>
 	public class LocationResult
 	{
-		public string location;
 		public bool success;
 	}
 
@@ -70,7 +69,7 @@ namespace TabTale
 		{
 			base.Dispatch();
 			Debug.Log("Interstitial requested: no ad is ready, not shown");
-			if (doneSignal != null) doneSignal.Dispatch(new LocationResult { location = "interstitial", success = false });
+			if (doneSignal != null) doneSignal.Dispatch(new LocationResult { success = false });
 		}
 	}
 
