@@ -2,12 +2,10 @@ using System;
 using System.Linq;
 using strange.extensions.signal.impl;
 using TabTale;
-using TabTale.Plugins.Ga;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Common.Utils;
 using RSG;
 
 

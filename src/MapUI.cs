@@ -7,7 +7,6 @@ using Game;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using DeltaDNA;
 using UIMap;
 using Random = UnityEngine.Random;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TabTale;
-using TabTale.SL;
 
 /// <summary>
 /// Year-book gallery popup. It plays its in-animation on the started signal and its out-animation

@@ -1,9 +1,5 @@
 using UnityEngine;
-using TabTale.SL;
-using TabTale.Plugins.Ads;
-using TabTale.Plugins.LogService;
 using System;
-using TabTale.Plugins.NotificationServices;
 using TabTale;
 
 /// <summary>

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TabTale.Plugins.iOS.StoreKit;
-using TabTale.SL;
 using TabTale;
 using UnityEngine.EventSystems;
 

@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Common;
-using Common.Signal;
-using Common.Views.MVCS;
 using Game;
 using UnityEngine;
 using strange.extensions.signal.impl;
-using Common.ResourceSystem;
 using UnityEngine.UI;
 using TabTale;
-using TabTale.Plugins.Sollaza;
 using System.Linq;
-using TabTale.Services.Licence;
 
 /// <summary>
 /// Modal shown when a level ends. Flow: modal started → screen prepared and "AnimationIn" triggered

@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Common;
-using Common.Signal;
-using Common.Views.MVCS;
 using strange.extensions.signal.impl;
-using Common.ResourceSystem;
 using TabTale;
 
 /// <summary>

@@ -1,8 +1,6 @@
-using Stores;
 using UnityEngine;
 using UnityEngine.UI;
 using TabTale.Plugins;
-using TabTale.Services;
 using TabTale.Publishing;
 using TabTale;
 

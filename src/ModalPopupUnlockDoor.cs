@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using TabTale;
-using TabTale.Plugins.Ads;
 using UnityEngine;
 using UnityEngine.UI;
 

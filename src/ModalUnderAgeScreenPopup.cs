@@ -1,6 +1,4 @@
-using MobileFreemiumPopups;
 using TabTale;
-using TabTale.Plugins.Ads;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Domain.ValueObjects;
 using System.Collections.Generic;
 using System.Linq;
 using TabTale;

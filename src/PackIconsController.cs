@@ -3,7 +3,6 @@ using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 using System.Collections.Generic;
-using Stores;
 
 /// <summary>
 /// Fills the thumbnails in the order images first arrive, skipping duplicates.

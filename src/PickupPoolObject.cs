@@ -1,4 +1,3 @@
-using TabTale.Plugins.Ebda;
 using UnityEngine;
 using TabTale;
 

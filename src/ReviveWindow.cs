@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TabTale.Publishing;
 using TabTale;
-using TabTale.Plugins.GPP;
 
 /// <summary>
 /// Revive offer after the player fails, with a countdown that uses real time.

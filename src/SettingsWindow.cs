@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TabTale;
-using TabTale.Plugins.GPP;
 
 /// <summary>
 /// Settings panel: sound and music toggles, social logins, restoring purchases, credits and

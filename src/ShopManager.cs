@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Com.TabTale.Analytics;
 using RSG;
 using UnityEngine;
 using TabTale;

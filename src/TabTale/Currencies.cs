@@ -3,7 +3,6 @@ using UnityEngine;
 #if UNITY_EDITOR || DEBUG
 using UnityEditor;
 #endif
-using Stores;
 using RSG;
 using Debug = UnityEngine.Debug;
 

@@ -1,6 +1,5 @@
 using System;
 using TabTale;
-using Stores;
 using RSG;
 using UnityEngine;
 

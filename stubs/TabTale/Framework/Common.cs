@@ -1,10 +1,10 @@
-// Stand-in for the maker's game framework: the Common helpers (resource loading, copies, signals from
+// Stand-in for the maker's game framework: helpers (resource loading, copies, signals from
 // the injection binder, the listener switch of views) the framework's classes use.
 using System;
 using strange.extensions.injector.api;
 using UnityEngine;
 
-namespace Common.ResourceSystem
+namespace TabTale
 {
 	/// <summary>Loads what the framework reads from Resources, saying so when it is missing.</summary>
 	public static class ResourceLoader
@@ -25,7 +25,7 @@ namespace Common.ResourceSystem
 	}
 }
 
-namespace Common.Utils
+namespace TabTale
 {
 	public static class JsonCopy
 	{
@@ -37,7 +37,7 @@ namespace Common.Utils
 	}
 }
 
-namespace Common.Signal
+namespace TabTale
 {
 	public static class SignalBinderExtensions
 	{
@@ -51,7 +51,7 @@ namespace Common.Signal
 	}
 }
 
-namespace Common.Views.MVCS
+namespace TabTale
 {
 	/// <summary>Keeps a view's listeners added once, between add and remove calls that may come more than once.</summary>
 	public class ListenerSwitch

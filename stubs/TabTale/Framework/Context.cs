@@ -4,7 +4,6 @@
 using strange.extensions.context.impl;
 using strange.extensions.injector.api;
 using UnityEngine;
-using Common.Signal;
 
 namespace TabTale
 {

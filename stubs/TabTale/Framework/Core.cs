@@ -8,7 +8,6 @@ using strange.extensions.command.impl;
 using strange.extensions.mediation.impl;
 using strange.extensions.signal.impl;
 using UnityEngine;
-using Common.Views.MVCS;
 
 namespace TabTale
 {

@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using UnityEngine;
-using Common.ResourceSystem;
 
 namespace TabTale
 {

@@ -7,7 +7,6 @@ using System.Globalization;
 using System.Linq;
 using strange.extensions.signal.impl;
 using UnityEngine;
-using Common.Utils;
 
 namespace TabTale
 {
