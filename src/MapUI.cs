@@ -6,7 +6,6 @@ using TabTale;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using DeltaDNA;
 using static UIMap;
 using Random = UnityEngine.Random;
 
