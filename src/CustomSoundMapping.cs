@@ -1,66 +1,69 @@
+using System.Collections.Generic;
+
 /// <summary>
-/// The names of the sound clips the scripts play, as the SoundManager looks them up.
+/// The sound clips the scripts play, by sound: each names the clips the SoundManager picks one of.
 /// </summary>
 public static class CustomSoundMapping
 {
     public static class Map
     {
-        public const string AlienBeam = "AlienBeam";
-        public const string BabyCry = "BabyCry";
-        public const string BabyCrySignal = "BabyCrySignal";
-        public const string BirdsSound = "BirdsSound";
-        public const string CarAlarm = "CarAlarm";
-        public const string CoinCounterLoop = "CoinCounterLoop";
-        public const string CoinPops = "CoinPops";
-        public const string CorridorMusic = "CorridorMusic";
-        public const string FreezeTime = "FreezeTime";
-        public const string GameMusic = "GameMusic";
-        public const string GarfieldEats = "GarfieldEats";
-        public const string GarfieldWalkingLoop = "GarfieldWalkingLoop";
-        public const string GiftOpen = "GiftOpen";
-        public const string GiftShakeLoop = "GiftShakeLoop";
-        public const string HeroCuttingHair = "HeroCuttingHair";
-        public const string HeroCuttingHairEnd = "HeroCuttingHairEnd";
-        public const string HeroUseBroom = "HeroUseBroom";
-        public const string LevelBusted = "LevelBusted";
-        public const string LevelTimerWarning = "LevelTimerWarning";
-        public const string LevelWinSmall = "LevelWinSmall";
-        public const string MenuClose = "MenuClose";
-        public const string MenuTap = "MenuTap";
-        public const string MusicMenu = "MusicMenu";
-        public const string MusicPowerupGhost = "MusicPowerupGhost";
-        public const string MusicPowerupLasagna = "MusicPowerupLasagna";
-        public const string MusicPowerupOdie = "MusicPowerupOdie";
-        public const string MusicPowerupPookie = "MusicPowerupPookie";
-        public const string MusicPowerupTom = "MusicPowerupTom";
-        public const string MusicStartScreen = "MusicStartScreen";
-        public const string NermalCatch = "NermalCatch";
-        public const string NermalEnter = "NermalEnter";
-        public const string ObjectiveAppear = "ObjectiveAppear";
-        public const string ObjectiveClose = "ObjectiveClose";
-        public const string PatronAngerStart = "PatronAngerStart";
-        public const string PatronBlockDeny = "PatronBlockDeny";
-        public const string PatronBlocking = "PatronBlocking";
-        public const string PatronLeaveStopped = "PatronLeaveStopped";
-        public const string PowerupSpawn = "PowerupSpawn";
-        public const string PowerupSupercat = "PowerupSupercat";
-        public const string PowerupTaken = "PowerupTaken";
-        public const string Revive = "Revive";
-        public const string ScissorsLoadingSound = "ScissorsLoadingSound";
-        public const string Star1 = "Star1";
-        public const string Star2 = "Star2";
-        public const string Star3 = "Star3";
-        public const string StarFeedBar1 = "StarFeedBar1";
-        public const string StarFeedBar2 = "StarFeedBar2";
-        public const string StarFeedBar3 = "StarFeedBar3";
-        public const string SubwayFirstTime = "SubwayFirstTime";
-        public const string SubwayTransition = "SubwayTransition";
-        public const string TapLevelOnMap = "TapLevelOnMap";
-        public const string TaxiSound = "TaxiSound";
-        public const string TomAppear = "TomAppear";
-        public const string TomLeave = "TomLeave";
-        public const string WatcherBeamSpread = "WatcherBeamSpread";
-        public const string WatcherSignal = "WatcherSignal";
-        public const string WizardVanish = "WizardVanish";
+        public static readonly List<string> AlienBeam = new List<string> { "AlienBeam" };
+        public static readonly List<string> BabyCry = new List<string> { "BabyCry" };
+        public static readonly List<string> BabyCrySignal = new List<string> { "BabyCrySignal" };
+        public static readonly List<string> BirdsSound = new List<string> { "BirdsSound" };
+        public static readonly List<string> CarAlarm = new List<string> { "CarAlarm" };
+        public static readonly List<string> CoinCounterLoop = new List<string> { "CoinCounterLoop" };
+        public static readonly List<string> CoinPops = new List<string> { "CoinPops" };
+        public static readonly List<string> CorridorMusic = new List<string> { "CorridorMusic" };
+        public static readonly List<string> FreezeTime = new List<string> { "FreezeTime" };
+        public static readonly List<string> GameMusic = new List<string> { "GameMusic" };
+        public static readonly List<string> GarfieldEats = new List<string> { "GarfieldEats" };
+        public static readonly List<string> GarfieldWalkingLoop = new List<string> { "GarfieldWalkingLoop" };
+        public static readonly List<string> GiftOpen = new List<string> { "GiftOpen" };
+        public static readonly List<string> GiftShakeLoop = new List<string> { "GiftShakeLoop" };
+        public static readonly List<string> HeroCuttingHair = new List<string> { "HeroCuttingHair" };
+        public static readonly List<string> HeroCuttingHairEnd = new List<string> { "HeroCuttingHairEnd" };
+        public static readonly List<string> HeroUseBroom = new List<string> { "HeroUseBroom" };
+        public static readonly List<string> LevelBusted = new List<string> { "LevelBusted" };
+        public static readonly List<string> LevelTimerWarning = new List<string> { "LevelTimerWarning" };
+        public static readonly List<string> LevelWinSmall = new List<string> { "LevelWinSmall" };
+        public static readonly List<string> MapStarsAnimation = new List<string> { "MapStarsAnimation" };
+        public static readonly List<string> MenuClose = new List<string> { "MenuClose" };
+        public static readonly List<string> MenuTap = new List<string> { "MenuTap" };
+        public static readonly List<string> MusicMenu = new List<string> { "MusicMenu" };
+        public static readonly List<string> MusicPowerupGhost = new List<string> { "MusicPowerupGhost" };
+        public static readonly List<string> MusicPowerupLasagna = new List<string> { "MusicPowerupLasagna" };
+        public static readonly List<string> MusicPowerupOdie = new List<string> { "MusicPowerupOdie" };
+        public static readonly List<string> MusicPowerupPookie = new List<string> { "MusicPowerupPookie" };
+        public static readonly List<string> MusicPowerupTom = new List<string> { "MusicPowerupTom" };
+        public static readonly List<string> MusicStartScreen = new List<string> { "MusicStartScreen" };
+        public static readonly List<string> NermalCatch = new List<string> { "NermalCatch" };
+        public static readonly List<string> NermalEnter = new List<string> { "NermalEnter" };
+        public static readonly List<string> ObjectiveAppear = new List<string> { "ObjectiveAppear" };
+        public static readonly List<string> ObjectiveClose = new List<string> { "ObjectiveClose" };
+        public static readonly List<string> PatronAngerStart = new List<string> { "PatronAngerStart" };
+        public static readonly List<string> PatronBlockDeny = new List<string> { "PatronBlockDeny" };
+        public static readonly List<string> PatronBlocking = new List<string> { "PatronBlocking" };
+        public static readonly List<string> PatronLeaveStopped = new List<string> { "PatronLeaveStopped" };
+        public static readonly List<string> PowerupSpawn = new List<string> { "PowerupSpawn" };
+        public static readonly List<string> PowerupSupercat = new List<string> { "PowerupSupercat" };
+        public static readonly List<string> PowerupTaken = new List<string> { "PowerupTaken" };
+        public static readonly List<string> Revive = new List<string> { "Revive" };
+        public static readonly List<string> ScissorsLoadingSound = new List<string> { "ScissorsLoadingSound" };
+        public static readonly List<string> Star1 = new List<string> { "Star1" };
+        public static readonly List<string> Star2 = new List<string> { "Star2" };
+        public static readonly List<string> Star3 = new List<string> { "Star3" };
+        public static readonly List<string> StarFeedBar1 = new List<string> { "StarFeedBar1" };
+        public static readonly List<string> StarFeedBar2 = new List<string> { "StarFeedBar2" };
+        public static readonly List<string> StarFeedBar3 = new List<string> { "StarFeedBar3" };
+        public static readonly List<string> SubwayFirstTime = new List<string> { "SubwayFirstTime" };
+        public static readonly List<string> SubwayTransition = new List<string> { "SubwayTransition" };
+        public static readonly List<string> TapLevelOnMap = new List<string> { "TapLevelOnMap" };
+        public static readonly List<string> TaxiSound = new List<string> { "TaxiSound" };
+        public static readonly List<string> TomAppear = new List<string> { "TomAppear" };
+        public static readonly List<string> TomLeave = new List<string> { "TomLeave" };
+        public static readonly List<string> WatcherBeamSpread = new List<string> { "WatcherBeamSpread" };
+        public static readonly List<string> WatcherSignal = new List<string> { "WatcherSignal" };
+        public static readonly List<string> WizardVanish = new List<string> { "WizardVanish" };
     }
 }

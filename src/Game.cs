@@ -1591,7 +1591,7 @@ public class Game : GameView
         //if hero won here goes If Else statement with first branch where we have won
         bool finalOutroShouldBePlayed = false;
 
-        if (reason == GoToMap.ReasonForLeavingLevel.WIN)
+        if (reason == GoToMap.ReasonForLeavingLevel.NEXT_LEVEL)
         {
             UpdateMatchScoreAndProgerss();
             ReportWinToAnalytics();

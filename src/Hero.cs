@@ -1195,7 +1195,7 @@ public class Hero : TabTale.GameView {
 					
 		if(isPlaying()) {
 			soundManager.StopSound (CustomSoundMapping.Map.GarfieldWalkingLoop, TabTale.SoundLayer.Main);
-			Game.game.coughtBy = isPrincipalBeam ? Game.CaughtBy.isPrincipalBeam : Game.CaughtBy.isNotPrincipalBeam;
+			Game.game.coughtBy = isPrincipalBeam ? Game.CaughtBy.PRINCIPAL : Game.CaughtBy.WATCHER;
 			caught.Dispatch();
 		}
 	}

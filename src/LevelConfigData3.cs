@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TabTale;
+using Range = TabTale.Range;
 
 /// <summary>
 /// A named patron and where it is placed in the level.
@@ -58,7 +59,7 @@ public class LevelConfigData : IConfigData
     public float powerupIntervalMax;
     
     //tutorials
-    public TutorialLevel.TutorialLevelType tutorialType = TutorialLevel.TutorialLevelType.None;
+    public TutorialLevel.TutorialLevelType tutorialType = TutorialLevel.TutorialLevelType.NONE;
 
     public Range timeUntilFirstPatronRespawn;
     public Range timeUntilNextPatronRespawn;

@@ -223,7 +223,7 @@ public class MapUI : GameView
     public RequestRewardedAdsSignal requestRewardedAdsSignal { get; set; }
 
     [Inject]
-    public Publishing.IRewardedAds rewardedAds { get; set; }
+    public TabTale.Publishing.IRewardedAds rewardedAds { get; set; }
 
     [Inject]
     public RewardedAdResultSignal rewardedAdResultSignal { get; set; }

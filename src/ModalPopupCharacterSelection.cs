@@ -993,7 +993,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 			inventoryStateModel.SetItemUnUsed(item.Value.id);
 		}
 
-		GameDefinitions.selectedCheater = (currentTab == CharacterSelectionTabs.TOM) ? GameDefinitions.Cheaters.TOM : GameDefinitions.Cheaters.TAFFY;
+		GameDefinitions.selectedCheater = (currentTab == CharacterSelectionTabs.TOM) ? GameDefinitions.Cheaters.TOM : GameDefinitions.Cheaters.TAMMY;
 
 		inventoryStateModel.SetItemInUse(currentItemID);
 		buyPartSwitch.SetActive(false);

@@ -107,7 +107,7 @@ public class ReviveWindow : BaseWindow
 		{
 			ReviveTitle.text = "Time out!";
 		}
-		else if (reviveReason == ModalPopupRevive.ReasonForRevive.LEVEL_FAILED)
+		else if (reviveReason == ModalPopupRevive.ReasonForRevive.CAUGHT)
 		{
 			ReviveTitle.text = "Busted!";
 		}

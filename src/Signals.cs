@@ -477,7 +477,4 @@ namespace TabTale
     public class OpenMysteryBoxSignal : Signal<ItemConfigData> {}
     public class MysteryBoxOpenedSignal : Signal<MysteryBoxData> {}
     public class DoubleUpMysteryBoxSignal : Signal<MysteryBoxData> {}
-
-    // the number of a level the player has just won for the first time
-    public class FirstWinInLevelSignal : Signal<int> {}
 }

@@ -23,7 +23,7 @@ public class TutorialLevelStorage : BaseScriptableObject
 		{
 			// Adds only missing keys and skips None, so existing entries and inspector edits are
 			// kept; running it again changes nothing.
-			if(!TutorialSteps.ContainsKey((TutorialLevel.TutorialStep) step) && ((TutorialLevel.TutorialStep)step) != TutorialLevel.TutorialStep.None)
+			if(!TutorialSteps.ContainsKey((TutorialLevel.TutorialStep) step) && ((TutorialLevel.TutorialStep)step) != TutorialLevel.TutorialStep.NONE)
 			{
 				// Steps with no default get an empty string instead of being left out.
 				TutorialSteps.Add((TutorialLevel.TutorialStep) step, GameDefinitions.tutorialLevelSteps.ContainsKey((TutorialLevel.TutorialStep) step) ? GameDefinitions.tutorialLevelSteps[(TutorialLevel.TutorialStep) step] : string.Empty);

@@ -147,6 +147,8 @@ namespace TabTale
             // When MysteryBoxOpenedSignal is dispatched, a new ShowMysteryBoxModalCommand runs
             // each time.
             commandBinder.SafeBind<MysteryBoxOpenedSignal>().To<ShowMysteryBoxModalCommand>();
+            commandBinder.Bind<OpenMysteryBoxSignal>().To<OpenMysteryBoxCommand>();
+            commandBinder.Bind<DoubleUpMysteryBoxSignal>().To<DoubleUpMysteryBoxCommand>();
 
             // The cross-context binding is removed before it is bound again, so this context
             // always owns a fresh singleton, even if another context registered this signal

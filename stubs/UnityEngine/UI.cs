@@ -334,4 +334,10 @@ namespace UnityEngine
         public Canvas rootCanvas { get { Canvas r = this; for (var t = transform.parent; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) r = c; } return r; } }
         public static void ForceUpdateCanvases() { }
     }
+
+    /// <summary>The opacity of a UI object and its children, kept as set.</summary>
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+    }
 }

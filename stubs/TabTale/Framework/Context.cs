@@ -117,11 +117,8 @@ namespace TabTale
 		{
 			BindShared<FirstWinInLevelSignal>();
 			BindShared<EnergyChargeCompleteSignal>();
-			BindShared<MysteryBoxOpenedSignal>();
 			// A signal bound already belongs to a context still alive, whose commands run on it.
 			if (BindShared<CollectGameElementsSignal>() != null) commandBinder.Bind<CollectGameElementsSignal>().To<CollectGameElementsCommand>();
-			if (BindShared<OpenMysteryBoxSignal>() != null) commandBinder.Bind<OpenMysteryBoxSignal>().To<OpenMysteryBoxCommand>();
-			if (BindShared<DoubleUpMysteryBoxSignal>() != null) commandBinder.Bind<DoubleUpMysteryBoxSignal>().To<DoubleUpMysteryBoxCommand>();
 		}
 
 		/// <summary>The sound manager, on its own object kept across scene loads.</summary>

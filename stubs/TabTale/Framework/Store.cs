@@ -1,6 +1,6 @@
 // Stand-in for the maker's game framework: the store (buying items and item groups with currency or
 // real money), restrictions, collecting game elements into the inventory, currencies and progress,
-// rewards and mystery boxes.
+// rewards.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -316,62 +316,6 @@ namespace TabTale
 		{
 			if (reward == null || reward.rewards == null || reward.rewards.Count == 0) return;
 			collectGameElementsSignal.Dispatch(reward.rewards.Clone());
-		}
-	}
-
-	/// <summary>A mystery box opened: the reward item it gave and its rewards.</summary>
-	public class MysteryBoxData
-	{
-		public string boxItemId = string.Empty;
-		public string rewardItemId = string.Empty;
-		public List<GameElementData> rewards = new List<GameElementData>();
-	}
-
-	/// <summary>Dispatched with a mystery box item to open it.</summary>
-	public class OpenMysteryBoxSignal : Signal<ItemConfigData> { }
-
-	/// <summary>Dispatched when a box was opened and its reward given.</summary>
-	public class MysteryBoxOpenedSignal : Signal<MysteryBoxData> { }
-
-	/// <summary>Dispatched to give an opened box's rewards once more.</summary>
-	public class DoubleUpMysteryBoxSignal : Signal<MysteryBoxData> { }
-
-	/// <summary>
-	/// Opens a mystery box: uses one owned box, gives one reward of the box's reward config (its
-	/// itemTypeKey, else its id), then dispatches MysteryBoxOpenedSignal.
-	/// </summary>
-	public class OpenMysteryBoxCommand : Command
-	{
-		[Inject] public ItemConfigData box { get; set; }
-		[Inject] public InventoryStateModel inventoryStateModel { get; set; }
-		[Inject] public RewardService rewardService { get; set; }
-		[Inject] public MysteryBoxOpenedSignal mysteryBoxOpenedSignal { get; set; }
-
-		public override void Execute()
-		{
-			if (box == null) return;
-			string configId = !string.IsNullOrEmpty(box.itemTypeKey) ? box.itemTypeKey : box.id;
-			var reward = rewardService.PickRandomReward(configId);
-			if (reward == null)
-			{
-				Debug.LogError("OpenMysteryBoxCommand: reward config " + configId + " of box " + box.id + " has no reward items");
-				return;
-			}
-			if (inventoryStateModel.HasItem(box.id)) inventoryStateModel.DecreaseQuantity(box.id, 1);
-			rewardService.CollectRewardItem(reward);
-			mysteryBoxOpenedSignal.Dispatch(new MysteryBoxData { boxItemId = box.id, rewardItemId = reward.id, rewards = reward.rewards.Clone() });
-		}
-	}
-
-	public class DoubleUpMysteryBoxCommand : Command
-	{
-		[Inject] public MysteryBoxData data { get; set; }
-		[Inject] public CollectGameElementsSignal collectGameElementsSignal { get; set; }
-
-		public override void Execute()
-		{
-			if (data != null && data.rewards != null && data.rewards.Count > 0)
-				collectGameElementsSignal.Dispatch(data.rewards.Clone());
 		}
 	}
 }
