@@ -53,6 +53,15 @@ public class GameDefinitions
 	}
 	
 	public static Cheaters selectedCheater = Cheaters.NONE;
+
+	/// <summary>
+	/// The item categories of each hero's costumes.
+	/// </summary>
+	public static class Categories
+	{
+		public const string TomCostumes = "TomCostumes";
+		public const string TaffyCostumes = "TaffyCostumes";
+	}
 	
 	/// <summary>
 	/// Grades ordered from lowest to highest, so a larger index means a better grade.
