@@ -27,6 +27,12 @@ public class DevDebug : MonoBehaviour {
 #endif
     }
 
+    public static void LogMardevmil (string logString) {
+#if DEBUG_MARDEVMIL
+        Debug.Log(logString);
+#endif
+    }
+
 	public static void LogDeltaDNA (string eventName, IDictionary<string, object> eventParams = null) {
 #if UNITY_EDITOR
 		string logFormat = "DebugEvent Name = {0}";

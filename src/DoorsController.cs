@@ -679,7 +679,7 @@ public class DoorsController : GameView
 			// deducted.
 			for (int i = 0; i < _currentDoorConfigData.costs.Count; i++)
 			{
-				if(_currentDoorConfigData.costs[i].type == CostType.HARD && _currentDoorConfigData.costs[i].key == "HARD")
+				if(_currentDoorConfigData.costs[i].type == GameElementType.Currency && _currentDoorConfigData.costs[i].key == "HARD")
 				{
 					_corridorDoorCost = _currentDoorConfigData.costs[i].value;
 				}

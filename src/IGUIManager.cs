@@ -23,6 +23,7 @@ public interface IGUIManager
     IPromise HideNotification();
     IPromise ShowBoosterNotification(string overlayMessage);
     IPromise HideBoosterNotification();
+    IPromise ActivateClickPrevention();
     IPromise DactivateClickPrevention();
     IPromise ChangeTab(string tabId);
     bool IsUpgradeAvailableForPurchase();

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static UIMap;
+using static Game;
 using Random = UnityEngine.Random;
 
 /// <summary>

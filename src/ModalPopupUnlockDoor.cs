@@ -338,7 +338,7 @@ public class ModalPopupUnlockDoor : BaseModalView, IBackButtonListener
 			nextLevelIndex += 1;
 			string levelName = "World_from_"+ currentLevelIndex + "_to_" + nextLevelIndex;
 
-			analytics.TransactionEvent(levelName, 1, levelName, storeKind:"Doors", productsType: "GRIND", productsName: levelName, transactionType:"PURCHASE", transactionVGCAmount:0, transactionVGCType: string.Empty, purchasingOptions:_currentDoorConfigData.costs, placement: "UNLOCK_NEW_WORLD_POPUP");
+			analytics.TransactionEvent(levelName, 1, levelName, "Doors", "GRIND", levelName, "PURCHASE", 0, string.Empty, _currentDoorConfigData.costs, "UNLOCK_NEW_WORLD_POPUP");
 			analytics.ClassUnlockedEvent(_currentDoorConfigData.id);
 			break;
 		}

@@ -209,7 +209,7 @@ public class PickupManager : GameView
 
         PickupPoolObject pickupPoolObject = newPickupObj.transform.GetComponent<PickupPoolObject>();
 
-        pickupPoolObject.pickupType = isPremium ? PowerupType.MysteryBoxPremium.ToString() : PowerupType.MysteryBox.ToString();
+        pickupPoolObject.pickupType = isPremium ? "mysteryPremium" : "mystery";
 
         // The seat and the pickup point at each other; PickupPoolObject clears both links when it
         // deactivates.

@@ -277,7 +277,7 @@ public class PowerupManager : GameView
 				Powerup pow = Instantiate(power, new Vector3(0,0,0), Quaternion.identity) as Powerup;                
                 pow.gameObject.SetActive(false);
 
-                PowerupConfigData powerConfigData = powersConfigModel.GetConfig(pow.powerType.ToString());
+                powerConfigData = powersConfigModel.GetConfig(pow.powerType.ToString());
 
 
                 outfitDuration = 0;

@@ -184,7 +184,7 @@ public class PrelevelBoosterWindow : BaseWindow
 		{
 			StoreManager.BuyItem("StackOfCoints", CurrencyType.AutoDetect).Done(result =>
 			{
-				if (result.resultCode == ResultCode.SUCCESS)
+				if (result.resultCode == BuyItemResultCode.Success)
 				{
 					CurrencyStateChanged.Dispatch();
 

@@ -11,6 +11,7 @@ namespace RSG
 
 	public interface IPromise
 	{
+		void Resolve();
 		IPromise Then(Action onResolved);
 		IPromise Then(Func<IPromise> onResolved);
 		IPromise<T> Then<T>(Func<IPromise<T>> onResolved);
