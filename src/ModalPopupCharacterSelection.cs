@@ -826,41 +826,41 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 		{
             switch (property.id)
 			{
-				case GameElementKeys.TITLE:
+				case DatabaseID.UI_CHARACTER_NAME:
 					title.text = property.value;
 					break;
 				
-                case GameElementKeys.DESCRIPTION:
+                case DatabaseID.UI_CHARACTER_DESCRIPTION:
 					description.text = property.value;
 					break;
 				
-				case GameElementKeys.IMAGE_BIG:
+				case DatabaseID.UI_CHARACTER_IMAGE:
 					itemServices.mapImagesHolder.ReturnImageFromHolderToReturnPoint(imageHolder);
 					itemServices.SetImageOnItemHolder(imageHolder, property.value);
 					break;
 				
-                case GameElementKeys.EFFECT_1_INT:
+                case DatabaseID.UI_CHARACTER_EFFECT_1_VALUE:
                     // float.Parse throws on a malformed value and uses the current culture.
                     effect1FillFactor = float.Parse(property.value);
                     break;
                 
-                case GameElementKeys.EFFECT_1_TXT:
+                case DatabaseID.UI_CHARACTER_EFFECT_1_TEXT:
                     effect1val = property.value;
                     break;
                 
-                case GameElementKeys.EFFECT_1_DESC:
+                case DatabaseID.UI_CHARACTER_EFFECT_1_DESCRIPTION:
                     effect1desc = property.value;
                     break;
                 
-                case GameElementKeys.EFFECT_2_INT:
+                case DatabaseID.UI_CHARACTER_EFFECT_2_VALUE:
                     effect2FillFactor = float.Parse(property.value);
                     break;
                 
-                case GameElementKeys.EFFECT_2_TXT:
+                case DatabaseID.UI_CHARACTER_EFFECT_2_TEXT:
                     effect2val = property.value;
                     break;
                 
-                case GameElementKeys.EFFECT_2_DESC:
+                case DatabaseID.UI_CHARACTER_EFFECT_2_DESCRIPTION:
                     effect2desc = property.value;
                     break;
             }

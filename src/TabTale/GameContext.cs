@@ -171,6 +171,8 @@ namespace TabTale
             // instances, or none at all.
             injectionBinder.Bind<StartSignal>().ToSingleton();
             injectionBinder.Bind<OnDestroySignal>().ToSingleton();
+            // Launching the context dispatches StartSignal once, which runs the StartCommand.
+            commandBinder.Bind<StartSignal>().To<StartCommand>().Once();
         }
 
         void BindServices()
