@@ -194,6 +194,7 @@ namespace TabTale
             injectionBinder.Bind<Store>().ToSingleton().CrossContext();
             injectionBinder.Bind<ItemServices>().ToSingleton().CrossContext();
             injectionBinder.Bind<GeneralServices>().ToSingleton().CrossContext();
+            injectionBinder.Bind<PlayerInfoService>().ToSingleton().CrossContext();
             injectionBinder.Bind<OutfitService>().ToSingleton().CrossContext();
             injectionBinder.Bind<InterstitialChecker>().ToSingleton().CrossContext();
             // The analytics service and crash tools use ReBind, so they override earlier
