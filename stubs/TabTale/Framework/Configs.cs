@@ -314,6 +314,8 @@ namespace TabTale
 		public string id = string.Empty;
 		/// <summary>The product id the store knows the purchase by.</summary>
 		public string purchaseId = string.Empty;
+		/// <summary>The price the store shows for it.</summary>
+		public string price = string.Empty;
 
 		public string GetTableName() { return "iap_config"; }
 		public string GetId() { return id; }

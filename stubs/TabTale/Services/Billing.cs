@@ -1,7 +1,8 @@
 // Stand-in for the billing plug-in and app store: there is no store, so nothing is paid. A purchase
-// fails as cancelled, a restore finds nothing (purchasesRestoredSignal with false), prices are
-// unknown (empty strings, 0). Only a test may set BillingService.Paid: then a purchase answers
-// PURCHASE and dispatches PurchasedIAPSignal with the result. Nothing in the program sets it.
+// fails as cancelled, a restore finds nothing (purchasesRestoredSignal with false), the price shown
+// is the one iap_config lists (else an empty string; amounts 0). Only a test may set
+// BillingService.Paid: then a purchase answers PURCHASE and dispatches PurchasedIAPSignal with the
+// result. Nothing in the program sets it.
 using RSG;
 using strange.extensions.signal.impl;
 using UnityEngine;
@@ -66,7 +67,11 @@ namespace TabTale
 			return Promise<PurchaseIAPResult>.Resolved(result);
 		}
 
-		public string GetLocalizedPriceString(string iapId) { return string.Empty; }
+		public string GetLocalizedPriceString(string iapId)
+		{
+			var config = iapConfigModel.GetConfig(iapId);
+			return config != null ? config.price : string.Empty;
+		}
 
 		public string GetISOCurrencySymbol(string iapId) { return string.Empty; }
 

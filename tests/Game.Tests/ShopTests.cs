@@ -1,0 +1,130 @@
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class ShopTests
+{
+	/// <summary>Starts the context and runs the first scene's KickOff chain, which builds the GUI and the managers.</summary>
+	static GameContext Boot()
+	{
+		var context = World.Start();
+		Object.Instantiate(Resources.Load<GameObject>("Prefabs/LevelLoader"));
+		var kickOff = new GameObject("KickOff").AddComponent<KickOff>();
+		kickOff.BackButtonListener = Resources.Load<GameObject>("Prefabs/TapToPlayBackButtonListener");
+		World.Run(1);
+		return context;
+	}
+
+	static string[] Titles<T>(Component tab, System.Func<T, UnityEngine.UI.Text> title) where T : Component
+	{
+		return tab.GetComponentsInChildren<T>(true).Select(i => title(i).text).ToArray();
+	}
+
+	[Fact]
+	public void ShowingTheShopFillsItsTabsFromTheItemGroups()
+	{
+		var context = Boot();
+		var gui = context.Get<IGUIManager>();
+		gui.ShowWindow("Shop");
+		World.Run(1);
+		var shop = (ShopWindow)gui.GetWindowController("Shop");
+		Assert.Same(shop, ((GUIManager)gui).CurrentWindow);
+		Assert.Equal("Upgrades", shop.CurrentTab.Id);
+		Assert.Equal(new[] { "Invisibility level 1", "Odie level 1", "Pookie level 1", "Timefreeze level 1", "Lasagna level 1" },
+			Titles<UpgradeItemController>(shop.CurrentTab, i => i.Title));
+
+		shop.transform.Find("TabButtons/Coins").GetComponent<TabButton>().OnClick();
+		var coins = shop.CurrentTab;
+		Assert.Equal("Coins", coins.Id);
+		Assert.False(shop.transform.Find("Tabs/Upgrades").gameObject.activeSelf);
+		Assert.Equal(new[] { "PocketChange", "BagOfCoins", "HandfulOfCash", "No ads" }, Titles<CoinItemController>(coins, i => i.Title));
+		Assert.Equal(new[] { "Watch a video" }, Titles<RewardItemController>(coins, i => i.Title));
+
+		shop.transform.Find("TabButtons/Special").GetComponent<TabButton>().OnClick();
+		Assert.Equal(new[] { "Summon Tom", "Full hearts", "Coin doubler", "Mystery box" }, Titles<SpecialItemSingle>(shop.CurrentTab, i => i.Title));
+		Assert.Equal(new[] { "3 tokens" }, Titles<SpecialItemSimplePack>(shop.CurrentTab, i => i.Title));
+	}
+
+	[Fact]
+	public void UpgradingAPowerUpRaisesItsLevelAndChargesTheCoins()
+	{
+		var context = Boot();
+		context.Get<MapStateModel>().AddToUnlocked("Odie");
+		var gui = context.Get<IGUIManager>();
+		gui.ShowWindow("Shop");
+		World.Run(1);
+		var shop = (ShopWindow)gui.GetWindowController("Shop");
+		var odie = shop.GetComponentsInChildren<UpgradeItemController>().First(i => i.Title.text == "Odie level 1");
+		var currency = context.Get<CurrencyStateModel>();
+		int coins = currency.GetCurrencyAmount(Currency.SOFT);
+
+		odie.OnPurchaseButtonClicked();
+		World.Run(1);
+
+		Assert.True(context.Get<InventoryStateModel>().HasItem("Odie_1"));
+		Assert.Equal(coins - 100, currency.GetCurrencyAmount(Currency.SOFT));
+		Assert.Equal("Odie level 2", odie.Title.text);
+	}
+
+	[Fact]
+	public void BuyingCoinsAndPacksGrantsOnlyWhatIsPaid()
+	{
+		var context = Boot();
+		context.Get<NetworkCheck>().Online = true;
+		var gui = context.Get<IGUIManager>();
+		gui.ShowWindow("Shop");
+		World.Run(1);
+		var shop = (ShopWindow)gui.GetWindowController("Shop");
+		var coins = shop.GetComponentsInChildren<CoinItemController>(true).First(i => i.Title.text == "PocketChange");
+		var pack = shop.GetComponentsInChildren<SpecialItemSimplePack>(true).Single();
+		var currency = context.Get<CurrencyStateModel>();
+		var inventory = context.Get<InventoryStateModel>();
+		int soft = currency.GetCurrencyAmount(Currency.SOFT);
+
+		coins.OnPurchaseButtonClicked();
+		pack.OnPurchaseButtonClicked();
+		World.Run(3);
+		Assert.Equal(soft, currency.GetCurrencyAmount(Currency.SOFT));
+		Assert.Equal(0, inventory.GetQuantity("SummonTom"));
+
+		((BillingService)context.Get<IBillingService>()).Paid = true;
+		coins.OnPurchaseButtonClicked();
+		World.Run(3);
+		pack.OnPurchaseButtonClicked();
+		World.Run(3);
+		Assert.Equal(soft + 1000, currency.GetCurrencyAmount(Currency.SOFT));
+		Assert.Equal(3, inventory.GetQuantity("SummonTom"));
+	}
+
+	[Fact]
+	public void AnUpgradeNeedsItsUnlockEnoughCoinsAndALevelLeft()
+	{
+		var context = Boot();
+		var map = context.Get<MapStateModel>();
+		var inventory = context.Get<InventoryStateModel>();
+		var currency = context.Get<CurrencyStateModel>();
+		map.AddToUnlocked("Odie");
+		map.AddToUnlocked("Invisibility");
+		for (int level = 1; level <= 5; level++) inventory.IncreaseQuantity("Invisibility_" + level, 1);
+		currency.DecreaseCurrency(Currency.SOFT, 250);
+		var gui = context.Get<IGUIManager>();
+		gui.ShowWindow("Shop");
+		World.Run(1);
+		var shop = (ShopWindow)gui.GetWindowController("Shop");
+		var rows = shop.GetComponentsInChildren<UpgradeItemController>();
+		UnityEngine.UI.Text Price(string title) => rows.First(r => r.Title.text.StartsWith(title)).Price;
+
+		Assert.Equal("Level 6", Price("Pookie").text);
+		Assert.Equal("Max Level", Price("Invisibility").text);
+		Assert.False(Price("Invisibility").GetComponentInParent<UnityEngine.UI.Button>().interactable);
+		Assert.Equal("100", Price("Odie").text);
+
+		rows.First(r => r.Title.text.StartsWith("Odie")).OnPurchaseButtonClicked();
+		World.Run(3);
+		Assert.Equal("Coins", shop.CurrentTab.Id);
+		Assert.False(inventory.HasItem("Odie_1"));
+		Assert.Equal(50, currency.GetCurrencyAmount(Currency.SOFT));
+	}
+}
