@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 public class ShopTests
 {
 	/// <summary>Starts the context and runs the first scene's KickOff chain, which builds the GUI and the managers.</summary>
-	static GameContext Boot()
+	internal static GameContext Boot()
 	{
 		var context = World.Start();
 		Object.Instantiate(Resources.Load<GameObject>("Prefabs/LevelLoader"));
@@ -126,5 +126,27 @@ public class ShopTests
 		Assert.Equal("Coins", shop.CurrentTab.Id);
 		Assert.False(inventory.HasItem("Odie_1"));
 		Assert.Equal(50, currency.GetCurrencyAmount(Currency.SOFT));
+	}
+
+	[Fact]
+	public void AWatchedShopVideoGivesItsReward()
+	{
+		var context = Boot();
+		context.Get<NetworkCheck>().Online = true;
+		var gui = context.Get<IGUIManager>();
+		gui.ShowWindow("Shop");
+		World.Run(1);
+		var video = ((ShopWindow)gui.GetWindowController("Shop")).GetComponentInChildren<RewardItemController>(true);
+		var currency = context.Get<CurrencyStateModel>();
+		int soft = currency.GetCurrencyAmount(Currency.SOFT);
+		GameElementData requested = null;
+		context.Get<RequestRewardedAdsSignal>().AddListener(r => requested = r);
+
+		video.OnPurchaseButtonClicked();
+		World.Run(1);
+		Assert.Equal(soft, currency.GetCurrencyAmount(Currency.SOFT));
+
+		context.Get<RewardedAdResultSignal>().Dispatch(true, requested);
+		Assert.Equal(soft + 100, currency.GetCurrencyAmount(Currency.SOFT));
 	}
 }
