@@ -100,4 +100,18 @@ public class CostumeTests
 		Assert.True(shop.Active);
 		Assert.Equal("Coins", shop.CurrentTab.Id);
 	}
+
+	[Fact]
+	public void TheYearbookLocksEachPhaseUntilTheMaxLevelReachesIt()
+	{
+		var context = ShopTests.Boot();
+		context.Get<ProgressStateModel>().SetMaxLevel(7);
+		var gui = context.Get<IGUIManager>();
+		gui.ShowWindow("Catalog");
+		World.Run(1);
+		var phases = gui.GetWindowController("Catalog").GetComponentsInChildren<CatalogItemController>();
+
+		Assert.Equal(new[] { false, false, true }, phases.Select(p => p.Padlock.gameObject.activeSelf));
+		Assert.Equal(new[] { "", "", "Level 10" }, phases.Select(p => p.Level.text));
+	}
 }
