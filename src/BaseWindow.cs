@@ -33,13 +33,13 @@ public class BaseWindow : GameView
 	}
 
 	/// <summary>
-	/// Called once when the GUI is built: the window starts transparent, still active, so the manager
-	/// finds its notification windows among the active children.
+	/// Called once when the GUI is built: the window starts hidden and transparent.
 	/// </summary>
 	public virtual void Initialize()
 	{
 		_canvasGroup = GetComponent<CanvasGroup>() ?? gameObject.AddComponent<CanvasGroup>();
 		Alpha = 0;
+		Active = false;
 	}
 
 	public virtual void OnInit()

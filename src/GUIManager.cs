@@ -131,8 +131,8 @@ public class GUIManager : IGUIManager
             _windowMap.Add(baseWindow.Id, baseWindow);
         }
 
-        Notification = ui.GetComponentInChildren<NotificationWindow>();
-        BoosterNotification = ui.GetComponentInChildren<BoosterNotificationWindow>();
+        Notification = ui.GetComponentInChildren<NotificationWindow>(true);
+        BoosterNotification = ui.GetComponentInChildren<BoosterNotificationWindow>(true);
 
         OverlayController = ui.GetComponentInChildren<WindowOverlayController>();
         OverlayController.Initialize();

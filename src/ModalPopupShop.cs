@@ -1961,6 +1961,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
             categoryScrollContents.Add("RewardVideo", contentFreeStuff.gameObject);
             categoryScrollContents.Add("Free", contentFreeStuff.gameObject);
             categoryScrollContents.Add("Store", contentStore.gameObject);
+            categoryScrollContents.Add("Tutorial Shop", gameObject);
 
 			List<ItemGroupConfigData> itemGroupConfigDatas = itemGroupConfigModel.GetAllGroups ();
             itemServices.SortGroupListItems(itemGroupConfigDatas, ItemServices.SortOrder.ASC);
@@ -1972,6 +1973,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
             LoadByCategory(itemGroupConfigDatas, contentFreeStuff.gameObject, "Boost");
             LoadByCategory(itemGroupConfigDatas, contentFreeStuff.gameObject, "CorridorDoors");
             LoadByCategory(itemGroupConfigDatas, contentStore.gameObject, "Store");  
+            LoadByCategory(itemGroupConfigDatas, contentFreeStuff.gameObject, "Tutorial Shop");
 		}
 
 		ChangeCurrencyText();

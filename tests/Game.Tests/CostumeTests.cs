@@ -6,7 +6,7 @@ using Xunit;
 public class CostumeTests
 {
 	/// <summary>The map scene's image holder, which the costume popup takes its images from.</summary>
-	static void MapImages()
+	internal static void MapImages()
 	{
 		var holder = new GameObject("MapImagesHolder").AddComponent<MapImagesHolder>();
 		holder.returnPoint = new GameObject("ReturnPoint");
@@ -14,7 +14,7 @@ public class CostumeTests
 	}
 
 	/// <summary>Opens the costume popup as the map's Me button does.</summary>
-	static ModalPopupCharacterSelection OpenCostumes(GameContext context)
+	internal static ModalPopupCharacterSelection OpenCostumes(GameContext context)
 	{
 		context.Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/CharacterSelectionPopup", IModalMaskType.Masked));
 		context.Get<CharacterSelectionModalStarted>().Dispatch();

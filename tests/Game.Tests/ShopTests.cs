@@ -43,7 +43,7 @@ public class ShopTests
 		Assert.Equal(new[] { "Watch a video" }, Titles<RewardItemController>(coins, i => i.Title));
 
 		shop.transform.Find("TabButtons/Special").GetComponent<TabButton>().OnClick();
-		Assert.Equal(new[] { "Summon Tom", "Full hearts", "Coin doubler", "Mystery box" }, Titles<SpecialItemSingle>(shop.CurrentTab, i => i.Title));
+		Assert.Equal(new[] { "Full hearts", "Coin doubler", "Mystery box" }, Titles<SpecialItemSingle>(shop.CurrentTab, i => i.Title));
 		Assert.Equal(new[] { "3 tokens" }, Titles<SpecialItemSimplePack>(shop.CurrentTab, i => i.Title));
 	}
 
@@ -148,5 +148,44 @@ public class ShopTests
 
 		context.Get<RewardedAdResultSignal>().Dispatch(true, requested);
 		Assert.Equal(soft + 100, currency.GetCurrencyAmount(Currency.SOFT));
+	}
+
+	[Fact]
+	public void TheModalShopBuysPowerUpsSingleUseItemsPacksAndTheTutorialBox()
+	{
+		var context = Boot();
+		CostumeTests.MapImages();
+		context.Get<NetworkCheck>().Online = true;
+		var map = context.Get<MapStateModel>();
+		var inventory = context.Get<InventoryStateModel>();
+		var currency = context.Get<CurrencyStateModel>();
+		map.AddToUnlocked("Odie");
+		map.AddToUnlocked("SummonTom");
+		currency.IncreaseCurrency(Currency.HARD, 140);
+		bool tutorialBought = false;
+		context.Get<MysteryBoxTutorialBought>().AddListener(() => tutorialBought = true);
+
+		CostumeTests.OpenCostumes(context).OnClickHandlerSoftCurrencyPlus();
+		World.Run(0.2f);
+		var shop = Object.FindObjectOfType<ModalPopupShop>();
+		int soft = currency.GetCurrencyAmount(Currency.SOFT);
+		void Buy(string row) => shop.GetComponentsInChildren<ShopListItem>(true).Single(i => i.itemGroupConfigData.id == row).buyButton.onClick.Invoke();
+
+		Buy("Odie");
+		Buy("SummonTom");
+		Buy("AllClassesUnlock");
+		World.Run(0.2f);
+
+		Assert.True(inventory.HasItem("Odie_1"));
+		Assert.Equal(1, inventory.GetQuantity("SummonTom"));
+		Assert.Equal(soft - 100 - 150, currency.GetCurrencyAmount(Currency.SOFT));
+		Assert.True(inventory.HasItem("CorridorDoor_MirrorMall"));
+		Assert.Equal(0, currency.GetCurrencyAmount(Currency.HARD));
+
+		Buy("MysteryBoxTutorial");
+		World.Run(0.1f);
+		Assert.True(tutorialBought);
+		Assert.True(map.IsMysteryBoxTutorialShown());
+		Assert.DoesNotContain(shop.GetComponentsInChildren<ShopListItem>(true), i => i.itemGroupConfigData.id == "MysteryBoxTutorial");
 	}
 }
