@@ -173,7 +173,7 @@ public class ShopTests
 
 		Buy("Odie");
 		Buy("SummonTom");
-		Buy("AllClassesUnlock");
+		Buy("CorridorDoors");
 		World.Run(0.2f);
 
 		Assert.True(inventory.HasItem("Odie_1"));
