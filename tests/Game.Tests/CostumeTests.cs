@@ -22,7 +22,7 @@ public class CostumeTests
 		return Object.FindObjectOfType<ModalPopupCharacterSelection>();
 	}
 
-	static void Select(ModalPopupCharacterSelection popup, string costume)
+	internal static void Select(ModalPopupCharacterSelection popup, string costume)
 	{
 		popup.GetComponentsInChildren<ItemCharacter>(true).Single(c => c.itemData.id == costume).OnClickHandlerCharacterSelect();
 	}

@@ -188,4 +188,33 @@ public class ShopTests
 		Assert.True(map.IsMysteryBoxTutorialShown());
 		Assert.DoesNotContain(shop.GetComponentsInChildren<ShopListItem>(true), i => i.itemGroupConfigData.id == "MysteryBoxTutorial");
 	}
+
+	[Fact]
+	public void AnOwnedItemIsActiveAndNothingIsBoughtOffline()
+	{
+		var context = Boot();
+		var inventory = context.Get<InventoryStateModel>();
+		inventory.IncreaseQuantity("RemoveAds", 1);
+		inventory.IncreaseQuantity("CoinDoubler", 1);
+		((BillingService)context.Get<IBillingService>()).Paid = true;
+		var gui = context.Get<IGUIManager>();
+		gui.ShowWindow("Shop");
+		World.Run(1);
+		var shop = (ShopWindow)gui.GetWindowController("Shop");
+		var coins = shop.GetComponentsInChildren<CoinItemController>(true);
+		var boosts = shop.GetComponentsInChildren<SpecialItemSingle>(true);
+
+		Assert.Equal("ACTIVE", coins.Single(i => i.Title.text == "No ads").Price.text);
+		Assert.False(coins.Single(i => i.Title.text == "No ads").GetComponentInChildren<UnityEngine.UI.Button>(true).interactable);
+		Assert.Equal("ACTIVE", boosts.Single(i => i.Title.text == "Coin doubler").Price.text);
+		Assert.Equal("$0.99", boosts.Single(i => i.Title.text == "Full hearts").Price.text);
+
+		int soft = context.Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT);
+		coins.Single(i => i.Title.text == "PocketChange").OnPurchaseButtonClicked();
+		boosts.Single(i => i.Title.text == "Full hearts").OnPurchaseButtonClicked();
+		World.Run(1);
+		Assert.Equal(soft, context.Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+		Assert.False(inventory.HasItem("MaxOutHearts"));
+		Assert.Equal("No Internet Connection", Object.FindObjectOfType<GeneralDialogView>().Data.title);
+	}
 }
