@@ -2011,6 +2011,8 @@ public class MapUI : GameView
 
     public void OnClickHandlerEnergy()
     {
+        soundManager.PlaySound(CustomSoundMapping.Map.MenuTap, SoundLayer.Main);
+        if (energySystemService.Energy == 0) OpenOutOfLivesPopup(); else OpenGetMoreLivesPopup();
     }
 
     public void OnClickHandlerMessage()

@@ -27,7 +27,7 @@ public class ModalPopupEnergyRestored : BaseModalView, IBackButtonListener
 
 	protected override void Start()
 	{
-		energyRestoredPopupAnimationOutFinished.AddListener(OnNotificationPopupModalStarted);
+		energyRestoredPopupAnimationOutFinished.AddListener(OnNotificationPopupAnimationOutFinished);
 	}
 
 	/// <summary>

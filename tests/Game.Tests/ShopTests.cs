@@ -43,7 +43,7 @@ public class ShopTests
 		Assert.Equal(new[] { "Watch a video" }, Titles<RewardItemController>(coins, i => i.Title));
 
 		shop.transform.Find("TabButtons/Special").GetComponent<TabButton>().OnClick();
-		Assert.Equal(new[] { "Full hearts", "Coin doubler", "Mystery box" }, Titles<SpecialItemSingle>(shop.CurrentTab, i => i.Title));
+		Assert.Equal(new[] { "Coin doubler", "Mystery box" }, Titles<SpecialItemSingle>(shop.CurrentTab, i => i.Title));
 		Assert.Equal(new[] { "3 tokens" }, Titles<SpecialItemSimplePack>(shop.CurrentTab, i => i.Title));
 	}
 
@@ -207,14 +207,15 @@ public class ShopTests
 		Assert.Equal("ACTIVE", coins.Single(i => i.Title.text == "No ads").Price.text);
 		Assert.False(coins.Single(i => i.Title.text == "No ads").GetComponentInChildren<UnityEngine.UI.Button>(true).interactable);
 		Assert.Equal("ACTIVE", boosts.Single(i => i.Title.text == "Coin doubler").Price.text);
-		Assert.Equal("$0.99", boosts.Single(i => i.Title.text == "Full hearts").Price.text);
+		var pack = shop.GetComponentInChildren<SpecialItemSimplePack>(true);
+		Assert.Equal("$1.99", pack.Price.text);
 
 		int soft = context.Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT);
 		coins.Single(i => i.Title.text == "PocketChange").OnPurchaseButtonClicked();
-		boosts.Single(i => i.Title.text == "Full hearts").OnPurchaseButtonClicked();
+		pack.OnPurchaseButtonClicked();
 		World.Run(1);
 		Assert.Equal(soft, context.Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
-		Assert.False(inventory.HasItem("MaxOutHearts"));
+		Assert.False(inventory.HasItem("SummonTom"));
 		Assert.Equal("No Internet Connection", Object.FindObjectOfType<GeneralDialogView>().Data.title);
 	}
 }
