@@ -77,8 +77,9 @@ public class ShopTests
 		gui.ShowWindow("Shop");
 		World.Run(1);
 		var shop = (ShopWindow)gui.GetWindowController("Shop");
-		var coins = shop.GetComponentsInChildren<CoinItemController>(true).First(i => i.Title.text == "PocketChange");
+		var coins = shop.GetComponentsInChildren<CoinItemController>(true).First(i => i.Title.text == "BagOfCoins");
 		var pack = shop.GetComponentsInChildren<SpecialItemSimplePack>(true).Single();
+		Assert.True(coins.GetComponentInChildren<UnityEngine.UI.Button>(true).interactable);
 		var currency = context.Get<CurrencyStateModel>();
 		var inventory = context.Get<InventoryStateModel>();
 		int soft = currency.GetCurrencyAmount(Currency.SOFT);
@@ -94,7 +95,7 @@ public class ShopTests
 		World.Run(3);
 		pack.OnPurchaseButtonClicked();
 		World.Run(3);
-		Assert.Equal(soft + 1000, currency.GetCurrencyAmount(Currency.SOFT));
+		Assert.Equal(soft + 5000, currency.GetCurrencyAmount(Currency.SOFT));
 		Assert.Equal(3, inventory.GetQuantity("SummonTom"));
 	}
 
@@ -169,7 +170,12 @@ public class ShopTests
 		World.Run(0.2f);
 		var shop = Object.FindObjectOfType<ModalPopupShop>();
 		int soft = currency.GetCurrencyAmount(Currency.SOFT);
-		void Buy(string row) => shop.GetComponentsInChildren<ShopListItem>(true).Single(i => i.itemGroupConfigData.id == row).buyButton.onClick.Invoke();
+		void Buy(string row)
+		{
+			var button = shop.GetComponentsInChildren<ShopListItem>(true).Single(i => i.itemGroupConfigData.id == row).buyButton;
+			Assert.True(button.interactable);
+			button.onClick.Invoke();
+		}
 
 		Buy("Odie");
 		Buy("SummonTom");
@@ -211,7 +217,7 @@ public class ShopTests
 		Assert.Equal("$1.99", pack.Price.text);
 
 		int soft = context.Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT);
-		coins.Single(i => i.Title.text == "PocketChange").OnPurchaseButtonClicked();
+		coins.Single(i => i.Title.text == "BagOfCoins").OnPurchaseButtonClicked();
 		pack.OnPurchaseButtonClicked();
 		World.Run(1);
 		Assert.Equal(soft, context.Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
