@@ -1,0 +1,199 @@
+using System.Collections.Generic;
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static MapScenes;
+
+/// <summary>Issue 8's jobs: the start screens, the corridor and its doors, and the map of levels.</summary>
+public class MapJobsTests
+{
+	/// <summary>The tap-to-play canvas with the loading bar, as the first scene holds it.</summary>
+	static StartingLoader TapToPlay()
+	{
+		var canvas = UI("CanvasTapToPlay");
+		var loader = canvas.AddComponent<StartingLoader>();
+		loader.loadingTip = UI<Text>("LoadingTip", canvas);
+		loader.loadingBar = UI("LoadingBar", canvas);
+		loader.loadingFill = UI<Image>("LoadingFill", loader.loadingBar);
+		loader.fbButton = UI("FbButton", canvas);
+		loader.tapToPlayButton = UI<Button>("TapToPlayButton", canvas);
+		loader.underAgeScreen = UI("UnderAgeScreen", canvas);
+		loader.tapToPlayButton.gameObject.SetActive(false);
+		return loader;
+	}
+
+	// ---- 1. Loading and tap-to-play, intro video ----
+
+	[Fact]
+	public void TheLoadingBarFillsThenTapToPlayShowsAndLoadsTheCorridor()
+	{
+		Started();
+		var loader = TapToPlay();
+		World.Run(3);
+		Assert.True(loader.loadingBar.activeSelf);
+		Assert.False(loader.tapToPlayButton.gameObject.activeSelf);
+
+		World.Run(2.5f);
+		Assert.False(loader.loadingBar.activeSelf);
+		Assert.True(loader.tapToPlayButton.gameObject.activeSelf);
+
+		loader.OnClickHandlerLoadLevel("Corridor");
+		Assert.Equal("Corridor", RunUntilScene("Corridor"));
+	}
+
+	[Fact]
+	public void AfterTheFirstStartTapToPlayLoadsLevelOneUntilItHasStarsThenTheMapOfTheLastUnlockedDoor()
+	{
+		var context = Started();
+		PlayerPrefs.SetInt("FirstTimeStart", 1);
+		TapToPlay().OnClickHandlerLoadLevel("Corridor");
+		Assert.Equal("Game", RunUntilScene("Game"));
+		Assert.Equal("1", context.Get<MatchStateModel>().GetLevel());
+		Assert.Equal(1, LevelLoader.doorConfigData.index);
+
+		Stars(context, "1", 2);
+		context.Get<MapStateModel>().AddToUnlockedDoors("CorridorDoor_CelebAward");
+		TapToPlay().OnClickHandlerLoadLevel("Corridor");
+		Assert.Equal("Map", RunUntilScene("Map"));
+		Assert.True(SceneManager.GetSceneByName("MapUI").isLoaded);
+		Assert.Equal("CorridorDoor_CelebAward", LevelLoader.doorConfigData.id);
+	}
+
+	[Fact]
+	public void TheIntroVideoPlaysOnceIsRecordedAndThenTheCorridorLoads()
+	{
+		var context = Started();
+		int loads = 0;
+		context.Get<StartScenesSequenceLoading>().AddListener(() => loads++);
+		var loader = TapToPlay();
+		loader.OnClickHandlerPlayVideo();
+		loader.OnClickHandlerPlayVideo();
+		LevelLoader.Loader.PlayIntroVideo();
+
+		Assert.True(context.Get<MapStateModel>().IntroVideoIsDisplayed());
+		Assert.Equal("Corridor", RunUntilScene("Corridor"));
+		Assert.Equal(1, loads);
+	}
+
+	// ---- 2. Age gate ----
+
+	/// <summary>The age gate with its wheel of ages; the wheel's centre trigger picks the row of that age.</summary>
+	static ModalUnderAgeScreenPopup AgeGate(string row)
+	{
+		var gate = UI("UnderAgeScreen").AddComponent<ModalUnderAgeScreenPopup>();
+		var wheel = UI("Wheel", gate.gameObject).AddComponent<ModalUnderAgeScrollControl>();
+		wheel.scrollView = wheel.gameObject.AddComponent<ScrollRect>();
+		wheel.ItemTamplateYear = UI("Year", wheel.gameObject);
+		wheel.ItemTamplateYear.AddComponent<BoxCollider2D>();
+		UI<Text>("YearNumberText", wheel.ItemTamplateYear);
+		wheel.ParentAnch = UI<RectTransform>("Years", wheel.gameObject);
+		wheel.UpAnch = UI<RectTransform>("Up", wheel.gameObject);
+		wheel.CentarAnch = UI<RectTransform>("Centre", wheel.gameObject);
+		wheel.DownAnch = UI<RectTransform>("Down", wheel.gameObject);
+		wheel.ArrowUpButton = UI("ArrowUp", wheel.gameObject);
+		wheel.ArrowDownButton = UI("ArrowDown", wheel.gameObject);
+		var centre = wheel.CentarAnch.gameObject.AddComponent<AnchCenterTriger>();
+		World.Run(0.1f);
+		Call(centre, "OnTriggerEnter2D", wheel.ParentAnch.Find(row).GetComponent<Collider2D>());
+		return gate;
+	}
+
+	[Fact]
+	public void TheAgeGateRecordsTheAnswerAllowsSocialFromThirteenAndGivesTheBirthYearToTheAudience()
+	{
+		var context = Started();
+		var gate = AgeGate("item_20");
+		gate.OnClickAgeOkButton();
+
+		Assert.Equal(1, PlayerPrefs.GetInt("isAgePromptAnswered"));
+		Assert.Equal(1, PlayerPrefs.GetInt("isSocialNetworkAllowed"));
+		Assert.Equal(20, context.Get<IAudience>().GetAge());
+		Assert.False(gate.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void UnderThirteenSocialIsNotAllowedAndAnUnsetAgeIsRefused()
+	{
+		var context = Started();
+		AgeGate("item_0").OnClickAgeOkButton();
+		Assert.False(PlayerPrefs.HasKey("isAgePromptAnswered"));
+		Assert.False(PlayerPrefs.HasKey("isSocialNetworkAllowed"));
+
+		AgeGate("item_12").OnClickAgeOkButton();
+		Assert.Equal(1, PlayerPrefs.GetInt("isAgePromptAnswered"));
+		Assert.Equal(0, PlayerPrefs.GetInt("isSocialNetworkAllowed"));
+		Assert.Equal(12, context.Get<IAudience>().GetAge());
+	}
+
+	// ---- 3. Scene loading and restart after absence ----
+
+	[Fact]
+	public void LoadingTheMapGoesThroughTheMaskedMainAndAdditiveScenesFillingTheBar()
+	{
+		var context = Started();
+		var loaded = new List<string>();
+		UnityEngine.Events.UnityAction<Scene, LoadSceneMode> record = (scene, mode) => loaded.Add(scene.name);
+		SceneManager.sceneLoaded += record;
+		bool done = false;
+		context.Get<LastAdditiveSceneLoaded>().AddListener(() => done = true);
+		try
+		{
+			LevelLoader.LoadMap();
+			World.Run(3);
+		}
+		finally { SceneManager.sceneLoaded -= record; }
+
+		Assert.Equal(new[] { "Load", "Map", "MapUI" }, loaded);
+		Assert.True(done);
+		Assert.Equal(672f, LevelLoader.Loader.loadingAmountImage.rectTransform.sizeDelta.x, 1);
+		Assert.False(LevelLoader.Loader.LevelLoadingPanel.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AnInterstitialIsAskedForOnTheMapAfterEnoughLevelLoads()
+	{
+		var context = Started();
+		int asked = 0;
+		context.Get<RequestInterstitialSignal>().AddListener(() => asked++);
+		context.Get<ProgressStateModel>().SetMaxLevel(5);
+		LevelLoader.LoadMap();
+		World.Run(3);
+		Assert.Equal(0, asked);
+
+		for (int i = 0; i < 3; i++) { LevelLoader.LoadLevel(); World.Run(3); }
+		LevelLoader.LoadMap();
+		World.Run(3);
+		Assert.Equal(1, asked);
+		Assert.Equal(0, context.Get<InterstitialChecker>().PlaySessionCount);
+	}
+
+	[Fact]
+	public void AfterAnHourAwayTheGameRestartsAndEndsTheMatchButNotOnTapToPlayOrSooner()
+	{
+		var context = Started();
+		context.Get<MatchStateModel>().StartMatchInLevel("3");
+		var resume = new GameObject("GameResume").AddComponent<GameResume>();
+		Call(resume, "OnApplicationFocus", false);
+		Set(resume, "_unfocusedTime", System.DateTime.Now.AddHours(-2));
+		Call(resume, "OnApplicationFocus", true);
+		World.Run(0.1f);
+		Assert.Equal("TapToPlay", SceneManager.GetActiveScene().name);
+
+		SceneManager.LoadScene("Map");
+		World.Run(0.1f);
+		resume = new GameObject("GameResume").AddComponent<GameResume>();
+		Set(resume, "_unfocusedTime", System.DateTime.Now.AddMinutes(-59));
+		Call(resume, "OnApplicationFocus", true);
+		World.Run(0.1f);
+		Assert.Equal("Map", SceneManager.GetActiveScene().name);
+
+		Set(resume, "_unfocusedTime", System.DateTime.Now.AddMinutes(-61));
+		Call(resume, "OnApplicationFocus", true);
+		World.Run(0.1f);
+		Assert.Equal("Restart", SceneManager.GetActiveScene().name);
+		Assert.Equal(MatchStatus.Ready, context.Get<MatchStateModel>().MatchStatus);
+	}
+}
