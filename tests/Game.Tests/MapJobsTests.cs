@@ -196,4 +196,119 @@ public class MapJobsTests
 		Assert.Equal("Restart", SceneManager.GetActiveScene().name);
 		Assert.Equal(MatchStatus.Ready, context.Get<MatchStateModel>().MatchStatus);
 	}
+
+	// ---- 4. Choose the hero ----
+
+	/// <summary>Opens a popup from its prefab path and starts it, as the corridor and the map do.</summary>
+	static T Open<T>(GameContext context, string path, System.Action start) where T : Component
+	{
+		context.Get<IModalityManager>().Add(new AppModalHandle(path, IModalMaskType.Masked), true, false);
+		start();
+		World.Run(0.1f);
+		return Object.FindObjectOfType<T>();
+	}
+
+	[Fact]
+	public void ChoosingTammySelectsHerGrantsAndWearsHerClassicCostumeAndClosesThePopup()
+	{
+		var context = Started();
+		var popup = Open<ModalSelectHeroPopup>(context, "Prefabs/Popup/Map/SelectHeroPopup", context.Get<ModalSelectHeroPopupStarted>().Dispatch);
+		popup.OnClickHandlerTammy();
+		popup.GetComponent<MapUIAnimEvents>().AnimModalSelectHeroPopupFinished();
+		World.Run(0.1f);
+
+		var inventory = context.Get<InventoryStateModel>();
+		Assert.Equal(GameDefinitions.Cheaters.TAMMY, GameDefinitions.selectedCheater);
+		Assert.True(inventory.ItemInUse("CostumeTaffyClassic"));
+		Assert.True(context.Get<MapStateModel>().IsSelectHeroPopupShown());
+		Assert.Null(Object.FindObjectOfType<ModalSelectHeroPopup>());
+	}
+
+	[Fact]
+	public void ChoosingTomAfterTammyWearsOnlyHisCostumeGrantedOnce()
+	{
+		var context = Started();
+		var inventory = context.Get<InventoryStateModel>();
+		var popup = Open<ModalSelectHeroPopup>(context, "Prefabs/Popup/Map/SelectHeroPopup", context.Get<ModalSelectHeroPopupStarted>().Dispatch);
+		popup.OnClickHandlerTammy();
+		popup.OnClickHandlerTom();
+		popup.OnClickHandlerTom();
+
+		Assert.Equal(GameDefinitions.Cheaters.TOM, GameDefinitions.selectedCheater);
+		Assert.True(inventory.ItemInUse("CostumeClassicTom"));
+		Assert.False(inventory.ItemInUse("CostumeTaffyClassic"));
+		Assert.Equal(1, inventory.GetQuantity("CostumeClassicTom"));
+	}
+
+	// ---- 5. Corridor ----
+
+	[Fact]
+	public void TappingAnUnlockedDoorInTheCorridorOpensItsMapAndReportsTheClassEntered()
+	{
+		var context = Started();
+		context.Get<MapStateModel>().AddToUnlockedDoors("CorridorDoor_CelebAward");
+		var corridor = Corridor();
+		using (var log = new LogCapture())
+		{
+			TapDoor(corridor, 1);
+			Assert.Equal("CorridorDoor_CelebAward", LevelLoader.doorConfigData.id);
+			Assert.Equal("Map", RunUntilScene("Map"));
+			Assert.True(log.Has("classEntered") && log.Has("classID=CorridorDoor_CelebAward"));
+			Assert.Empty(log.Errors);
+		}
+		Assert.Equal(1, PlayerPrefs.GetInt("FirstTimeStart"));
+	}
+
+	[Fact]
+	public void TheFirstDoorStartsLevelOneUntilItHasStarsThenOpensItsMap()
+	{
+		var context = Started();
+		TapDoor(Corridor(), 0);
+		Assert.Equal("Game", RunUntilScene("Game"));
+		Assert.Equal("1", context.Get<MatchStateModel>().GetLevel());
+
+		Stars(context, "1", 1);
+		TapDoor(Corridor(), 0);
+		Assert.Equal("Map", RunUntilScene("Map"));
+		Assert.Equal(1, LevelLoader.doorConfigData.index);
+	}
+
+	[Fact]
+	public void OnTheFirstVisitTheCorridorAsksForTheHeroThenRidesToTheFirstDoor()
+	{
+		var context = Started();
+		var corridor = Corridor();
+		bool tutorial = false;
+		context.Get<TutorialClickOnFirstDoorInCorridorStart>().AddListener(() => tutorial = true);
+		context.Get<LastAdditiveSceneLoaded>().Dispatch();
+		Assert.Equal(50, corridor.Camera.transform.position.x);
+		World.Run(1.1f);
+
+		var popup = Object.FindObjectOfType<ModalSelectHeroPopup>();
+		popup.OnClickHandlerTom();
+		popup.GetComponent<MapUIAnimEvents>().AnimModalSelectHeroPopupFinished();
+		World.Run(4.5f);
+		Assert.Equal(0, corridor.Camera.transform.position.x, 2);
+		Assert.True(tutorial);
+	}
+
+	[Fact]
+	public void TheDoorsCorridorEntersOnlyADoorThatIsUnlocked()
+	{
+		var context = Started();
+		var corridor = new GameObject("Doors").AddComponent<DoorsController>();
+		corridor.DoorsParent = new GameObject("DoorsParent").transform;
+		World.Run(0.1f);
+		var doors = Get<List<ItemConfigData>>(corridor, "_doorsConfigData");
+
+		Set(corridor, "_currentDoorConfigData", doors[2]);
+		corridor.ClickOnDoor();
+		World.Run(1);
+		Assert.Equal("TapToPlay", SceneManager.GetActiveScene().name);
+
+		context.Get<MapStateModel>().AddToUnlockedDoors(doors[2].id);
+		corridor.ClickOnDoor();
+		Assert.Equal(doors[2], LevelLoader.doorConfigData);
+		Assert.Equal("Map", RunUntilScene("Map"));
+	}
 }

@@ -1,8 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using TabTale;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 /// <summary>The few objects the start, corridor and map scenes hold for the jobs of tests in MapJobsTests.</summary>
 public static class MapScenes
@@ -60,4 +64,57 @@ public static class MapScenes
 		state.SetProgress(Game.LevelProgress.LEVEL_STARS.ToString(), stars);
 		context.Get<LevelStateModel>().SetLevel(state);
 	}
+
+	/// <summary>The corridor scene: the camera and six stations left to right, and its sign of station numbers.</summary>
+	public static CorridorController Corridor()
+	{
+		var camera = new GameObject("Main Camera").AddComponent<Camera>();
+		camera.tag = "MainCamera";
+		var corridor = new GameObject("Corridor").AddComponent<CorridorController>();
+		corridor.Camera = camera;
+		for (int i = 0; i < 6; i++)
+		{
+			var station = new GameObject("Station" + i).AddComponent<StationController>();
+			station.transform.position = new Vector3(i * 10, 0, 0);
+			corridor.StationsPositions.Add(station);
+		}
+		var sign = UI("CorridorUI");
+		var ui = corridor.CorridorUiController = sign.AddComponent<CorridorUIController>();
+		ui.StationText = UI<Text>("StationText", sign);
+		ui.LayoutParent = UI("Layout", sign).transform;
+		ui.GreenStationNumber = UI("Green", sign);
+		ui.RedStationNumber = UI("Red", sign);
+		ui.Middle = UI("Middle", sign);
+		foreach (var number in new[] { ui.GreenStationNumber, ui.RedStationNumber }) UI<Text>("Digit", number);
+		ui.IndexLabels = Enumerable.Range(0, 6).Select(i => new StationStruct { StationName = "Station " + i, FromLevel = i * 20 + 1, ToLevel = i * 20 + 20 }).ToArray();
+		World.Run(0.1f);
+		return corridor;
+	}
+
+	/// <summary>A tap on a station's door: the door the engine's raycast resolves from the station's collider.</summary>
+	public static void TapDoor(CorridorController corridor, int station)
+	{
+		var doors = Get<Dictionary<Transform, ItemConfigData>>(corridor, "_stations");
+		Set(corridor, "_currentDoorConfigData", doors[corridor.StationsPositions[station].transform]);
+		corridor.ClickOnDoor();
+	}
+}
+
+/// <summary>Keeps what is logged while it is alive (analytics events, errors).</summary>
+public sealed class LogCapture : IDisposable
+{
+	public readonly List<string> Lines = new List<string>();
+	public readonly List<string> Errors = new List<string>();
+
+	public LogCapture() { Application.logMessageReceived += Add; }
+
+	void Add(string text, string stack, LogType type)
+	{
+		Lines.Add(text);
+		if (type == LogType.Exception || type == LogType.Error) Errors.Add(text + "\n" + stack);
+	}
+
+	public bool Has(string text) { return Lines.Any(l => l.Contains(text)); }
+
+	public void Dispose() { Application.logMessageReceived -= Add; }
 }
