@@ -311,4 +311,79 @@ public class MapJobsTests
 		Assert.Equal(doors[2], LevelLoader.doorConfigData);
 		Assert.Equal("Map", RunUntilScene("Map"));
 	}
+
+	// ---- 6. Unlock a corridor door ----
+
+	/// <summary>The unlock popup of a door's map, opened as the map opens it for a locked door, online.</summary>
+	static ModalPopupUnlockDoor UnlockDoor(GameContext context, string door)
+	{
+		context.Get<NetworkCheck>().Online = true;
+		new GameObject("MapImagesHolder").AddComponent<MapImagesHolder>().shopImages = new List<Image>();
+		var data = context.Get<ItemConfigModel>().GetItem(door);
+		return Open<ModalPopupUnlockDoor>(context, "Prefabs/Popup/UnlockDoor", () => context.Get<UnlockDoorModalPopupStarted>().Dispatch(data, data));
+	}
+
+	[Fact]
+	public void BuyingALockedDoorChargesItsCashAndUnlocksIt()
+	{
+		var context = Started();
+		var currency = context.Get<CurrencyStateModel>();
+		currency.IncreaseCurrency(Currency.HARD, 15);
+		int unlocked = 0;
+		context.Get<CorridorDoorUnlocked>().AddListener((door, type) => unlocked++);
+		var popup = UnlockDoor(context, "CorridorDoor_CelebAward");
+		using (var log = new LogCapture())
+		{
+			popup.OnClickHandlerBuy();
+			popup.GetComponent<MapUIAnimEvents>().AnimModalUnlockDoorAnimOutFinished();
+			World.Run(0.1f);
+			Assert.Empty(log.Errors);
+		}
+
+		Assert.True(context.Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_CelebAward"));
+		Assert.Equal(5, currency.GetCurrencyAmount(Currency.HARD));
+		Assert.Equal(1, unlocked);
+		Assert.Null(Object.FindObjectOfType<ModalPopupUnlockDoor>());
+	}
+
+	[Fact]
+	public void WithTooLittleCashNothingChangesAndClosingGoesBackToTheCorridor()
+	{
+		var context = Started();
+		var popup = UnlockDoor(context, "CorridorDoor_FashionWeek");
+		popup.OnClickHandlerBuy();
+		popup.GetComponent<MapUIAnimEvents>().AnimModalUnlockDoorAnimOutFinished();
+
+		Assert.Equal(10, context.Get<CurrencyStateModel>().GetCurrencyAmount(Currency.HARD));
+		Assert.False(context.Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_FashionWeek"));
+		Assert.False(context.Get<InventoryStateModel>().HasItem("CorridorDoor_FashionWeek"));
+		Assert.Equal("Corridor", RunUntilScene("Corridor"));
+	}
+
+	[Fact]
+	public void OwningTheFourPaidDoorsGrantsTheFirstAndTheLastDoors()
+	{
+		var context = Started();
+		var inventory = context.Get<InventoryStateModel>();
+		context.Get<CurrencyStateModel>().IncreaseCurrency(Currency.HARD, 200);
+		foreach (var door in new[] { "CorridorDoor_CelebAward", "CorridorDoor_FashionWeek", "CorridorDoor_MirrorMall" })
+			UnlockDoor(context, door).OnClickHandlerBuy();
+		Assert.False(inventory.HasItem("CorridorDoor_LastComingSoon"));
+
+		UnlockDoor(context, "CorridorDoor_Spikes").OnClickHandlerBuy();
+		Assert.True(inventory.HasItem("CorridorDoor_BarberShop"));
+		Assert.True(inventory.HasItem("CorridorDoor_LastComingSoon"));
+		Assert.True(inventory.HasItem("AllClassesUnlockCost"));
+		Assert.Equal(10, context.Get<CurrencyStateModel>().GetCurrencyAmount(Currency.HARD));
+	}
+
+	[Fact]
+	public void BuyingAllDoorsUnlocksEveryDoorOfTheCorridor()
+	{
+		var context = Started();
+		context.Get<CurrencyStateModel>().IncreaseCurrency(Currency.HARD, 200);
+		UnlockDoor(context, "CorridorDoor_MirrorMall").OnClickHandlerBuyAll();
+		var doors = context.Get<ItemGroupConfigModel>().GetConfig("CorridorDoors").items;
+		Assert.All(doors, door => Assert.True(context.Get<MapStateModel>().DoorIsUnlocked(door)));
+	}
 }
