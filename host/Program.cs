@@ -42,6 +42,7 @@ canvas.AddComponent<TapToPlayController>();
 
 var kickOff = new GameObject("KickOff").AddComponent<KickOff>();
 kickOff.BackButtonListener = Resources.Load<GameObject>("Prefabs/TapToPlayBackButtonListener");
+new GameObject("LoadingDefinitions").AddComponent<LoadingDefinitions>();
 
 // The loading bar fills in about five seconds of frames; then the tap-to-play button shows.
 Engine.RunFrames(30 * 7);

@@ -386,4 +386,82 @@ public class MapJobsTests
 		var doors = context.Get<ItemGroupConfigModel>().GetConfig("CorridorDoors").items;
 		Assert.All(doors, door => Assert.True(context.Get<MapStateModel>().DoorIsUnlocked(door)));
 	}
+
+	// ---- 7. The level map ----
+
+	[Fact]
+	public void TheMapShowsEachLevelsStarsUnlocksTheShopAtItsTutorialLevelAndTakesThePinToTheCurrentLevel()
+	{
+		var context = Started();
+		Stars(context, "2", 2);
+		Stars(context, "3", 1);
+		Stars(context, "4", 2);
+		using (var log = new LogCapture())
+		{
+			var map = Map(context, "CorridorDoor_BarberShop");
+			World.Run(3);
+			Assert.Empty(log.Errors);
+
+			var levels = Stations(map);
+			Assert.Equal(20, levels.Count);
+			Assert.Equal(new[] { map.starOn, map.starOn, map.starOff }, new[] { levels[1].star1.sprite, levels[1].star2.sprite, levels[1].star3.sprite });
+			Assert.False(levels[5].stars.activeSelf);
+			Assert.Same(map.currentLevelSprite, levels[4].button.image.sprite);
+			Assert.True(levels[4].button.interactable);
+			Assert.False(levels[5].button.interactable);
+			Assert.Equal(levels[4].transform.position + new Vector3(0.05f, 0.2f, 0), map.mapPinPointer.transform.position);
+			Assert.True(map.hudButtons.Single(b => b.enumValue == UIMap.UIMapButtons.SHOP).button.gameObject.activeSelf);
+			Assert.False(map.hudButtons.Single(b => b.enumValue == UIMap.UIMapButtons.CHARACTER_SELECTION).button.gameObject.activeSelf);
+			// The pin's arrival opens the current level's pre-level popup.
+			Assert.True(Object.FindObjectOfType<ModalPopupPreLevel>().gameObject.activeInHierarchy);
+		}
+	}
+
+	// ---- 8. Pre-level popup and starting a level ----
+
+	/// <summary>The map of the first door with level 1 done and its pin already arrived at level 2, as the first scene leaves it.</summary>
+	static ModalPopupPreLevel PreLevelOfLevelTwo(GameContext context)
+	{
+		new GameObject("LoadingDefinitions").AddComponent<LoadingDefinitions>();
+		Level(context, "2");
+		Stars(context, "1", 3);
+		context.Get<MapStateModel>().AddLevelWithFinishedPinAnimation(1);
+		var map = Map(context, "CorridorDoor_BarberShop");
+		Stations(map)[1].OnClickHandlerShowPreLevelPopup();
+		World.Run(0.1f);
+		return Object.FindObjectsOfType<ModalPopupPreLevel>().Single(p => p.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void StartingALevelFromItsPreLevelPopupStartsTheMatchAndLoadsTheLevel()
+	{
+		var context = Started();
+		var popup = PreLevelOfLevelTwo(context);
+		Assert.Equal("LEVEL 2", popup.title.text);
+
+		popup.OnClickHandlerStart();
+		popup.GetComponent<MapUIAnimEvents>().AnimEventPreLevelAnimationOutFinished();
+		Assert.Equal("2", context.Get<MatchStateModel>().GetLevel());
+		Assert.Equal(MatchStatus.Playing, context.Get<MatchStateModel>().MatchStatus);
+		Assert.Equal("Game", RunUntilScene("Game"));
+	}
+
+	[Fact]
+	public void TheBoosterAsksForAVideoAndOnlyAWatchedOneGivesTheBoosterAndStarts()
+	{
+		var context = Started();
+		context.Get<NetworkCheck>().Online = true;
+		var popup = PreLevelOfLevelTwo(context);
+		GameElementData asked = null;
+		context.Get<RequestRewardedAdsSignal>().AddListener(reward => asked = reward);
+		popup.OnBoosterClicked();
+		Assert.Equal("SummonTom", asked.key);
+		Assert.False(context.Get<InventoryStateModel>().HasItem("SummonTom"));
+		Assert.NotEqual(MatchStatus.Playing, context.Get<MatchStateModel>().MatchStatus);
+
+		context.Get<RewardedAdResultSignal>().Dispatch(true, asked);
+		Assert.Equal(1, context.Get<InventoryStateModel>().GetQuantity("SummonTom"));
+		popup.GetComponent<MapUIAnimEvents>().AnimEventPreLevelAnimationOutFinished();
+		Assert.Equal("2", context.Get<MatchStateModel>().GetLevel());
+	}
 }

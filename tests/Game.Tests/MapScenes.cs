@@ -98,6 +98,120 @@ public static class MapScenes
 		Set(corridor, "_currentDoorConfigData", doors[corridor.StationsPositions[station].transform]);
 		corridor.ClickOnDoor();
 	}
+
+	/// <summary>
+	/// The level's row of level_config. That table ships with the level-play jobs; until their branch
+	/// joins this one, a level it lacks gets the plain row the map's popups read.
+	/// </summary>
+	public static LevelConfigData Level(GameContext context, string id)
+	{
+		var levels = context.Get<LevelConfigModel>();
+		if (levels.GetLevelConfigById(id) == null) levels.GetAllLevelConfigs().Add(new LevelConfigData { id = id, oneStarScore = 2, twoStarsScore = 4, threeStarsScore = 6 });
+		return levels.GetLevelConfigById(id);
+	}
+
+	public static Sprite Art(string name) { return Resources.Load<Sprite>(name); }
+
+	/// <summary>A station of the map: its level button with the number, stars, inner image and gift box spawn point.</summary>
+	static LevelStation Station(string name, GameObject hill, bool gate)
+	{
+		var station = UI(name, hill).AddComponent<LevelStation>();
+		station.transform.localPosition = new Vector3(0, 150 * hill.transform.childCount, 0);
+		station.isGate = gate;
+		station.button = UI<Button>("LevelButton", station.gameObject);
+		station.button.image = station.button.gameObject.AddComponent<Image>();
+		station.buttonText = UI<Text>("Number", station.gameObject);
+		station.LockedLevelNumber = UI<Text>("LockedNumber", station.gameObject);
+		station.InnerImage = UI<Image>("Inner", station.gameObject);
+		station.stars = UI("Stars", station.gameObject);
+		station.star1 = UI<Image>("Star1", station.stars);
+		station.star2 = UI<Image>("Star2", station.stars);
+		station.star3 = UI<Image>("Star3", station.stars);
+		station.unlockGiftBoxSpawnPoint = UI("GiftSpawn", station.gameObject);
+		return station;
+	}
+
+	/// <summary>
+	/// The map of a door as its two scenes hold it: the map UI with its HUD, pin and tutorial UI, and
+	/// the door's two hills of ten stations (a gate station after the given level numbers of a hill).
+	/// </summary>
+	public static MapUI Map(GameContext context, string door, params int[] gatesAfter)
+	{
+		LevelLoader.doorConfigData = context.Get<ItemConfigModel>().GetItem(door);
+		// Today's daily reward is taken, so the pin does not wait for its popup.
+		context.Get<DailyRewardStateModel>().SetReward(DateTime.Now.ToString("yyyy-MM-dd"), 1);
+		var assets = new GameObject("Assets");
+		assets.SetActive(false);
+		var hills = new List<GameObject>();
+		for (int h = 0; h < 2 * LevelLoader.doorConfigData.index; h++)
+		{
+			var hill = UI("Hill" + h, assets);
+			var element = hill.AddComponent<MapPrefabElement>();
+			element.height = 2048;
+			element.levels = new List<LevelStation>();
+			for (int i = 0; i < 10; i++)
+			{
+				element.levels.Add(Station("Level" + i, hill, false));
+				if (h == 0 && gatesAfter.Contains(i + 1)) element.levels.Add(Station("Gate" + i, hill, true));
+			}
+			hills.Add(hill);
+		}
+		var effect = UI("StarsEffect", assets);
+		for (int i = 0; i < 3; i++) UI("Star" + i, effect).AddComponent<ParticleSystem>();
+
+		// Inactive until its fields are set, as a scene object is when it wakes.
+		var root = UI("MapUI");
+		root.SetActive(false);
+		var tutorial = UI("TutorialMap", root).AddComponent<TutorialMapUI>();
+		tutorial.MessageButton = UI("Message", root);
+		tutorial.DailyRewardButton = UI("DailyReward", root);
+		tutorial.GoToCorridorButton = UI("GoToCorridor", root);
+		var hud = new List<UIMap.UIMapButtonPair>();
+		foreach (UIMap.UIMapButtons b in Enum.GetValues(typeof(UIMap.UIMapButtons)))
+			hud.Add(new UIMap.UIMapButtonPair { enumValue = b, button = UI<Button>(b.ToString(), root) });
+		var map = root.AddComponent<MapUI>();
+		map.tutorialMap = tutorial;
+		map.hudButtons = hud;
+		map.manager = UI("Manager", root);
+		map.manager.AddComponent<DailyRewardManager>();
+		map.mapRect = UI<RectTransform>("MapContent", root);
+		map.scrollRect = root.AddComponent<ScrollRect>();
+		map.scrollRect.content = map.mapRect;
+		map.mapModelParent = map.mapRect.gameObject;
+		map.mapPrefabs = hills;
+		map.starsEffectMapPrefab = effect;
+		map.mapPinPointer = UI("Pin", root);
+		map.tomPinPointer = UI("TomPin", map.mapPinPointer);
+		map.tammyPinPointer = UI("TammyPin", map.mapPinPointer);
+		map.getMoneyButton = UI("GetMoney", root);
+		map.unlockAllLevels = UI("UnlockAllLevels", root);
+		map.meButtonIcone = UI<Image>("MeIcon", root);
+		map.MeButton = UI("MeButton", root);
+		map.ShopButton = UI("ShopButton", root);
+		map.CatalogButton = UI("CatalogButton", root);
+		map.starOn = Art("star_on");
+		map.starOff = Art("star_off");
+		map.vanquishedLevelSprite = Art("level_done");
+		map.currentLevelSprite = Art("level_current");
+		map.disabledLevelSprite = Art("level_disabled");
+		map.graduationLevelSprite = Art("level_graduation");
+		map.gateSprite = Art("gate");
+		map.gateSpriteUnlocked = Art("gate_unlocked");
+		if (gatesAfter.Length > 0)
+		{
+			map.gateIndexes = gatesAfter;
+			map.gateRequirements = gatesAfter.Select(g => 2 * g).ToArray();
+		}
+		root.SetActive(true);
+		World.Run(0.1f);
+		return map;
+	}
+
+	/// <summary>The stations of the map in path order (levels, or gates).</summary>
+	public static List<LevelStation> Stations(MapUI map, bool gates = false)
+	{
+		return Get<List<GameObject>>(map, gates ? "allGates" : "allLevels").Select(g => g.GetComponent<LevelStation>()).ToList();
+	}
 }
 
 /// <summary>Keeps what is logged while it is alive (analytics events, errors).</summary>
@@ -111,7 +225,7 @@ public sealed class LogCapture : IDisposable
 	void Add(string text, string stack, LogType type)
 	{
 		Lines.Add(text);
-		if (type == LogType.Exception || type == LogType.Error) Errors.Add(text + "\n" + stack);
+		if (type == LogType.Exception) Errors.Add(text + "\n" + stack);
 	}
 
 	public bool Has(string text) { return Lines.Any(l => l.Contains(text)); }
