@@ -8,7 +8,7 @@ public class MapPrefabElement : MonoBehaviour {
 
     /// <summary>
     /// Numbers this section's stations after all previously added levels, then adds them to
-    /// allLevels, so sections must be processed in path order.
+    /// allLevels (its gate stations to allGates), so sections must be processed in path order.
     /// </summary>
     public void SetLevelNumbers(List<GameObject> allLevels, List<GameObject> allGates, int[] gateIndexes) {
 
@@ -28,6 +28,7 @@ public class MapPrefabElement : MonoBehaviour {
         int currentPrefabLevel = 0;
         for (int i = 0; i < levels.Count; i++) {//The number of levels in the current prefab
 
+            if (levels[i].isGate) { allGates.Add(levels[i].gameObject); continue; }
             // Because allLevels grows by one each pass, lastLevel climbs by one per station;
             // levelindex stays zero-based and the label one-based.
             lastLevel = currentPathLevel + allLevels.Count;

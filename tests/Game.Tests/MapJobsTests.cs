@@ -464,4 +464,84 @@ public class MapJobsTests
 		popup.GetComponent<MapUIAnimEvents>().AnimEventPreLevelAnimationOutFinished();
 		Assert.Equal("2", context.Get<MatchStateModel>().GetLevel());
 	}
+
+	// ---- 9. Star gates ----
+
+	[Fact]
+	public void AGateOpensWhenTheStarsOfItsLevelsReachItsRequirement()
+	{
+		var context = Started();
+		foreach (var level in new[] { "2", "3", "4", "5" }) Stars(context, level, 2);
+		var map = Map(context, "CorridorDoor_BarberShop", 5);
+		var gate = Stations(map, true).Single();
+		Assert.Equal("11/10", gate.buttonText.text);
+		Assert.Same(map.gateSpriteUnlocked, gate.button.image.sprite);
+		Assert.False(gate.button.interactable);
+		Assert.Equal(20, Stations(map).Count);
+		Assert.True(Stations(map)[5].button.interactable);
+	}
+
+	[Fact]
+	public void AGateShortOfStarsStaysClosedAndKeepsTheLevelsBehindItLocked()
+	{
+		var context = Started();
+		foreach (var level in new[] { "2", "3", "4", "5" }) Stars(context, level, 1);
+		var map = Map(context, "CorridorDoor_BarberShop", 5);
+		var gate = Stations(map, true).Single();
+		Assert.Equal("7/10", gate.buttonText.text);
+		Assert.Same(map.gateSprite, gate.button.image.sprite);
+		Assert.True(gate.button.interactable);
+		Assert.False(Stations(map)[5].button.interactable);
+	}
+
+	// ---- 10. Map gift box ----
+
+	/// <summary>Opens the gift box of the unlock popup and takes its reward, playing the box's and the popup's animation events.</summary>
+	static void OpenGiftBox(ModalUnlockPopup popup)
+	{
+		World.Run(0.7f);
+		popup.OnTapHandler();
+		popup.giftBox.GetComponent<MysteryBoxAnimatorDispatch>().UnlockGiftBoxAnimFinish();
+		World.Run(1.7f);
+		popup.OnTapHandler();
+		popup.GetComponent<MapUIAnimEvents>().AnimEventUnlockPopupAnimationOutFinished();
+		World.Run(0.1f);
+	}
+
+	[Fact]
+	public void TheGiftBoxOfTheCurrentLevelUnlocksItsPowerupAndAnnouncesIt()
+	{
+		var context = Started();
+		Stars(context, "2", 1);
+		context.Get<MapStateModel>().AddLevelWithFinishedPinAnimation(2);
+		string announced = null;
+		context.Get<NewStuffUnlocked>().AddListener(id => announced = id);
+		var station = Stations(Map(context, "CorridorDoor_BarberShop"))[2];
+		var box = station.unlockGiftBox;
+		Assert.True(box.GetComponent<Button>().interactable);
+
+		box.GetComponent<Button>().onClick.Invoke();
+		using (var log = new LogCapture())
+		{
+			OpenGiftBox(Object.FindObjectOfType<ModalUnlockPopup>());
+			Assert.Empty(log.Errors);
+		}
+		Assert.True(context.Get<MapStateModel>().ItemIsUnlocked("Odie"));
+		Assert.Equal("Odie", announced);
+		Assert.False(box.activeSelf);
+		Assert.True(station.unlockSeen);
+	}
+
+	[Fact]
+	public void AnUnlockThatIsNotAnUpgradeGivesItsItemAndAnOpenedBoxIsGoneFromTheMap()
+	{
+		var context = Started();
+		var popup = Open<ModalUnlockPopup>(context, "Prefabs/Popup/Map/UnlockPopup", () => context.Get<UnlockPopupModalStarted>().Dispatch(false, "SummonTom", null, ""));
+		OpenGiftBox(popup);
+		Assert.Equal(3, context.Get<InventoryStateModel>().GetQuantity("SummonTom"));
+
+		context.Get<MapStateModel>().AddToUnlocked("Odie");
+		Stars(context, "2", 1);
+		Assert.Null(Stations(Map(context, "CorridorDoor_BarberShop"))[2].unlockGiftBox);
+	}
 }
