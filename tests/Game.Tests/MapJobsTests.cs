@@ -78,6 +78,37 @@ public class MapJobsTests
 		Assert.Equal(1, loads);
 	}
 
+	[Fact]
+	public void TheStoryIntroShowsEachFrameOnceAndThenCloses()
+	{
+		var context = Started();
+		var go = UI("StoryIntro");
+		go.SetActive(false);
+		go.AddComponent<Image>();
+		go.AddComponent<AppModalView>();
+		var intro = go.AddComponent<ModalStoryIntro>();
+		intro.frames = new List<Sprite> { Art("intro_1"), Art("intro_2") };
+		intro.frameHolder = new List<Image> { UI<Image>("Frame0", go), UI<Image>("Frame1", go) };
+		intro.frameHolder.ForEach(holder => holder.gameObject.AddComponent<Animator>());
+		intro.animateHolder = new List<Animator> { null, null };
+		go.SetActive(true);
+		World.Run(0.1f);
+		int finished = 0;
+		context.Get<StoryIntroAnimationOutFinished>().AddListener(() => finished++);
+
+		intro.BLAblaOPET();
+		for (int frame = 0; frame < 2; frame++)
+		{
+			Assert.Same(intro.frames[frame], intro.frameHolder[frame].sprite);
+			context.Get<StoryIntroAnimationInFinished>().Dispatch();
+			World.Run(3);
+		}
+		intro.OnSkipButtonClick();
+		Assert.Equal(1, finished);
+		World.Run(1.1f);
+		Assert.True(go == null);
+	}
+
 	// ---- 2. Age gate ----
 
 	/// <summary>The age gate with its wheel of ages; the wheel's centre trigger picks the row of that age.</summary>
@@ -222,6 +253,7 @@ public class MapJobsTests
 		Assert.True(inventory.ItemInUse("CostumeTaffyClassic"));
 		Assert.True(context.Get<MapStateModel>().IsSelectHeroPopupShown());
 		Assert.Null(Object.FindObjectOfType<ModalSelectHeroPopup>());
+		GameDefinitions.selectedCheater = GameDefinitions.Cheaters.NONE;
 	}
 
 	[Fact]
@@ -238,6 +270,7 @@ public class MapJobsTests
 		Assert.True(inventory.ItemInUse("CostumeClassicTom"));
 		Assert.False(inventory.ItemInUse("CostumeTaffyClassic"));
 		Assert.Equal(1, inventory.GetQuantity("CostumeClassicTom"));
+		GameDefinitions.selectedCheater = GameDefinitions.Cheaters.NONE;
 	}
 
 	// ---- 5. Corridor ----
@@ -290,6 +323,7 @@ public class MapJobsTests
 		World.Run(4.5f);
 		Assert.Equal(0, corridor.Camera.transform.position.x, 2);
 		Assert.True(tutorial);
+		GameDefinitions.selectedCheater = GameDefinitions.Cheaters.NONE;
 	}
 
 	[Fact]
@@ -463,6 +497,7 @@ public class MapJobsTests
 		Assert.Equal(1, context.Get<InventoryStateModel>().GetQuantity("SummonTom"));
 		popup.GetComponent<MapUIAnimEvents>().AnimEventPreLevelAnimationOutFinished();
 		Assert.Equal("2", context.Get<MatchStateModel>().GetLevel());
+		Assert.Equal("Game", RunUntilScene("Game"));
 	}
 
 	// ---- 9. Star gates ----
