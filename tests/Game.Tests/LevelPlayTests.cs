@@ -1,0 +1,31 @@
+using TabTale;
+using UnityEngine;
+using Xunit;
+
+public class LevelPlayTests
+{
+	[Fact]
+	public void PlayingALevelFeedsPatronsForMealsTimesScoreAndStarsAtTheLevelsThresholds()
+	{
+		var context = LevelScene.Load("1");
+		var game = Game.game;
+		bool? won = null;
+		context.Get<LevelWon>().AddListener(massive => won = massive);
+		LevelScene.StartGameplay(context);
+		Assert.Equal(Game.State.PLAYING, game.state);
+		Assert.True(game.levelTimeLeft < 60);
+
+		LevelScene.WalkToPatron(0);
+		World.Run(3);
+		Assert.Equal(3, game.mealsEaten);
+		Assert.Equal(3 * 10, game.score);
+		Assert.Equal(1, game.levelData.starsEarned);
+
+		LevelScene.WalkToPatron(1);
+		World.Run(3);
+		Assert.Equal(6, game.mealsEaten);
+		Assert.Equal(6 * 10, game.score);
+		Assert.Equal(3, game.levelData.currentStarIndex);
+		Assert.True(won);
+	}
+}
