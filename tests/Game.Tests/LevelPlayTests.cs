@@ -27,5 +27,8 @@ public class LevelPlayTests
 		Assert.Equal(6 * 10, game.score);
 		Assert.Equal(3, game.levelData.currentStarIndex);
 		Assert.True(won);
+		var ui = Object.FindObjectOfType<LevelUI>();
+		Assert.Equal("6", ui.scoreText.text);
+		Assert.Equal(ui.LevelProgress.Star_Full, ui.LevelProgress.ThirdCheckpoint.GetComponentInChildren<UnityEngine.UI.Image>().sprite);
 	}
 }

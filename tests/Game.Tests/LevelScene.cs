@@ -74,6 +74,13 @@ public static class LevelScene
 			foreach (var part in new[] { "Timer Background", "Hunger Timer Background" }) Child(part, objective.transform, typeof(Image));
 			Child("Slider", objective.transform, typeof(Slider));
 		}
+		var images = Child("LevelImagesHolder", canvas.transform, typeof(LevelImagesHolder)).GetComponent<LevelImagesHolder>();
+		images.levelImages = new System.Collections.Generic.List<Image>();
+		images.returnPoint = Child("ReturnPoint", images.transform, typeof(RectTransform));
+		foreach (var image in new[] { "soft_currency_mystery_box", "hard_currency_mystery_box", "tom_token", "default_reward" })
+			Child(image, images.transform, typeof(Image));
+		var notification = Child("BoosterNotification", canvas.transform, typeof(Animator)).AddComponent<ModalBoosterNotification>();
+		notification.iconImage = Child("Icon", notification.transform, typeof(Image)).GetComponent<Image>();
 		World.Run(0.2f);
 		return context;
 	}
@@ -86,6 +93,14 @@ public static class LevelScene
 		World.Run(3.2f);
 		events.AnimEventObjectiveMsgSlideOutFinished();
 		World.Run(0.1f);
+	}
+
+	/// <summary>The causes the level fails with, as they come.</summary>
+	public static System.Collections.Generic.List<Game.LevelEndCause> Failures(GameContext context)
+	{
+		var failures = new System.Collections.Generic.List<Game.LevelEndCause>();
+		context.Get<LevelFailed>().AddListener(failures.Add);
+		return failures;
 	}
 
 	/// <summary>The hero is sent to a patron's seat (the tap) and walks there.</summary>

@@ -2,7 +2,8 @@
 // after the request's own listeners, with "not watched" through RewardedAdResultSignal; an
 // interstitial request is answered at once with "done, not shown" through InterstitialDoneSignal.
 // Nothing is shown, loaded or sent. A test answers a video as watched by dispatching
-// RewardedAdResultSignal(true, reward) itself.
+// RewardedAdResultSignal(true, reward) itself; only a test may set RewardedAdsService.Ready, and
+// then a request is left for the test to answer, as a video playing would be.
 using strange.extensions.signal.impl;
 using TabTale.Publishing;
 using UnityEngine;
@@ -28,7 +29,10 @@ namespace TabTale.Publishing
 
 	public class RewardedAdsService : IRewardedAds
 	{
-		public bool IsAdReady() { return false; }
+		/// <summary>Test switch: false (no ad ready) by default.</summary>
+		public bool Ready { get; set; }
+
+		public bool IsAdReady() { return Ready; }
 	}
 
 	public class LocationManager : ILocationManager { }
@@ -40,10 +44,12 @@ namespace TabTale
 	public class RequestRewardedAdsSignal : Signal<GameElementData>
 	{
 		[Inject] public RewardedAdResultSignal resultSignal { get; set; }
+		[Inject] public IRewardedAds rewardedAds { get; set; }
 
 		public new void Dispatch(GameElementData reward)
 		{
 			base.Dispatch(reward);
+			if (rewardedAds != null && rewardedAds.IsAdReady()) return;
 			Debug.Log("Rewarded video requested: no ad is ready, not watched");
 			if (resultSignal != null) resultSignal.Dispatch(false, reward);
 		}
