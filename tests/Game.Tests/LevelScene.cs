@@ -49,7 +49,7 @@ public static class LevelScene
 			pool.poolType = pool.pooledObject.GetComponent<Pickup>().pickupType;
 		}
 		pickups.AddComponent<PickupManager>();
-		Fill(new GameObject("DistractingFriend").AddComponent<DistractingFriend>());
+		Fill(new GameObject("DistractingFriend").AddComponent<DistractingFriend>()).runSpeed = 8;
 		game.polyNav = nav;
 		game.patronLeftXMark = new GameObject("PatronLeftXMark").transform;
 		game.WinEffectOnEndLevel = new GameObject("WinEffect");

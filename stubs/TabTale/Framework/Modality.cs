@@ -152,8 +152,9 @@ namespace TabTale
 	public interface IModalityManager
 	{
 		/// <summary>
-		/// Opens the popup at once. unique: a popup of that path already open is kept instead of a
-		/// second one; overlay: the popups already open stay shown (else they are hidden until it closes).
+		/// Opens the popup at once. unique: while a popup of that path is open, the new one waits and
+		/// opens when that one closes; overlay: the popups already open stay shown (else they are hidden
+		/// until it closes).
 		/// </summary>
 		void Add(IModalHandle handle, bool unique = false, bool overlay = false);
 		void Close(IModalHandle handle);
@@ -179,6 +180,7 @@ namespace TabTale
 		}
 
 		readonly List<Entry> _stack = new List<Entry>();
+		readonly List<KeyValuePair<IModalHandle, bool>> _waiting = new List<KeyValuePair<IModalHandle, bool>>();
 
 		public bool IsModalPresent { get { Prune(); return _stack.Count > 0; } }
 
@@ -191,7 +193,8 @@ namespace TabTale
 				var open = _stack.FirstOrDefault(e => e.handle.PrefabPath == handle.PrefabPath);
 				if (open != null)
 				{
-					Debug.Log("ModalityManager: " + handle.PrefabPath + " is already open");
+					Debug.Log("ModalityManager: " + handle.PrefabPath + " is already open; this one opens when it closes");
+					_waiting.Add(new KeyValuePair<IModalHandle, bool>(handle, overlay));
 					return;
 				}
 			}
@@ -254,6 +257,10 @@ namespace TabTale
 			foreach (var below in entry.hidden)
 				if (below != null && _stack.Any(e => e.popup == below)) below.SetActive(true);
 			handle.OnClosed();
+			var next = _waiting.FirstOrDefault(w => w.Key.PrefabPath == handle.PrefabPath);
+			if (next.Key == null) return;
+			_waiting.Remove(next);
+			Add(next.Key, true, next.Value);
 		}
 
 		public void CloseAll()
