@@ -1,0 +1,75 @@
+using TabTale;
+using TabTale.Publishing;
+using UnityEngine;
+using Xunit;
+
+public class ReviveTests
+{
+	static GameContext TimedOut(string level, bool adReady, System.Action<GameContext> before = null)
+	{
+		var context = LevelScene.Load(level, c =>
+		{
+			((RewardedAdsService)c.Get<IRewardedAds>()).Ready = adReady;
+			if (before != null) before(c);
+		});
+		LevelScene.StartGameplay(context);
+		World.Run(Game.game.levelTotalTime + 3);
+		return context;
+	}
+
+	[Fact]
+	public void ContinuingWithAVideoRevivesTheLevelWithTheReviveTime()
+	{
+		var context = TimedOut("3", true);
+		Assert.Equal(Game.State.WAITING_FOR_REVIVE, Game.game.state);
+		var revive = Object.FindObjectOfType<ModalPopupRevive>();
+		Assert.Equal("Time out!", revive.reviveTitle.text);
+		var events = Object.FindObjectOfType<LevelUIAnimEvents>();
+		events.AnimEventReviveAnimationInFinished();
+		GameElementData requested = null;
+		context.Get<RequestRewardedAdsSignal>().AddListener(reward => requested = reward);
+
+		revive.OnClickHandlerContinue();
+		context.Get<RewardedAdResultSignal>().Dispatch(true, requested);
+		events.AnimEventReviveAnimationOutFinished();
+		Assert.Equal(Game.State.PLAYING, Game.game.state);
+		Assert.Equal(15, Game.game.levelTimeLeft, 0.01);
+		World.Run(1);
+		Assert.Equal(14, Game.game.levelTimeLeft, 0.1);
+	}
+
+	[Theory]
+	[InlineData("1")]
+	[InlineData("2")]
+	public void TheFirstTwoLevelsNeverOfferARevive(string level)
+	{
+		TimedOut(level, true);
+		Assert.Null(Object.FindObjectOfType<ModalPopupRevive>());
+		Assert.Equal(Game.State.SHOWING_ENDSCREEN, Game.game.state);
+	}
+
+	[Fact]
+	public void ClosingTheReviveFailsTheLevelForGood()
+	{
+		TimedOut("3", true);
+		Object.FindObjectOfType<ModalPopupRevive>().CloseButton();
+		Object.FindObjectOfType<LevelUIAnimEvents>().AnimEventReviveAnimationOutFinished();
+		Assert.Equal(Game.State.SHOWING_ENDSCREEN, Game.game.state);
+		Assert.Equal("Time out!", Object.FindObjectOfType<ModalPopupEndScreen>().loseTitle.GetComponent<UnityEngine.UI.Text>().text);
+	}
+
+	[Fact]
+	public void TheKingsCostumeRevivesForFreeOnceALevel()
+	{
+		TimedOut("3", false, c =>
+		{
+			c.Get<InventoryStateModel>().IncreaseQuantity("CostumeKing", 1);
+			c.Get<InventoryStateModel>().SetItemInUse("CostumeKing");
+		});
+		Assert.Equal(Game.State.PLAYING, Game.game.state);
+		Assert.InRange(Game.game.levelTimeLeft, 12, 15);
+
+		World.Run(15 + 3);
+		Assert.Equal(Game.State.SHOWING_ENDSCREEN, Game.game.state);
+	}
+}
