@@ -60,7 +60,7 @@ public class GameModeTests
 	[Fact]
 	public void AllPatronsGoneFailsTheLevel()
 	{
-		var context = LevelScene.Load("6");
+		var context = LevelScene.Load("9");
 		var failed = LevelScene.Failures(context);
 		LevelScene.StartGameplay(context);
 		World.Run(15);
