@@ -21,7 +21,7 @@ public class DifficultyTests
 	public void APlayerBehindAtAnInterventionPointGetsTheBeamLaterOrThePowerUpsSooner()
 	{
 		var context = LevelScene.Load("6");
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		var (intervention, beam, powerups) = RunToTheFirstIntervention();
 		Assert.Equal(60 * 0.7f, Game.game.levelTimeLeft, 0.1);
 		if (intervention == "HELP_WATCHER_WARNING_TIMER") Assert.Equal(-3f / 100 * 6, beam, 0.05);
@@ -36,7 +36,7 @@ public class DifficultyTests
 	public void APlayerAheadAtAnInterventionPointGetsTheBeamSoonerOrThePowerUpsLater()
 	{
 		var context = LevelScene.Load("6");
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		LevelScene.WalkToPatron(0);
 		var (intervention, beam, powerups) = RunToTheFirstIntervention();
 		Assert.True(Game.game.mealsEaten > 0);

@@ -31,7 +31,7 @@ public class EndScreenTests
 		var context = LevelScene.Load("1");
 		var currency = context.Get<CurrencyStateModel>();
 		var coins = currency.GetCurrencyAmount(Currency.SOFT);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		Win();
 		var collected = Game.game.softCurrencyCollectedInLevel;
 		Assert.True(collected >= 2 * 25);
@@ -57,7 +57,7 @@ public class EndScreenTests
 		});
 		var currency = context.Get<CurrencyStateModel>();
 		var coins = currency.GetCurrencyAmount(Currency.SOFT);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		Win();
 		int total = 20 + 30 + Game.game.softCurrencyCollectedInLevel;
 		total += total / 2;
@@ -71,7 +71,7 @@ public class EndScreenTests
 	public void AfterAFailRetryRestartsTheLevelAndExitGoesBackToTheMap(bool retry, string scene)
 	{
 		var context = LevelScene.Load("4");
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		LevelScene.WalkToPatron(0);
 		World.Run(6);
 		Press(end => { if (retry) end.OnClickHandlerRetry(); else end.OnClickHandlerExit(); });
@@ -87,7 +87,7 @@ public class EndScreenTests
 		var context = LevelScene.Load(level);
 		var energy = context.Get<EnergySystemService>();
 		var before = energy.Energy;
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		LevelScene.WalkToPatron(patron);
 		World.Run(6);
 		Assert.Equal(Game.State.SHOWING_ENDSCREEN, Game.game.state);

@@ -15,7 +15,7 @@ public class GraffitiTests
 		context.Get<LevelDropSoftCurrency>().AddListener((p, coins) => drops.Add((p, coins)));
 		bool? won = null;
 		context.Get<LevelWon>().AddListener(massive => won = massive);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 
 		var patron = LevelScene.WalkToPatron(0);
 		var spot = Game.game.allObstacels[0].GetComponentInChildren<GraffityPosition>();

@@ -10,7 +10,7 @@ public class LevelEndTests
 	{
 		var context = LevelScene.Load("1");
 		var failed = LevelScene.Failures(context);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		var ui = Object.FindObjectOfType<LevelUI>();
 		World.Run(30);
 		Assert.Equal("00:30", ui.levelTimer.text);
@@ -34,7 +34,7 @@ public class GameModeTests
 	{
 		var context = LevelScene.Load("4");
 		var failed = LevelScene.Failures(context);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		Assert.True(Game.game.levelRequirementsMet());
 		var patron = LevelScene.WalkToPatron(0);
 		World.Run(3.5f);
@@ -50,7 +50,7 @@ public class GameModeTests
 	{
 		var context = LevelScene.Load("5");
 		var failed = LevelScene.Failures(context);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		World.Run(6);
 		Assert.Equal(new[] { Game.LevelEndCause.FAIL_OBJECTIVE_UNFULFILLED }, failed);
 		Assert.True(Game.game.patronLeftXMark.gameObject.activeSelf);
@@ -62,7 +62,7 @@ public class GameModeTests
 	{
 		var context = LevelScene.Load("9");
 		var failed = LevelScene.Failures(context);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		World.Run(15);
 		Assert.Empty(Game.game.allPatrons);
 		Assert.Equal(new[] { Game.LevelEndCause.FAIL_ALL_PATRONS_LEFT }, failed);
@@ -76,7 +76,7 @@ public class GameModeTests
 		var failed = LevelScene.Failures(context);
 		var hunger = new System.Collections.Generic.List<float>();
 		context.Get<HungerChanged>().AddListener(hunger.Add);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		LevelScene.WalkToPatron(0);
 		World.Run(1.5f);
 		Assert.True(Game.game.mealsEaten > 0);
@@ -96,7 +96,7 @@ public class GameModeTests
 		var context = LevelScene.Load("8");
 		var angry = 0;
 		context.Get<AngryPatronsNewCount>().AddListener((count, patron) => angry = count);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		LevelScene.WalkToPatron(0);
 		World.Run(3);
 		Assert.Equal(1, angry);
@@ -113,7 +113,7 @@ public class GameModeTests
 		var context = LevelScene.Load("1");
 		bool? won = null;
 		context.Get<LevelWon>().AddListener(massive => won = massive);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		LevelScene.WalkToPatron(0);
 		World.Run(1.4f);
 		Game.game.hero.StartWalkingToSeat(Game.game.hero.data.startSeat);

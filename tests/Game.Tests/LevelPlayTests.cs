@@ -9,9 +9,13 @@ public class LevelPlayTests
 	{
 		var context = LevelScene.Load("1");
 		var game = Game.game;
+		Assert.Equal(2, game.allPatrons.Count);
+		Assert.Equal(3, game.allSeats.Count);
+		Assert.Equal(3, game.allObstacels.Count);
+		Assert.Equal("Kid", game.allPatrons[0].GetComponent<Patron>().config.id);
 		bool? won = null;
 		context.Get<LevelWon>().AddListener(massive => won = massive);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		Assert.Equal(Game.State.PLAYING, game.state);
 		Assert.True(game.levelTimeLeft < 60);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using TabTale;
@@ -30,7 +31,7 @@ public static class LevelScene
 		SceneManager.LoadScene("Game");
 		SceneManager.LoadScene("LevelUI", LoadSceneMode.Additive);
 		Engine.RunFrames(1);
-		var camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+		new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		var nav = new GameObject("PolyNav").AddComponent<PolyNav2D>();
 		nav.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(40, 30);
 		var root = new GameObject("Game");
@@ -75,7 +76,7 @@ public static class LevelScene
 			Child("Slider", objective.transform, typeof(Slider));
 		}
 		var images = Child("LevelImagesHolder", canvas.transform, typeof(LevelImagesHolder)).GetComponent<LevelImagesHolder>();
-		images.levelImages = new System.Collections.Generic.List<Image>();
+		images.levelImages = new List<Image>();
 		images.returnPoint = Child("ReturnPoint", images.transform, typeof(RectTransform));
 		foreach (var image in new[] { "soft_currency_mystery_box", "hard_currency_mystery_box", "tom_token", "default_reward" })
 			Child(image, images.transform, typeof(Image));
@@ -86,7 +87,7 @@ public static class LevelScene
 	}
 
 	/// <summary>The objective message slides in and out (the animation events), and gameplay starts.</summary>
-	public static void StartGameplay(GameContext context)
+	public static void StartGameplay()
 	{
 		var events = Object.FindObjectOfType<LevelUIAnimEvents>();
 		events.AnimEventObjectiveMsgSlideInFinished();
@@ -96,9 +97,9 @@ public static class LevelScene
 	}
 
 	/// <summary>The causes the level fails with, as they come.</summary>
-	public static System.Collections.Generic.List<Game.LevelEndCause> Failures(GameContext context)
+	public static List<Game.LevelEndCause> Failures(GameContext context)
 	{
-		var failures = new System.Collections.Generic.List<Game.LevelEndCause>();
+		var failures = new List<Game.LevelEndCause>();
 		context.Get<LevelFailed>().AddListener(failures.Add);
 		return failures;
 	}

@@ -28,7 +28,7 @@ public class MysteryBoxTests
 		var context = LevelScene.Load("2", c => c.Get<InventoryStateModel>().IncreaseQuantity("MysteryBoxPremium", 1));
 		var inventory = context.Get<InventoryStateModel>();
 		var coins = context.Get<CurrencyStateModel>();
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		while (Game.game.allSeats.All(s => s.pickup == null))
 		{
 			Random.InitState(Lucky);

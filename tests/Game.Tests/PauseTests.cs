@@ -8,7 +8,7 @@ public class PauseTests
 	public void PausingFreezesTheLevelAndResumingCountsThreeTwoOneBeforeItGoesOn()
 	{
 		var context = LevelScene.Load("3");
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		Object.FindObjectOfType<LevelUI>().OnClickHandlerPause();
 		var pause = Object.FindObjectOfType<ModalPopupPausePanel>();
 		Assert.NotNull(pause);
@@ -37,7 +37,7 @@ public class PauseTests
 		var context = LevelScene.Load("5");
 		var energy = context.Get<EnergySystemService>();
 		var lives = energy.Energy;
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		Object.FindObjectOfType<LevelUI>().OnClickHandlerPause();
 		Object.FindObjectOfType<ModalPopupPausePanel>().OnClickHandlerQuit();
 		Assert.Equal(lives - 1, energy.Energy);

@@ -17,7 +17,7 @@ public class PowerupTests
 	public void ASpawnedPowerupPickedByTheHeroRunsForTheLevelsDurationPlusItsUpgrade()
 	{
 		var context = LevelScene.Load("3", c => Upgraded(c, "Invisibility", 2));
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		var powerups = Game.game.powerupManager;
 		World.Run(4.2f);
 		var seat = Game.game.allSeats.Single(s => s.pickup != null);
@@ -69,7 +69,7 @@ public class PowerupRuleTests
 	public void EachPowerHasItsEffectUntilItsTimeRunsOut(string name)
 	{
 		var context = LevelScene.Load("1", c => c.Get<MapStateModel>().AddToUnlocked(name));
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		var game = Game.game;
 		var patron = LevelScene.WalkToPatron(0);
 		var power = game.powerupManager.powers.Single();

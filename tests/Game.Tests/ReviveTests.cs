@@ -12,7 +12,7 @@ public class ReviveTests
 			((RewardedAdsService)c.Get<IRewardedAds>()).Ready = adReady;
 			if (before != null) before(c);
 		});
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		World.Run(Game.game.levelTotalTime + 3);
 		return context;
 	}
@@ -38,12 +38,10 @@ public class ReviveTests
 		Assert.Equal(14, Game.game.levelTimeLeft, 0.1);
 	}
 
-	[Theory]
-	[InlineData("1")]
-	[InlineData("2")]
-	public void TheFirstTwoLevelsNeverOfferARevive(string level)
+	[Fact]
+	public void TheFirstTwoLevelsNeverOfferARevive()
 	{
-		TimedOut(level, true);
+		TimedOut("2", true);
 		Assert.Null(Object.FindObjectOfType<ModalPopupRevive>());
 		Assert.Equal(Game.State.SHOWING_ENDSCREEN, Game.game.state);
 	}

@@ -10,7 +10,7 @@ public class SummonTokenTests
 		var context = LevelScene.Load("3", c => c.Get<ItemServices>().AddSummonTom(1));
 		var runs = 0;
 		context.Get<TomRunStarted>().AddListener(() => runs++);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		var ui = Object.FindObjectOfType<LevelUI>();
 		var items = context.Get<ItemServices>();
 		var friend = Object.FindObjectOfType<DistractingFriend>();

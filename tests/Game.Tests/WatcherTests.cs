@@ -19,7 +19,7 @@ public class WatcherTests
 	{
 		var context = LevelScene.Load("3");
 		var failed = LevelScene.Failures(context);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		LevelScene.WalkToPatron(0);
 		var beam = Game.game.watcherBeam;
 		Assert.Equal(WatcherBeam.State.IDLE, beam.state);
@@ -43,7 +43,7 @@ public class WatcherTests
 	{
 		var context = LevelScene.Load("8");
 		var failed = LevelScene.Failures(context);
-		LevelScene.StartGameplay(context);
+		LevelScene.StartGameplay();
 		Patron alerting = null;
 		context.Get<AlertWatcher>().AddListener(p => alerting = p);
 		var patron = LevelScene.WalkToPatron(0);
