@@ -166,9 +166,12 @@ namespace TabTale
 		[Inject]
 		public IGeneralDialogService generalDialogService { get; set; }
 
+		/// <summary>Test switch: this machine has no network, so only a test may set it online.</summary>
+		public bool Online { get; set; }
+
 		public bool HasInternetConnection()
 		{
-			return Application.internetReachability != NetworkReachability.NotReachable;
+			return Online || Application.internetReachability != NetworkReachability.NotReachable;
 		}
 
 		public void ShowNoConnectionPopup()
