@@ -117,4 +117,48 @@ public class SettingsAndPromptsTests
 		Assert.Null(GameObject.Find("UpdatingGameProgress(Clone)"));
 		Assert.Equal(1, PlayerPrefs.GetInt("PurchasesRestored"));
 	}
+
+	[Fact]
+	public void RateUsShowsAtTheConfiguredLevelsOnlyAndRecordsTheAnswerOnce()
+	{
+		var context = World.Start();
+		new GameObject("RateUs").AddComponent<RateUsManager>();
+		var show = context.Get<ShowRateUsPanel>();
+		var map = context.Get<MapStateModel>();
+
+		show.Dispatch(6);
+		Assert.Null(Popup<ModalPopupRateUs>());
+		show.Dispatch(5);
+		World.Run(0.1f);
+		var rateUs = Popup<ModalPopupRateUs>();
+		rateUs.OnLaterClicked();
+		context.Get<RateUsAnimationOutFinished>().Dispatch();
+
+		Assert.Equal(RateUsDialogResult.Later, ((RateUsService)context.Get<IRateUsService>()).lastResult);
+		Assert.True(map.RateUsShowedAtLevel(5) && !map.RateUsShowedAtLevel(6));
+		Assert.Null(Popup<ModalPopupRateUs>());
+	}
+
+	[Fact]
+	public void RateUsNeedsTheNetworkToRateAndNeverShowsAgainOnceAsked()
+	{
+		var context = World.Start();
+		new GameObject("RateUs").AddComponent<RateUsManager>();
+		var rateService = (RateUsService)context.Get<IRateUsService>();
+		context.Get<ShowRateUsPanel>().Dispatch(12);
+		World.Run(0.1f);
+		var rateUs = Popup<ModalPopupRateUs>();
+		rateUs.NeverShowToggle.isOn = true;
+
+		rateUs.OnRateUsClicked();
+		Assert.Null(rateService.lastResult);
+		context.Get<NetworkCheck>().Online = true;
+		rateUs.OnRateUsClicked();
+		Assert.Equal(RateUsDialogResult.Rate, rateService.lastResult);
+		context.Get<RateUsAnimationOutFinished>().Dispatch();
+
+		context.Get<ShowRateUsPanel>().Dispatch(25);
+		Assert.Null(Popup<ModalPopupRateUs>());
+		Assert.Equal(12, RateUsManager.GetRateUsLevelIndex);
+	}
 }
