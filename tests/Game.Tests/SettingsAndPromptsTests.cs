@@ -161,4 +161,54 @@ public class SettingsAndPromptsTests
 		Assert.Null(Popup<ModalPopupRateUs>());
 		Assert.Equal(12, RateUsManager.GetRateUsLevelIndex);
 	}
+
+	/// <summary>The level scene's game, woken with its level but not started (its level objects are not built).</summary>
+	internal static Game Level(string id, GameDefinitions.GameModes mode = GameDefinitions.GameModes.BASIC)
+	{
+		var game = new GameObject("Game").AddComponent<Game>();
+		game.enabled = false;
+		game.level = new LevelConfigData { id = id, gameMode = mode };
+		return game;
+	}
+
+	[Fact]
+	public void TheBackButtonInTheCorridorOpensTheQuitPopupWhoseOkQuits()
+	{
+		var context = World.Start();
+		Corridor();
+		new GameObject("BackHandler").AddComponent<CorridorNativeBackHandler>();
+		World.Run(0.1f);
+
+		Assert.True(context.Get<IBackButtonService>().HandleBackButtonPress());
+		var quit = Popup<ModalPopupQuitApp>();
+		Assert.True(quit.GetComponent<Animator>().GetBool("AnimationIn"));
+		quit.OnClickHandlerOkButton();
+		Assert.True(Application.quitRequested);
+	}
+
+	[Fact]
+	public void BackOnTheMapGoesToTheCorridorAndInTheFirstLevelOffersToQuitElsePauses()
+	{
+		var context = World.Start();
+		int quits = 0, pauses = 0;
+		context.Get<QuitAppModalOpen>().AddListener(() => quits++);
+		context.Get<PausePanelModalOpen>().AddListener(() => pauses++);
+		Object.Instantiate(Resources.Load<GameObject>("Prefabs/LevelLoader"));
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Map");
+		World.Run(0.1f);
+		var map = new GameObject("BackHandler").AddComponent<MapNativeBackHandler>();
+		World.Run(0.1f);
+		Assert.True(context.Get<IBackButtonService>().HandleBackButtonPress());
+		Assert.False(map.HandleBackButtonPress());
+		World.Run(5);
+		Assert.Equal("Corridor", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+		var level = new GameObject("BackHandler").AddComponent<LevelNativeBackHandler>();
+		Level("1");
+		level.HandleBackButtonPress();
+		Level("2");
+		level.HandleBackButtonPress();
+		Assert.Equal(0, quits + pauses - 2);
+		Assert.Equal(1, quits);
+	}
 }
