@@ -16,11 +16,30 @@ public class SettingsAndPromptsTests
 		go.SetActive(false);
 		var ui = go.AddComponent<UIMap>();
 		ui.UIRoot = new GameObject("UIRoot");
+		var tutorial = Fill(go.AddComponent<TutorialMapUI>(), typeof(Pulsar), typeof(Button));
+		tutorial.transform.Find("tutorialHand").SetParent(new GameObject("TutorialMap").transform);
+		new GameObject("Shop").transform.SetParent(ui.UIRoot.transform);
+		tutorial.tutorialHand.transform.parent.SetParent(ui.UIRoot.transform);
 		ui.meButtonIcone = new GameObject("Me").AddComponent<Image>();
 		ui.hudButtons = new List<UIMap.UIMapButtonPair>();
 		go.SetActive(true);
 		World.Run(0.2f);
 		return ui;
+	}
+
+	/// <summary>Gives each unset object field of the script a child holding what the field names, as the scene's objects would.</summary>
+	internal static T Fill<T>(T script, params System.Type[] extra) where T : Component
+	{
+		foreach (var field in typeof(T).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+		{
+			var type = field.FieldType;
+			if (!(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) || field.GetValue(script) as Object != null) continue;
+			var child = new GameObject(field.Name, typeof(RectTransform));
+			child.transform.SetParent(script.transform, false);
+			foreach (var more in extra) child.AddComponent(more);
+			field.SetValue(script, type == typeof(GameObject) ? child : type == typeof(Transform) || type == typeof(RectTransform) ? child.transform : child.GetComponent(type) ?? child.AddComponent(type));
+		}
+		return script;
 	}
 
 	/// <summary>The log lines written while the action runs.</summary>
@@ -210,5 +229,73 @@ public class SettingsAndPromptsTests
 		level.HandleBackButtonPress();
 		Assert.Equal(0, quits + pauses - 2);
 		Assert.Equal(1, quits);
+	}
+
+	[Fact]
+	public void TheLevelTutorialShowsItsStepsOverAnOverlayThatPausesTheGame()
+	{
+		var context = World.Start();
+		context.Get<TutorialLevelStorage>().Initialize();
+		var game = Level("7");
+		game.AddListeners();
+		game.level.tutorialType = TutorialLevel.TutorialLevelType.SUMMON_TOM;
+		game.level.tutorialSteps = new List<TutorialLevel.TutorialStep> { TutorialLevel.TutorialStep.SUMMON_TOM_STEP_1, TutorialLevel.TutorialStep.SUMMON_TOM_STEP_2 };
+		var go = new GameObject("Tutorial");
+		go.SetActive(false);
+		var tutorial = Fill(go.AddComponent<TutorialLevel>(), typeof(Pulsar), typeof(Button));
+		go.SetActive(true);
+		World.Run(0.1f);
+
+		context.Get<SetupTutorialInLevel>().Dispatch(game.level);
+		context.Get<GameplayStarted>().Dispatch();
+		World.Run(1.5f);
+		Assert.Equal(GameDefinitions.tutorialLevelSteps[TutorialLevel.TutorialStep.SUMMON_TOM_STEP_1], tutorial.baloonText.text);
+		Assert.True(tutorial.overlayMask.gameObject.activeSelf);
+		Assert.True(game.isPaused);
+
+		context.Get<TomRunStarted>().Dispatch();
+		World.Run(1.5f);
+		Assert.False(game.isPaused);
+		Assert.Equal(GameDefinitions.tutorialLevelSteps[TutorialLevel.TutorialStep.SUMMON_TOM_STEP_2], tutorial.baloonText.text);
+		Assert.True(tutorial.tailStreight.activeSelf);
+	}
+
+	/// <summary>The corridor scene's doors: six stations, the camera and the station sign.</summary>
+	internal static CorridorController CorridorDoors()
+	{
+		var go = new GameObject("Corridor");
+		go.SetActive(false);
+		var corridor = go.AddComponent<CorridorController>();
+		corridor.Camera = new GameObject("Main Camera").AddComponent<Camera>();
+		for (int i = 0; i < 6; i++)
+		{
+			corridor.StationsPositions.Add(new GameObject("Station" + i).AddComponent<StationController>());
+			corridor.StationsPositions[i].transform.position = new Vector3(i * 20, 0, 0);
+		}
+		corridor.CorridorUiController = Fill(new GameObject("CorridorUI").AddComponent<CorridorUIController>(), typeof(Text));
+		corridor.CorridorUiController.IndexLabels = new StationStruct[0];
+		corridor.MotionBlurs = new GameObject("MotionBlurs");
+		go.SetActive(true);
+		return corridor;
+	}
+
+	[Fact]
+	public void TheCorridorShowsTheNextDoorOnceAfterTheMapSentThePlayerThere()
+	{
+		var context = World.Start();
+		var map = context.Get<MapStateModel>();
+		map.SetTutorialGoToCorridorShown();
+		var ui = Corridor();
+		var corridor = CorridorDoors();
+		World.Run(0.1f);
+		Assert.False(ui.UIRoot.transform.Find("Shop").gameObject.activeSelf);
+		Assert.False(map.IsTutorialCheckNextDoorInCorridorShown());
+
+		World.Run(3.5f);
+		Assert.True(map.IsTutorialCheckNextDoorInCorridorShown());
+		Assert.Equal(corridor.StationsPositions[1].transform.position.x, corridor.Camera.transform.position.x);
+		var hand = ui.GetComponent<TutorialMapUI>().tutorialHand;
+		Assert.True(hand.activeInHierarchy);
+		Assert.Equal(320f, hand.transform.localEulerAngles.z, 1);
 	}
 }
