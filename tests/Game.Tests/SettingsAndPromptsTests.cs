@@ -298,4 +298,39 @@ public class SettingsAndPromptsTests
 		Assert.True(hand.activeInHierarchy);
 		Assert.Equal(320f, hand.transform.localEulerAngles.z, 1);
 	}
+
+	[Fact]
+	public void ComfortingACryingBabyCountsTowardsItsAchievementInTheStateModel()
+	{
+		var context = World.Start();
+		var patron = new GameObject("Baby").AddComponent<Patron>();
+		patron.enabled = false;
+		patron.config = new PatronConfigData { type = PatronConfigData.Type.BABY, signalDuration = 4 };
+		patron.animator = patron.gameObject.AddComponent<Animator>();
+		var baby = new PatronSpecificBaby(patron);
+		baby.AnnounceCrying();
+
+		Assert.False(baby.OverrideArrival());
+		Assert.Equal(1, context.Get<AchievementStateModel>().GetAchievementProgress("Hacker"));
+		Assert.True(patron.animator.GetBool("calm"));
+	}
+
+	[Fact]
+	public void AchievementsCompleteAtTheirTargetOnceAndKeepTheirProgressAcrossRuns()
+	{
+		var context = World.Start();
+		var achievements = context.Get<AchievementManager>();
+		var state = context.Get<AchievementStateModel>();
+		achievements.IncreaseProgress("Lookin_Good", 2);
+		Assert.False(state.GetAchievementStatus("Lookin_Good"));
+		achievements.IncreaseProgress("Lookin_Good", 1);
+		achievements.IncreaseProgress("Lookin_Good", 5);
+		achievements.Complete("So_Shiny");
+
+		var reloaded = new AchievementStateModel();
+		Assert.Equal(3, reloaded.GetAchievementProgress("Lookin_Good"));
+		Assert.True(reloaded.GetAchievementStatus("Lookin_Good"));
+		Assert.Equal(100, reloaded.GetAchievementProgress("So_Shiny"));
+		Assert.Equal(0, reloaded.GetAchievementProgress("Hacker"));
+	}
 }
