@@ -333,4 +333,102 @@ public class SettingsAndPromptsTests
 		Assert.Equal(100, reloaded.GetAchievementProgress("So_Shiny"));
 		Assert.Equal(0, reloaded.GetAchievementProgress("Hacker"));
 	}
+
+	/// <summary>The map scenes' UI for the door the corridor opened, with no map pieces to climb.</summary>
+	internal static MapUI Map(GameContext context)
+	{
+		Object.Instantiate(Resources.Load<GameObject>("Prefabs/LevelLoader"));
+		LevelLoader.doorConfigData = context.Get<ItemConfigModel>().GetItem("CorridorDoor_BarberShop");
+		foreach (var gift in context.Get<MapConfigModel>().GetMapConfigById("Default").unlocks.Values) context.Get<MapStateModel>().AddToUnlocked(gift);
+		var go = new GameObject("MapUI");
+		go.SetActive(false);
+		var map = Fill(go.AddComponent<MapUI>());
+		map.tutorialMap = Fill(map.tutorialMap, typeof(Pulsar), typeof(Button));
+		var piece = new GameObject("MapPiece");
+		piece.SetActive(false);
+		var levels = piece.AddComponent<MapPrefabElement>().levels = new List<LevelStation>();
+		for (int i = 0; i < 9; i++)
+		{
+			var station = new GameObject("Level" + i, typeof(RectTransform));
+			station.transform.SetParent(piece.transform);
+			levels.Add(Fill(station.AddComponent<LevelStation>(), typeof(Image), typeof(Button)));
+			levels[i].button.image = levels[i].button.GetComponent<Image>();
+			levels[i].button.name = "LevelButton";
+		}
+		map.mapPrefabs = new List<GameObject> { piece, piece };
+		map.hudButtons = new List<UIMap.UIMapButtonPair>();
+		map.manager.AddComponent<DailyRewardManager>();
+		go.SetActive(true);
+		World.Run(0.5f);
+		return map;
+	}
+
+	[Fact]
+	public void TheMapsQaCheatsUnlockButtonsOpenEveryLevelAndRefillTheHearts()
+	{
+		var context = World.Start();
+		var map = Map(context);
+		new GameObject("Label", typeof(Text)).transform.SetParent(map.winDebugButtonImage.transform);
+		var levels = map.instancedHills.SelectMany(h => h.GetComponentsInChildren<LevelStation>(true)).Select(l => l.button).ToList();
+		try
+		{
+			SROptions.Current.IsShopCheatUsed = true;
+			Assert.True(map.tutorialMap.ShopButton.activeSelf);
+		}
+		finally { SROptions.Current.IsShopCheatUsed = false; }
+		Assert.False(map.tutorialMap.ShopButton.activeSelf);
+
+		Assert.Contains(levels, b => !b.interactable);
+		map.OnClickHandlerWinDebug();
+		Assert.All(levels, b => Assert.True(b.interactable));
+		Assert.Equal(Color.gray, map.winDebugButtonImage.color);
+		map.OnClickHandlerWinDebug();
+		Assert.Contains(levels, b => !b.interactable);
+
+		var energy = context.Get<EnergySystemService>();
+		map.OnClickHandlerDebugSpendHeart();
+		Assert.Equal(energy.MaxEnergy - 1, energy.Energy);
+		map.OnClickHandlerDebugMaxHearts();
+		Assert.Equal(energy.MaxEnergy, energy.Energy);
+	}
+
+	[Fact]
+	public void TheLevelsQaCheatsWinWithAllStarsOrLose()
+	{
+		var context = World.Start();
+		var game = Level("4");
+		game.levelData = new LevelData(game.level);
+		var ui = new GameObject("LevelUI").AddComponent<LevelUI>();
+		ui.enabled = false;
+		bool? won = null;
+		Game.LevelEndCause? failed = null;
+		context.Get<LevelWon>().AddListener(massive => won = massive);
+		context.Get<LevelFailed>().AddListener(cause => failed = cause);
+
+		ui.OnClickHandlerWin();
+		Assert.True(won);
+		Assert.Equal(3, game.levelData.currentStarIndex);
+		Assert.Equal(game.levelData.maxScore, game.score);
+		ui.OnClickHandlerLose();
+		Assert.Equal(Game.LevelEndCause.QUIT, failed);
+	}
+
+	[Fact]
+	public void BuildInformationShowsTheBuildsGitStateAndTheLevelLabelsHideInAReleaseBuild()
+	{
+		World.Start();
+		var info = Fill(new GameObject("BuildInfo").AddComponent<BuildInformation>(), typeof(Text));
+		Level("12");
+		var level = Fill(new GameObject("CurrentLevel").AddComponent<ShowCurrentLevelUI>(), typeof(Text));
+		World.Run(0.1f);
+
+		Assert.False(info.BuildInfoLabel.gameObject.activeSelf);
+		info.OnToggle();
+		Assert.True(info.BuildInfoLabel.gameObject.activeSelf && info.InputToggle.activeSelf);
+		Assert.Contains("Commit | " + GitInfo.GetCommit(), info.BuildInfoLabel.text);
+		Assert.NotEqual("unknown", GitInfo.GetCommit());
+		Assert.Equal(info.BuildInfoLabel.text, info.GetBuildInfo());
+		Assert.False(level.gameObject.activeSelf);
+		Assert.Empty(level.CurrentLevelText.text);
+	}
 }
