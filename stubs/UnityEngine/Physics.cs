@@ -1,5 +1,6 @@
-// Stand-in for the engine API (UnityEngine): colliders, rigidbodies and the 2D/3D physics queries (no physics world: queries hit nothing).
+// Stand-in for the engine API (UnityEngine): colliders, rigidbodies and the 2D/3D physics queries (no physics world: 3D queries hit nothing, a 2D cast along depth hits the colliders under its origin).
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -65,15 +66,19 @@ namespace UnityEngine
         public static Collider[] OverlapSphere(Vector3 position, float radius) => new Collider[0];
     }
 
+    /// <summary>2D queries: a cast with no direction in the plane (straight along depth, or zero) hits the enabled colliders in the layer mask whose bounds hold its origin; any other cast hits nothing.</summary>
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = -5;
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => default;
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => default;
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => default;
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction) => new RaycastHit2D[0];
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance) => new RaycastHit2D[0];
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask) => new RaycastHit2D[0];
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, float.PositiveInfinity);
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, DefaultRaycastLayers);
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction) => RaycastAll(origin, direction, float.PositiveInfinity);
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance) => RaycastAll(origin, direction, distance, DefaultRaycastLayers);
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask) =>
+            direction != Vector2.zero ? new RaycastHit2D[0] : Object.FindObjectsOfType<Collider2D>()
+                .Where(c => c.isActiveAndEnabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.OverlapPoint(origin))
+                .Select(c => new RaycastHit2D { collider = c, point = origin }).ToArray();
         public static Collider2D OverlapPoint(Vector2 point) => null;
         public static Collider2D OverlapPoint(Vector2 point, int layerMask) => null;
         public static Collider2D[] OverlapPointAll(Vector2 point) => new Collider2D[0];

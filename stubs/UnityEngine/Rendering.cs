@@ -181,7 +181,7 @@ namespace UnityEngine
         public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask m) => m.m_Mask;
         public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
-        static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Obstacles", "TouchAreas", "TouchBlockers", "Decorations" };
         public static int NameToLayer(string layerName) { int i = Array.IndexOf(s_names, layerName); return i; }
         public static string LayerToName(int layer) => layer >= 0 && layer < s_names.Length ? s_names[layer] : "";
         public static int GetMask(params string[] layerNames)

@@ -431,4 +431,68 @@ public class SettingsAndPromptsTests
 		Assert.False(level.gameObject.activeSelf);
 		Assert.Empty(level.CurrentLevelText.text);
 	}
+
+	static GameObject Item(string layer, Vector3 position, Vector2 size)
+	{
+		var item = new GameObject(layer) { layer = LayerMask.NameToLayer(layer) };
+		item.transform.position = position;
+		item.AddComponent<BoxCollider2D>().size = size;
+		return item;
+	}
+
+	[Fact]
+	public void TheLayoutDesignerSnapsTheBrushToTheGridWithinItsLimitsAndPicksWhatLiesUnderTheMouse()
+	{
+		World.Start();
+		var designer = new GameObject("LayoutDesigner").AddComponent<LayoutDesignerRoot>();
+		var obstacle = Item("Obstacles", new Vector3(2, 3, 0), new Vector2(1, 1));
+		var brush = Item("Obstacles", Vector3.zero, new Vector2(1, 2));
+		designer.SetBrush(brush, "Plant", "Plant_01", null, LayoutDesignerRoot.BrushMode.DECORATION);
+
+		designer.SetBrushPositionFromPosition(new Vector3(1.37f, 3.61f, 7));
+		Assert.Equal(new Vector3(1.25f, 3.5f, 0), brush.transform.position);
+		Assert.Equal(new Vector3(1.25f, 3.5f, 17.5f), designer.GetPlacementPosition());
+		designer.SetBrushPositionFromPosition(new Vector3(9, 20, 0));
+		Assert.Equal(new Vector3(4.75f, 12.25f, 0), brush.transform.position);
+		designer.RotateBrushClockwise();
+		designer.RotateBrushClockwise();
+		designer.RotateBrushAntiClockwise();
+		Assert.Equal(5f, brush.transform.localEulerAngles.z, 3);
+
+		designer.SetBrushPositionFromPosition(new Vector3(2.2f, 3.1f, 0));
+		Assert.Same(obstacle, designer.PickObjectUnderMouse());
+		designer.mousePos = new Vector3(-2, 3, 0);
+		Assert.Null(designer.PickObjectUnderMouse());
+	}
+
+	[Fact]
+	public void ATableBrushIsPushedBackInsideByItsBoundsAndTheLevelDesignerPicksOnlyTouchAreas()
+	{
+		World.Start();
+		var designer = new GameObject("LayoutDesigner").AddComponent<LayoutDesignerRoot>();
+		var table = Item("Obstacles", Vector3.zero, new Vector2(2, 1)).AddComponent<Table>();
+		foreach (var (name, x) in new[] { ("left", -1.5f), ("right", 1.5f), ("lower", 0f), ("upper", 0f) })
+		{
+			var locator = new GameObject(name).transform;
+			locator.SetParent(table.transform, false);
+			locator.localPosition = new Vector3(x, name == "upper" ? 2 : name == "lower" ? -0.5f : 0, 0);
+		}
+		table.leftBoundLocator = table.transform.Find("left");
+		table.rightBoundLocator = table.transform.Find("right");
+		table.lowerBoundLocator = table.transform.Find("lower");
+		table.upperBoundLocator = table.transform.Find("upper");
+		designer.SetBrush(table.gameObject, "Table", "Table_01", null, LayoutDesignerRoot.BrushMode.OBSTACLE);
+		designer.SetBrushPositionFromPosition(new Vector3(-5, -1.2f, 0));
+		Assert.True(Vector3.Distance(new Vector3(-3.75f, -0.95f, 0), table.transform.position) < 1e-4f);
+		designer.SetMoveMode(Item("Obstacles", Vector3.zero, Vector2.one));
+		Assert.True(table == null);
+
+		var level = new GameObject("LevelDesigner").AddComponent<LevelDesignerRoot>();
+		var touch = Item("TouchAreas", new Vector3(-2, 1, 0), new Vector2(2, 2));
+		Item("Obstacles", new Vector3(2, 1, 0), new Vector2(2, 2));
+		level.SetMousePositionFromPosition(new Vector3(-2.5f, 1.5f, 3));
+		Assert.Same(touch, level.PickObjectUnderMouse());
+		level.SetMousePositionFromPosition(new Vector3(2, 1, 0));
+		Assert.Null(level.PickObjectUnderMouse());
+	}
 }
