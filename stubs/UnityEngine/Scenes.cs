@@ -214,7 +214,7 @@ namespace UnityEngine.SceneManagement
             }
             else SceneData.Loaded.Add(d);
             Raise(() => sceneLoaded?.Invoke(new Scene(d), mode));
-            Engine.BroadcastAll("OnLevelWasLoaded", d.buildIndex);
+            if (mode == LoadSceneMode.Single) Engine.BroadcastAll("OnLevelWasLoaded", d.buildIndex); // the engine sends it for a single load only
         }
     }
 }

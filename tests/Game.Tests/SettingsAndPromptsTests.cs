@@ -351,7 +351,9 @@ public class SettingsAndPromptsTests
 		{
 			var station = new GameObject("Level" + i, typeof(RectTransform));
 			station.transform.SetParent(piece.transform);
-			levels.Add(Fill(station.AddComponent<LevelStation>(), typeof(Image), typeof(Button)));
+			levels.Add(station.AddComponent<LevelStation>());
+			levels[i].mapUI = map;
+			Fill(levels[i], typeof(Image), typeof(Button));
 			levels[i].button.image = levels[i].button.GetComponent<Image>();
 			levels[i].button.name = "LevelButton";
 		}
@@ -470,7 +472,9 @@ public class SettingsAndPromptsTests
 	{
 		World.Start();
 		var designer = new GameObject("LayoutDesigner").AddComponent<LayoutDesignerRoot>();
-		var table = Item("Obstacles", Vector3.zero, new Vector2(2, 1)).AddComponent<Table>();
+		var desk = Item("Obstacles", Vector3.zero, new Vector2(2, 1));
+		desk.AddComponent<SpriteRenderer>();
+		var table = desk.AddComponent<Table>();
 		foreach (var (name, x) in new[] { ("left", -1.5f), ("right", 1.5f), ("lower", 0f), ("upper", 0f) })
 		{
 			var locator = new GameObject(name).transform;
@@ -494,5 +498,53 @@ public class SettingsAndPromptsTests
 		Assert.Same(touch, level.PickObjectUnderMouse());
 		level.SetMousePositionFromPosition(new Vector3(2, 1, 0));
 		Assert.Null(level.PickObjectUnderMouse());
+	}
+
+	[Fact]
+	public void TheEndOfAWonLevelIsSentToAnalyticsWithTheLevelsResultAndThePlayersState()
+	{
+		var context = World.Start();
+		Object.Instantiate(Resources.Load<GameObject>("Prefabs/LevelLoader"));
+		new GameObject("LoadingDefinitions").AddComponent<LoadingDefinitions>();
+		foreach (var finished in new[] { "1", "2", "3" })
+		{
+			var level = new LevelStateData { id = finished };
+			level.SetProgress(Game.LevelProgress.LEVEL_STARS.ToString(), 2);
+			context.Get<LevelStateModel>().SetLevel(level);
+		}
+		context.Get<ProgressStateModel>().SetProgress("LEVEL_SCORE", 45);
+		context.Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 25);
+		context.Get<MatchStateModel>().StartMatchInLevel("4");
+		var game = Level("4");
+		game.level.oneStarScore = 10;
+		game.level.twoStarsScore = 20;
+		game.level.threeStarsScore = 30;
+		game.levelData = new LevelData(game.level);
+		game.AddListeners();
+		game.score = game.mealsEaten = 30;
+		game.levelData.currentStarIndex = 3;
+		World.Run(0.1f);
+
+		var sent = Logged(() => context.Get<GoToMap>().Dispatch(GoToMap.ReasonForLeavingLevel.NEXT_LEVEL)).Single(l => l.StartsWith("Analytics event missionCompleted"));
+		World.Run(5);
+		Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		foreach (var value in new[] { "coinBalance=" + context.Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT), "userLevel=3", "userScore=45",
+			"missionID=4", "levelObjective=Spray 10 times", "levelObjectiveStarThree=30", "levelStarsWon=3", "levelStars=0", "objectiveScore=30" })
+			Assert.Contains(value + ",", sent);
+	}
+
+	[Fact]
+	public void ATransactionNamesCoinsAndLeavesOutWhatWasNotSpent()
+	{
+		var context = World.Start();
+		var analytics = context.Get<DeltaDNAEventsService>();
+		var costs = new List<GameElementData> { new GameElementData(GameElementType.Currency, "SOFT", 50), new GameElementData(GameElementType.Currency, "HARD", 3) };
+
+		var bought = Logged(() => analytics.TransactionEvent("CostumeKing", 1, "CostumeKing", "Costume", "GRIND", "CostumeKing", "PURCHASE", 0f, "", costs, "COSTUME_SELECT")).Single();
+		Assert.Contains("virtualCurrencies=[{virtualCurrency={virtualCurrencyAmount=50, virtualCurrencyName=COINS, virtualCurrencyType=GRIND}}, {virtualCurrency={virtualCurrencyAmount=3, virtualCurrencyName=HARD", bought);
+		Assert.DoesNotContain("realCurrency", bought);
+		var paid = Logged(() => analytics.TransactionEvent("Doors", 1, "Doors", "Doors", "GRIND", "Doors", "PURCHASE", 1.99f, "USD", new List<GameElementData>(), "SHOP")).Single();
+		Assert.Contains("productsSpent={realCurrency={realCurrencyAmount=1.99, realCurrencyType=USD}}", paid);
+		Assert.Contains("items=[{item={itemAmount=1, itemName=Doors, itemType=Doors}}]", paid);
 	}
 }
