@@ -360,6 +360,7 @@ public class SettingsAndPromptsTests
 		map.mapPrefabs = new List<GameObject> { piece, piece };
 		map.hudButtons = new List<UIMap.UIMapButtonPair>();
 		map.manager.AddComponent<DailyRewardManager>();
+		for (int star = 0; star < 3; star++) new GameObject("Star" + star, typeof(ParticleSystem)).transform.SetParent(map.starsEffectMapPrefab.transform);
 		go.SetActive(true);
 		World.Run(0.5f);
 		return map;
@@ -546,5 +547,31 @@ public class SettingsAndPromptsTests
 		var paid = Logged(() => analytics.TransactionEvent("Doors", 1, "Doors", "Doors", "GRIND", "Doors", "PURCHASE", 1.99f, "USD", new List<GameElementData>(), "SHOP")).Single();
 		Assert.Contains("productsSpent={realCurrency={realCurrencyAmount=1.99, realCurrencyType=USD}}", paid);
 		Assert.Contains("items=[{item={itemAmount=1, itemName=Doors, itemType=Doors}}]", paid);
+	}
+
+	internal static void Stars(GameContext context, int stars, params string[] levels)
+	{
+		foreach (var id in levels)
+		{
+			var level = new LevelStateData { id = id };
+			level.SetProgress(Game.LevelProgress.LEVEL_STARS.ToString(), stars);
+			context.Get<LevelStateModel>().SetLevel(level);
+		}
+	}
+
+	[Fact]
+	public void TheMapAnnouncesEventsOnceWhenThePlayerReachesTheirLevelAndOneIsOn()
+	{
+		var context = World.Start();
+		Stars(context, 3, "2", "3", "4", "5", "6", "7", "8", "9", "10");
+		var first = Map(context);
+		Assert.False(context.Get<MapStateModel>().IsTutorialFirstEventShown());
+
+		context.Get<EventSystemService>().Events.Add(new EventStateData { id = "SpringCheat" });
+		var map = Map(context);
+		Assert.Equal("You unlocked EVENTS! Compete for rare PRIZES!", map.tutorialMap.baloonText.text);
+		Assert.True(map.tutorialMap.tutorialDarkOverlay.activeSelf);
+		Assert.True(context.Get<MapStateModel>().IsTutorialFirstEventShown());
+		Assert.Empty(Map(context).tutorialMap.baloonText.text);
 	}
 }

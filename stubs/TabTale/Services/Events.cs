@@ -1,5 +1,6 @@
 // Stand-in for the events (tournaments) server: there is none, so there are no events. Registering
-// and leaderboard queries are rejected; an event score update is kept locally only.
+// and leaderboard queries are rejected; an event score update is kept locally only. Only a test may
+// add to Events, playing the server's part: the events the player then takes part in.
 using System;
 using System.Collections.Generic;
 using RSG;
@@ -17,13 +18,17 @@ namespace TabTale
 	{
 		readonly Dictionary<string, int> _scores = new Dictionary<string, int>();
 
-		public List<EventStateData> GetCurrentEvents() { return new List<EventStateData>(); }
+		/// <summary>Test switch: the events the player takes part in; none, as there is no server.</summary>
+		public List<EventStateData> Events { get; } = new List<EventStateData>();
 
-		public bool HaveAvailableEvents() { return false; }
+		public List<EventStateData> GetCurrentEvents() { return new List<EventStateData>(Events); }
+
+		public bool HaveAvailableEvents() { return Events.Count > 0; }
 
 		public void UpdateEventScore(string eventId, int score)
 		{
 			_scores[eventId] = score;
+			foreach (var e in Events) if (e.id == eventId) e.score = score;
 			Debug.Log("Event " + eventId + " score " + score + " kept locally, no server");
 		}
 
