@@ -214,7 +214,8 @@ namespace UnityEngine.SceneManagement
             }
             else SceneData.Loaded.Add(d);
             Raise(() => sceneLoaded?.Invoke(new Scene(d), mode));
-            if (mode == LoadSceneMode.Single) Engine.BroadcastAll("OnLevelWasLoaded", d.buildIndex); // the engine sends it for a single load only
+            // The engine sends this message for a level loaded in place of the others, not for an additive one.
+            if (mode == LoadSceneMode.Single) Engine.BroadcastAll("OnLevelWasLoaded", d.buildIndex);
         }
     }
 }

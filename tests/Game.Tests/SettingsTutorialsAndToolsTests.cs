@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The jobs of issue 11: settings, prompts, tutorials, achievements, events, analytics and tools.</summary>
-public class SettingsAndPromptsTests
+public class SettingsTutorialsAndToolsTests
 {
 	/// <summary>The corridor scene's UI (with the level loader the first scene keeps).</summary>
 	internal static UIMap Corridor()
@@ -16,9 +16,10 @@ public class SettingsAndPromptsTests
 		go.SetActive(false);
 		var ui = go.AddComponent<UIMap>();
 		ui.UIRoot = new GameObject("UIRoot");
-		var tutorial = Fill(go.AddComponent<TutorialMapUI>(), typeof(Pulsar), typeof(Button));
-		tutorial.transform.Find("tutorialHand").SetParent(new GameObject("TutorialMap").transform);
 		new GameObject("Shop").transform.SetParent(ui.UIRoot.transform);
+		// The tutorial's hand is under the root's "TutorialMap", which the corridor's tutorials leave shown.
+		var tutorial = Fill(go.AddComponent<TutorialMapUI>(), typeof(Pulsar), typeof(Button));
+		tutorial.tutorialHand.transform.SetParent(new GameObject("TutorialMap").transform);
 		tutorial.tutorialHand.transform.parent.SetParent(ui.UIRoot.transform);
 		ui.meButtonIcone = new GameObject("Me").AddComponent<Image>();
 		ui.hudButtons = new List<UIMap.UIMapButtonPair>();
