@@ -182,12 +182,17 @@ public class SettingsTutorialsAndToolsTests
 		Assert.Equal(12, RateUsManager.GetRateUsLevelIndex);
 	}
 
-	/// <summary>The level scene's game, woken with its level but not started (its level objects are not built).</summary>
+	/// <summary>
+	/// The level scene's game, woken with its level and its mode set as InitializeLevel sets them, but not started:
+	/// the level's objects (room, patrons, hero, watcher) are the level play's part and are not built here.
+	/// </summary>
 	internal static Game Level(string id, GameDefinitions.GameModes mode = GameDefinitions.GameModes.BASIC)
 	{
 		var game = new GameObject("Game").AddComponent<Game>();
 		game.enabled = false;
 		game.level = new LevelConfigData { id = id, gameMode = mode };
+		game.levelData = new LevelData(game.level);
+		typeof(Game).GetMethod("SetGameMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(game, null);
 		return game;
 	}
 
@@ -401,7 +406,6 @@ public class SettingsTutorialsAndToolsTests
 	{
 		var context = World.Start();
 		var game = Level("4");
-		game.levelData = new LevelData(game.level);
 		var ui = new GameObject("LevelUI").AddComponent<LevelUI>();
 		ui.enabled = false;
 		bool? won = null;
