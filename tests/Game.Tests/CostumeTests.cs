@@ -11,6 +11,13 @@ public class CostumeTests
 		var holder = new GameObject("MapImagesHolder").AddComponent<MapImagesHolder>();
 		holder.returnPoint = new GameObject("ReturnPoint");
 		holder.shopImages = new System.Collections.Generic.List<UnityEngine.UI.Image>();
+		// The prize images the mystery box view puts on its holder.
+		foreach (var name in new[] { "soft_currency_mystery_box", "hard_currency_mystery_box", "tom_token" })
+		{
+			var image = new GameObject(name, typeof(RectTransform)).AddComponent<UnityEngine.UI.Image>();
+			image.transform.SetParent(holder.transform, false);
+			holder.shopImages.Add(image);
+		}
 	}
 
 	/// <summary>Opens the costume popup as the map's Me button does.</summary>

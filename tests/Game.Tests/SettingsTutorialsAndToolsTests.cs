@@ -579,4 +579,25 @@ public class SettingsTutorialsAndToolsTests
 		Assert.True(context.Get<MapStateModel>().IsTutorialFirstEventShown());
 		Assert.Empty(Map(context).tutorialMap.baloonText.text);
 	}
+
+	[Fact]
+	public void EventModeAddsTheLevelsMealsToTheEventsScore()
+	{
+		var context = LevelScene.Load("1001", c => c.Get<EventSystemService>().Events.Add(new EventStateData { id = "SpringCheat", score = 40 }));
+		LevelScene.StartGameplay();
+		Assert.Equal(40, Game.game.eventScoreEarnedTillNow);
+		Assert.False(Game.game.levelRequirementsMet());
+		LevelScene.WalkToPatron(0);
+		World.Run(70);
+		Assert.True(Game.game.mealsEaten > 0);
+		Assert.Equal(40 + Game.game.mealsEaten, context.Get<EventSystemService>().Events[0].score);
+	}
+
+	[Fact]
+	public void ALevelsStartIsSentToAnalyticsWithItsObjectivesAndThePlayersCoins()
+	{
+		var sent = Logged(() => LevelScene.Load("3")).Single(l => l.StartsWith("Analytics event missionStarted"));
+		foreach (var value in new[] { "coinBalance=300", "missionID=3", "levelObjective=Spray 2 times", "levelObjectiveStarThree=6" })
+			Assert.Contains(value + ",", sent);
+	}
 }
