@@ -37,6 +37,8 @@ public class CatalogWindow : BaseWindow
 
     [Inject]
     public CatalogClosedSignal catalogClosedSignal { get; set; }
+    [Inject]
+    public CatalogOpenedSignal catalogOpenedSignal { get; set; }
 
     [Inject]
     public GameStorage GameStorage { get; set; }
@@ -50,6 +52,7 @@ public class CatalogWindow : BaseWindow
         Gui.ActivateClickPrevention();
         base.OnInit();
         analytics.YearbookEnteredEvent("Catalog");
+        catalogOpenedSignal.Dispatch();
         if (_backgroundController == null)
         {
             _backgroundController = GetComponentInChildren<WindowBackgroundController>(true);

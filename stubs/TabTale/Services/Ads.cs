@@ -29,8 +29,16 @@ namespace TabTale.Publishing
 
 	public class RewardedAdsService : IRewardedAds
 	{
-		/// <summary>Test switch: false (no ad ready) by default.</summary>
-		public bool Ready { get; set; }
+		[Inject] public RewardedAdReadySignal readySignal { get; set; }
+
+		bool _ready;
+
+		/// <summary>Test switch: false (no ad ready) by default; setting it tells whether an ad became ready.</summary>
+		public bool Ready
+		{
+			get { return _ready; }
+			set { _ready = value; readySignal.Dispatch(value); }
+		}
 
 		public bool IsAdReady() { return Ready; }
 	}
@@ -44,12 +52,20 @@ namespace TabTale
 	public class RequestRewardedAdsSignal : Signal<GameElementData>
 	{
 		[Inject] public RewardedAdResultSignal resultSignal { get; set; }
+		[Inject] public RewardedAdWillShowSignal willShowSignal { get; set; }
+		[Inject] public RewardedAdClosedSignal closedSignal { get; set; }
 		[Inject] public IRewardedAds rewardedAds { get; set; }
 
 		public new void Dispatch(GameElementData reward)
 		{
 			base.Dispatch(reward);
-			if (rewardedAds != null && rewardedAds.IsAdReady()) return;
+			if (rewardedAds != null && rewardedAds.IsAdReady())
+			{
+				// A ready ad shows; it closes when its result (a test's answer) comes.
+				resultSignal.AddOnce((watched, r) => closedSignal.Dispatch(watched));
+				willShowSignal.Dispatch();
+				return;
+			}
 			Debug.Log("Rewarded video requested: no ad is ready, not watched");
 			if (resultSignal != null) resultSignal.Dispatch(false, reward);
 		}
@@ -58,12 +74,12 @@ namespace TabTale
 	/// <summary>Watched or not, and the reward the video was requested for.</summary>
 	public class RewardedAdResultSignal : Signal<bool, GameElementData> { }
 
-	/// <summary>Whether a rewarded video became ready; with no ads, never dispatched.</summary>
+	/// <summary>Whether a rewarded video became ready; only when a test sets an ad ready.</summary>
 	public class RewardedAdReadySignal : Signal<bool> { }
 
 	public class RewardedAdWillShowSignal : Signal { }
 
-	/// <summary>A shown video closed, watched or not; with no ads, never dispatched.</summary>
+	/// <summary>A shown video closed, watched or not; only after a test set an ad ready.</summary>
 	public class RewardedAdClosedSignal : Signal<bool> { }
 
 	/// <summary>Asks for an interstitial; answered at once with "done, not shown".</summary>
