@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public UnityException() { }
         public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception inner) : base(message, inner) { }
     }
 
     public static class Time
@@ -21,17 +20,11 @@ namespace UnityEngine
         internal static int s_frameCount;
         public static float time => s_time;
         public static float deltaTime => s_deltaTime;
-        public static float smoothDeltaTime => s_deltaTime;
         public static float unscaledTime => s_unscaledTime;
         public static float unscaledDeltaTime => s_unscaledDeltaTime;
         public static float timeScale { get => s_timeScale; set => s_timeScale = Math.Max(0f, value); }
-        public static int frameCount => s_frameCount;
         public static float realtimeSinceStartup => s_unscaledTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => s_fixedTime;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static float timeSinceLevelLoad => s_time - s_levelLoadTime;
     }
 
     public class YieldInstruction { }
@@ -64,18 +57,6 @@ namespace UnityEngine
                 return wait;
             }
         }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => !m_predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => m_predicate();
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -169,13 +150,6 @@ namespace UnityEngine
             catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex, target as Object); }
             catch (Exception ex) { Debug.LogException(ex, target as Object); }
             return null;
-        }
-        internal static bool CallMessage(MonoBehaviour mb, string name, object value)
-        {
-            var m = FindMethod(mb.GetType(), name, 1) ?? FindMethod(mb.GetType(), name, 0);
-            if (m == null) return false;
-            CallMethod(mb, name, m.GetParameters().Length == 1 ? new[] { value } : null);
-            return true;
         }
 
         // ---------------- lifecycle ----------------
@@ -366,7 +340,6 @@ namespace UnityEngine
             s_invokes.Add(new InvokeEntry { owner = owner, name = name, due = Time.s_time + Math.Max(0f, delay), rate = rate, frame = Time.s_frameCount });
         }
         internal static void CancelInvoke(MonoBehaviour owner, string name) => s_invokes.RemoveAll(i => i.owner == owner && (name == null || i.name == name));
-        internal static bool IsInvoking(MonoBehaviour owner, string name) => s_invokes.Any(i => i.owner == owner && (name == null || i.name == name));
         static void RunInvokes()
         {
             foreach (var inv in s_invokes.ToArray())

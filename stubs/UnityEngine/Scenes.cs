@@ -12,19 +12,10 @@ namespace UnityEngine
         internal bool m_isDone;
         public bool isDone => m_isDone;
         public float progress => m_progress;
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed
-        {
-            add { if (m_isDone) value?.Invoke(this); else m_completed += value; }
-            remove { m_completed -= value; }
-        }
-        Action<AsyncOperation> m_completed;
         internal void Complete()
         {
             m_progress = 1f; m_isDone = true;
-            var c = m_completed; m_completed = null;
-            try { c?.Invoke(this); } catch (Exception e) { Debug.LogException(e); }
         }
         internal static AsyncOperation Done() { var op = new AsyncOperation(); op.m_progress = 1f; op.m_isDone = true; return op; }
     }
@@ -71,24 +62,15 @@ namespace UnityEngine
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single = 0, Additive = 1 }
-    public enum UnloadSceneOptions { None = 0, UnloadAllEmbeddedSceneObjects = 1 }
 
     public struct Scene : IEquatable<Scene>
     {
         readonly int m_Handle;
         internal Scene(SceneData d) { m_Handle = d?.handle ?? 0; }
         internal SceneData Data => m_Handle == 0 ? null : SceneData.ByHandle(m_Handle);
-        public int handle => m_Handle;
         public string name => Data?.name;
-        public string path => Data == null ? null : "Assets/Scenes/" + Data.name + ".unity";
-        public int buildIndex => Data?.buildIndex ?? -1;
         public bool isLoaded => Data != null && Data.isLoaded;
-        public int rootCount => Data?.roots.Count ?? 0;
-        public bool IsValid() => Data != null;
         public GameObject[] GetRootGameObjects() => Data?.roots.Where(g => !g.m_destroyed).ToArray() ?? new GameObject[0];
-        public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
-        public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
-        public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
         public bool Equals(Scene o) => m_Handle == o.m_Handle;
         public override bool Equals(object o) => o is Scene s && Equals(s);
         public override int GetHashCode() => m_Handle;
@@ -97,63 +79,25 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         class PendingLoad { public string name; public LoadSceneMode mode; public AsyncOperation op; public bool isAsync; }
-        class PendingUnload { public SceneData scene; public AsyncOperation op; }
         static readonly List<PendingLoad> s_pending = new List<PendingLoad>();
-        static readonly List<PendingUnload> s_unloads = new List<PendingUnload>();
 
         public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;
         public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount => SceneData.Loaded.Count;
-        public static int sceneCountInBuildSettings => Math.Max(1, SceneData.Loaded.Count);
         public static Scene GetActiveScene() => new Scene(SceneData.Active);
-        public static bool SetActiveScene(Scene scene)
-        {
-            var d = scene.Data;
-            if (d == null || !SceneData.Loaded.Contains(d)) return false;
-            var old = SceneData.Active; SceneData.Active = d;
-            if (old != d) Raise(() => activeSceneChanged?.Invoke(new Scene(old), new Scene(d)));
-            return true;
-        }
-        public static Scene GetSceneAt(int index) => new Scene(SceneData.Loaded[index]);
         public static Scene GetSceneByName(string name) => new Scene(SceneData.Loaded.FirstOrDefault(s => s.name == name));
-        public static Scene GetSceneByBuildIndex(int buildIndex) => new Scene(SceneData.Loaded.FirstOrDefault(s => s.buildIndex == buildIndex));
-        public static Scene CreateScene(string sceneName)
-        {
-            var d = new SceneData { name = sceneName, buildIndex = -1 };
-            SceneData.s_all.Add(d); SceneData.Loaded.Add(d);
-            return new Scene(d);
-        }
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go == null || scene.Data == null || go.transform.parent != null) return;
-            go.MoveToScene(scene.Data);
-        }
 
         /// <summary>Takes effect at the start of the next frame.</summary>
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(SceneData.NameOf(sceneBuildIndex) ?? ("Scene" + sceneBuildIndex), mode);
         public static void LoadScene(string sceneName, LoadSceneMode mode)
             => s_pending.Add(new PendingLoad { name = sceneName, mode = mode, op = new AsyncOperation() });
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(SceneData.NameOf(sceneBuildIndex) ?? ("Scene" + sceneBuildIndex), mode);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var p = new PendingLoad { name = sceneName, mode = mode, op = new AsyncOperation(), isAsync = true };
             s_pending.Add(p);
             return p.op;
-        }
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            var d = scene.Data;
-            if (d == null || !SceneData.Loaded.Contains(d)) { Debug.LogError("Scene to unload is invalid"); return null; }
-            var u = new PendingUnload { scene = d, op = new AsyncOperation() };
-            s_unloads.Add(u);
-            return u.op;
         }
 
         static void Raise(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
@@ -161,12 +105,6 @@ namespace UnityEngine.SceneManagement
         /// <summary>Called by the frame loop at the start of each frame.</summary>
         internal static void ProcessPending()
         {
-            foreach (var u in s_unloads.ToArray())
-            {
-                s_unloads.Remove(u);
-                Unload(u.scene);
-                u.op.Complete();
-            }
             foreach (var p in s_pending.ToArray())
             {
                 if (p.isAsync)
@@ -181,15 +119,6 @@ namespace UnityEngine.SceneManagement
                 Load(p.name, p.mode);
                 p.op.Complete();
             }
-        }
-
-        static void Unload(SceneData d)
-        {
-            foreach (var r in d.roots.ToArray()) Engine.DestroyNow(r);
-            d.isLoaded = false;
-            SceneData.Loaded.Remove(d);
-            if (SceneData.Active == d && SceneData.Loaded.Count > 0) SetActiveScene(new Scene(SceneData.Loaded[0]));
-            Raise(() => sceneUnloaded?.Invoke(new Scene(d)));
         }
 
         static void Load(string name, LoadSceneMode mode)
