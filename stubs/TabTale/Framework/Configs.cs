@@ -94,9 +94,6 @@ namespace TabTale
 
 	static class ConfigCopy
 	{
-		internal static List<GameElementData> Elements(List<GameElementData> list) { return list == null ? new List<GameElementData>() : list.Clone(); }
-		internal static List<GenericPropertyData> Properties(List<GenericPropertyData> list) { return list == null ? new List<GenericPropertyData>() : list.Clone(); }
-		internal static List<AssetData> Assets(List<AssetData> list) { return list == null ? new List<AssetData>() : list.Clone(); }
 		internal static string Join<T>(IEnumerable<T> items) { return items == null ? "[]" : "[" + string.Join(", ", items) + "]"; }
 	}
 
@@ -188,10 +185,10 @@ namespace TabTale
 		public IConfigData Clone()
 		{
 			var c = (ItemConfigData)MemberwiseClone();
-			c.costs = ConfigCopy.Elements(costs);
-			c.restrictions = ConfigCopy.Elements(restrictions);
-			c.properties = ConfigCopy.Properties(properties);
-			c.assets = ConfigCopy.Assets(assets);
+			c.costs = costs.Clone();
+			c.restrictions = restrictions.Clone();
+			c.properties = properties.Clone();
+			c.assets = assets.Clone();
 			return c;
 		}
 	}
@@ -240,8 +237,8 @@ namespace TabTale
 		{
 			var c = (ItemGroupConfigData)MemberwiseClone();
 			c.items = items == null ? new List<string>() : new List<string>(items);
-			c.properties = ConfigCopy.Properties(properties);
-			c.assets = ConfigCopy.Assets(assets);
+			c.properties = properties.Clone();
+			c.assets = assets.Clone();
 			return c;
 		}
 	}
@@ -264,7 +261,7 @@ namespace TabTale
 		public IConfigData Clone()
 		{
 			var c = (RewardItemConfigData)MemberwiseClone();
-			c.rewards = ConfigCopy.Elements(rewards);
+			c.rewards = rewards.Clone();
 			return c;
 		}
 	}
@@ -301,8 +298,8 @@ namespace TabTale
 		public IConfigData Clone()
 		{
 			var c = (CollectibleConfigData)MemberwiseClone();
-			c.properties = ConfigCopy.Properties(properties);
-			c.assets = ConfigCopy.Assets(assets);
+			c.properties = properties.Clone();
+			c.assets = assets.Clone();
 			return c;
 		}
 	}
@@ -386,7 +383,7 @@ namespace TabTale
 		public IConfigData Clone()
 		{
 			var c = (AchievementConfigData)MemberwiseClone();
-			c.rewards = ConfigCopy.Elements(rewards);
+			c.rewards = rewards.Clone();
 			return c;
 		}
 	}
