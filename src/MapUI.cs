@@ -2241,9 +2241,9 @@ public class MapUI : GameView
             Debug.Log("<<<++ MapUI Try CheckRestorePurchases for Android PurchasesRestored = " + PlayerPrefs.GetInt("PurchasesRestored", 0));
             if (networkCheck.HasInternetConnection() && PlayerPrefs.GetInt("PurchasesRestored", 0) == 0)
             {
-                billingService.purchasesRestoredSignal.AddListener(RestorePurchaseComplete);
                 billingService.RestorePurchases();
                 DevDebug.LogDralara("+++ MapUI CheckRestorePurchases RestorePurchases and susc on RestorePurchaseComplete");
+                billingService.purchasesRestoredSignal.AddListener(RestorePurchaseComplete);
             }
         }
     }

@@ -693,9 +693,9 @@ public class UIMap : GameView
 			DevDebug.LogDralara("+++ UIMap Try CheckRestorePurchases for Android PurchasesRestored = " + PlayerPrefs.GetInt( "PurchasesRestored", 0));
 			if ( networkCheck.HasInternetConnection() && PlayerPrefs.GetInt( "PurchasesRestored", 0) == 0)
 			{
-				billingService.purchasesRestoredSignal.AddListener(RestorePurchaseComplete);
 				billingService.RestorePurchases();
 				DevDebug.LogDralara("+++ UIMap CheckRestorePurchases RestorePurchases and susc on RestorePurchaseComplete ");
+				billingService.purchasesRestoredSignal.AddListener(RestorePurchaseComplete);
 			}
 		}
 	}

@@ -30,9 +30,8 @@ public class LivesTests
 		Application.LogCallback log = (message, stack, type) => { if (message.StartsWith("Request gift")) sent.Add(message); };
 		Application.logMessageReceived += log;
 
-		context.Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/MessagePopup", IModalMaskType.Masked));
+		MapScene(context).OnClickHandlerMessage();
 		var messages = Object.FindObjectOfType<MessagesListView>();
-		messages.ShowMessages();
 		var rows = messages.parentMessages.GetComponentsInChildren<MessageAndPrizeItem>();
 		Assert.Equal(new[] { "Ann sent you a life!", "Ann asks you to send a life!" }, rows.Select(r => r.messageText.text));
 
@@ -44,6 +43,12 @@ public class LivesTests
 		Assert.Single(sent);
 		Assert.All(context.Get<RequestStateModel>().GetAllSharedState(), r => Assert.Equal(RequestStatus.Claimed, r.status));
 		Assert.Empty(messages.parentMessages.GetComponentsInChildren<MessageAndPrizeItem>());
+		Assert.NotNull(Popup("MessagePopup"));
+
+		messages.GetComponent<ModalPopupMessage>().OnClickHandlerClose();
+		messages.GetComponent<MapUIAnimEvents>().AnimEventMessagesPopupAnimationOutFinished();
+		World.Run(0.1f);
+		Assert.Null(Popup("MessagePopup"));
 	}
 
 	static GameObject Child(GameObject parent, string name)
@@ -119,19 +124,24 @@ public class LivesTests
 		var context = ShopTests.Boot();
 		var map = MapScene(context);
 		var energy = context.Get<EnergySystemService>();
-		var modals = context.Get<IModalityManager>();
 
 		map.OnClickHandlerDebugSpendHeart();
 		Assert.Equal(energy.MaxEnergy - 1, energy.Energy);
 		map.OnClickHandlerEnergy();
-		Assert.NotNull(Popup("GetMoreLivesPopup"));
-		modals.CloseAll();
+		var more = Popup("GetMoreLivesPopup");
+		more.GetComponent<ModalPopupGetMoreLives>().OnClickHandlerClose();
+		more.GetComponent<MapUIAnimEvents>().AnimEventGetMoreLivesAnimationOutFinished();
+		World.Run(0.1f);
+		Assert.Null(Popup("GetMoreLivesPopup"));
 		for (int i = 1; i < energy.MaxEnergy; i++) map.OnClickHandlerDebugSpendHeart();
 		map.OnClickHandlerEnergy();
 		World.Run(0.1f);
-		Assert.NotNull(Popup("OutOfLivesPopup"));
-		Assert.Null(Popup("GetMoreLivesPopup"));
-		modals.CloseAll();
+		var outOfLives = Popup("OutOfLivesPopup");
+		Assert.True(context.Get<IBackButtonService>().HandleBackButtonPress());
+		Assert.True(outOfLives.GetComponent<Animator>().GetBool("AnimationOut"));
+		outOfLives.GetComponent<MapUIAnimEvents>().AnimEventOutOfLivesAnimationOutFinished();
+		World.Run(0.1f);
+		Assert.Null(Popup("OutOfLivesPopup"));
 
 		Focus(map, false);
 		context.Get<EnergyStateModel>().Set(0, System.DateTime.UtcNow.AddSeconds(-energy.MaxEnergy * energy.EnergyChargeSeconds));

@@ -96,6 +96,7 @@ public class SettingsTutorialsAndToolsTests
 		context.Get<NetworkCheck>().Online = true;
 
 		Popup<ModalPopupSettings>().OnClickHandlerRestorePurchase();
+		World.Run(0.1f);
 
 		Assert.Equal(1, PlayerPrefs.GetInt("PurchasesRestored"));
 		Assert.True(ModalPopupShop.refreshAfterPurchasesRestored);

@@ -1,10 +1,11 @@
 // Stand-in for the billing plug-in and app store: there is no store, so nothing is paid. A purchase
-// fails as cancelled, a restore finds nothing (purchasesRestoredSignal with false), the price shown
-// is the one iap_config lists (else an empty string; amounts 0). Only a test may set
-// BillingService.Paid: then a purchase answers PURCHASE and dispatches PurchasedIAPSignal with the
-// result. Nothing in the program sets it.
+// fails as cancelled, a restore finds nothing (purchasesRestoredSignal with false, a frame later, as a
+// store answers), the price shown is the one iap_config lists (else an empty string; amounts 0). Only
+// a test may set BillingService.Paid: then a purchase answers PURCHASE and dispatches
+// PurchasedIAPSignal with the result. Nothing in the program sets it.
 using RSG;
 using strange.extensions.signal.impl;
+using UniRx;
 using UnityEngine;
 
 namespace TabTale
@@ -50,7 +51,7 @@ namespace TabTale
 		public void RestorePurchases()
 		{
 			Debug.Log("Restore purchases: no store, nothing restored");
-			purchasesRestoredSignal.Dispatch(false);
+			Observable.Timer(System.TimeSpan.Zero).Subscribe(_ => purchasesRestoredSignal.Dispatch(false));
 		}
 
 		/// <summary>Buys the IAP of that config id; the result names the product by the id the store knows it by.</summary>

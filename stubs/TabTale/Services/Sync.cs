@@ -1,6 +1,6 @@
-// Stand-in for the cloud save sync: there is no server, so there is nothing to sync. A sync
-// dispatches ModelSyncStartSignal then ModelSyncCompletedSignal at once with nothing changed; as no
-// server ever answers, IsTimeOut() is true.
+// Stand-in for the cloud save sync: there is no server, so there is nothing to sync. ModelSyncStartSignal
+// and ModelSyncCompletedSignal tell of progress brought down from the cloud; as nothing comes down, a
+// sync dispatches neither; as no server ever answers, IsTimeOut() is true.
 using strange.extensions.signal.impl;
 using UnityEngine;
 
@@ -17,14 +17,9 @@ namespace TabTale
 
 	public class ModelSyncService : ISyncService
 	{
-		[Inject] public ModelSyncStartSignal startSignal { get; set; }
-		[Inject] public ModelSyncCompletedSignal completedSignal { get; set; }
-
 		public void SyncData()
 		{
 			Debug.Log("Model sync: no server, nothing changed");
-			startSignal.Dispatch();
-			completedSignal.Dispatch();
 		}
 
 		/// <summary>Whether the last sync got no answer from the server: always.</summary>
