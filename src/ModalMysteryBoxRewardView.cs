@@ -226,7 +226,7 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
 		transactionItemRewardList.Clear ();
 
 		if (data.rewards [0].type == GameElementType.Item) {
-			rewardItem = itemConfigModel.GetItem(data.rewardItemId);
+			rewardItem = itemConfigModel.GetItem(key);
 
 			// Token rewards are told apart only by "Token" in the reward item id.
 			if (rewardItem != null && data.rewardItemId.Contains("Token")) {
@@ -238,10 +238,10 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
 
 				tmpAD = itemConfigModel.GetAsset (data.rewardItemId, "itemIconImage");
 				// Any type key other than "SOFT" is shown as hard currency.
-				imageId = (itemConfigModel.GetItemTypeKey (data.rewardItemId) != "SOFT") ? "hard_currency_mystery_box" : "soft_currency_mystery_box";
+				imageId = (itemConfigModel.GetItemTypeKey (key) != "SOFT") ? "hard_currency_mystery_box" : "soft_currency_mystery_box";
 				itemServices.SetImageOnItemHolder (rewardIconHolder, imageId);
 				rewardIconHolder.transform.FindChild(imageId).GetComponent<RectTransform>().SetSize(new Vector2(666f,666f));
-				prizeAmount.text = data.rewards [0].value + ((itemConfigModel.GetItemTypeKey (data.rewardItemId) != "SOFT") ? " CASH! " : " COINS! ");
+				prizeAmount.text = data.rewards [0].value + ((itemConfigModel.GetItemTypeKey (key) != "SOFT") ? " CASH! " : " COINS! ");
 			}
 			
 			

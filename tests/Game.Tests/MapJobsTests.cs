@@ -415,7 +415,7 @@ public class MapJobsTests
 	public void BuyingAllDoorsUnlocksEveryDoorOfTheCorridor()
 	{
 		var context = Started();
-		context.Get<CurrencyStateModel>().IncreaseCurrency(Currency.HARD, 200);
+		((BillingService)context.Get<IBillingService>()).Paid = true;
 		UnlockDoor(context, "CorridorDoor_MirrorMall").OnClickHandlerBuyAll();
 		var doors = context.Get<ItemGroupConfigModel>().GetConfig("CorridorDoors").items;
 		Assert.All(doors, door => Assert.True(context.Get<MapStateModel>().DoorIsUnlocked(door)));

@@ -46,10 +46,10 @@ public class MysteryBoxTests
 		World.Run(8.5f);
 		Assert.Equal(0, inventory.GetQuantity("MysteryBox"));
 		Assert.Equal(1, inventory.GetQuantity("MysteryBoxPremium"));
-		Assert.NotEqual(balance, (coins.GetCurrencyAmount(Currency.SOFT), coins.GetCurrencyAmount(Currency.HARD), inventory.GetQuantity("SummonTom")));
+		var (soft, hard, tokens) = (coins.GetCurrencyAmount(Currency.SOFT) - balance.Item1, coins.GetCurrencyAmount(Currency.HARD) - balance.Item2, inventory.GetQuantity("SummonTom") - balance.Item3);
 		var view = Object.FindObjectOfType<ModalMysteryBoxRewardView>();
 		Assert.True(view.normalBox.activeSelf);
-		Assert.NotEmpty(GoThrough(view));
+		Assert.Equal(soft > 0 ? soft + " COINS! " : hard > 0 ? hard + " CASH! " : tokens + " TOKEN!", GoThrough(view));
 
 		Object.FindObjectOfType<LevelUIAnimEvents>().AnimEventMysteryBoxRewardViewAnimationOutFinished();
 		World.Run(0.1f);

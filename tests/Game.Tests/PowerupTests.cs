@@ -72,7 +72,7 @@ public class PowerupRuleTests
 		LevelScene.StartGameplay();
 		var game = Game.game;
 		var patron = LevelScene.WalkToPatron(0);
-		var power = game.powerupManager.powers.Single();
+		var power = game.powerupManager.powers.Single(p => p.powerType.ToString() == name.ToUpperInvariant());
 		var caught = false;
 		context.Get<Caught>().AddListener(() => caught = true);
 		float timeLeft = game.levelTimeLeft;

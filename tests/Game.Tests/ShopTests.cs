@@ -79,6 +79,7 @@ public class ShopTests
 		var shop = (ShopWindow)gui.GetWindowController("Shop");
 		var coins = shop.GetComponentsInChildren<CoinItemController>(true).First(i => i.Title.text == "BagOfCoins");
 		var pack = shop.GetComponentsInChildren<SpecialItemSimplePack>(true).Single();
+		var box = shop.GetComponentsInChildren<SpecialItemSingle>(true).Single(i => i.Title.text == "Mystery box");
 		Assert.True(coins.GetComponentInChildren<UnityEngine.UI.Button>(true).interactable);
 		var currency = context.Get<CurrencyStateModel>();
 		var inventory = context.Get<InventoryStateModel>();
@@ -86,17 +87,22 @@ public class ShopTests
 
 		coins.OnPurchaseButtonClicked();
 		pack.OnPurchaseButtonClicked();
+		box.OnPurchaseButtonClicked();
 		World.Run(3);
 		Assert.Equal(soft, currency.GetCurrencyAmount(Currency.SOFT));
 		Assert.Equal(0, inventory.GetQuantity("SummonTom"));
+		Assert.Equal(0, inventory.GetQuantity("MysteryBox"));
 
 		((BillingService)context.Get<IBillingService>()).Paid = true;
 		coins.OnPurchaseButtonClicked();
 		World.Run(3);
 		pack.OnPurchaseButtonClicked();
 		World.Run(3);
+		box.OnPurchaseButtonClicked();
+		World.Run(3);
 		Assert.Equal(soft + 5000, currency.GetCurrencyAmount(Currency.SOFT));
 		Assert.Equal(3, inventory.GetQuantity("SummonTom"));
+		Assert.Equal(1, inventory.GetQuantity("MysteryBox"));
 	}
 
 	[Fact]
@@ -107,7 +113,6 @@ public class ShopTests
 		var inventory = context.Get<InventoryStateModel>();
 		var currency = context.Get<CurrencyStateModel>();
 		map.AddToUnlocked("Odie");
-		map.AddToUnlocked("Invisibility");
 		for (int level = 1; level <= 5; level++) inventory.IncreaseQuantity("Invisibility_" + level, 1);
 		currency.DecreaseCurrency(Currency.SOFT, 250);
 		var gui = context.Get<IGUIManager>();
@@ -127,6 +132,18 @@ public class ShopTests
 		Assert.Equal("Coins", shop.CurrentTab.Id);
 		Assert.False(inventory.HasItem("Odie_1"));
 		Assert.Equal(50, currency.GetCurrencyAmount(Currency.SOFT));
+	}
+
+	[Fact]
+	public void AFreshStartHasInvisibilityUnlockedSoTheModalShopSellsItAndStartsItsUpgradeTutorial()
+	{
+		var context = Boot();
+		CostumeTests.MapImages();
+		CostumeTests.OpenCostumes(context).OnClickHandlerSoftCurrencyPlus();
+		World.Run(0.5f);
+		var shop = Object.FindObjectOfType<ModalPopupShop>();
+		Assert.True(shop.GetComponentsInChildren<ShopListItem>(true).Single(i => i.itemGroupConfigData.id == "Invisibility").buyButton.interactable);
+		Assert.False(shop.closeButton.interactable);
 	}
 
 	[Fact]
@@ -162,7 +179,6 @@ public class ShopTests
 		var currency = context.Get<CurrencyStateModel>();
 		map.AddToUnlocked("Odie");
 		map.AddToUnlocked("SummonTom");
-		currency.IncreaseCurrency(Currency.HARD, 140);
 		bool tutorialBought = false;
 		context.Get<MysteryBoxTutorialBought>().AddListener(() => tutorialBought = true);
 
@@ -170,13 +186,24 @@ public class ShopTests
 		World.Run(0.2f);
 		var shop = Object.FindObjectOfType<ModalPopupShop>();
 		int soft = currency.GetCurrencyAmount(Currency.SOFT);
+		UnityEngine.UI.Button Row(string row) => shop.GetComponentsInChildren<ShopListItem>(true).Single(i => i.itemGroupConfigData.id == row).buyButton;
 		void Buy(string row)
 		{
-			var button = shop.GetComponentsInChildren<ShopListItem>(true).Single(i => i.itemGroupConfigData.id == row).buyButton;
-			Assert.True(button.interactable);
-			button.onClick.Invoke();
+			Assert.True(Row(row).interactable);
+			Row(row).onClick.Invoke();
 		}
+		Assert.False(Row("MaxOutHearts").interactable);
 
+		Buy("CorridorDoors");
+		World.Run(0.2f);
+		var notice = Object.FindObjectOfType<ModalBuyNotificationPopup>();
+		notice.OnClickHandlerOkButton();
+		notice.GetComponent<MapUIAnimEvents>().AnimEventShopNotificationAnimationOutFinished();
+		World.Run(0.1f);
+		Assert.Null(Object.FindObjectOfType<ModalBuyNotificationPopup>());
+		Assert.False(inventory.HasItem("CorridorDoor_MirrorMall"));
+
+		((BillingService)context.Get<IBillingService>()).Paid = true;
 		Buy("Odie");
 		Buy("SummonTom");
 		Buy("CorridorDoors");
@@ -186,10 +213,10 @@ public class ShopTests
 		Assert.Equal(1, inventory.GetQuantity("SummonTom"));
 		Assert.Equal(soft - 100 - 150, currency.GetCurrencyAmount(Currency.SOFT));
 		Assert.True(inventory.HasItem("CorridorDoor_MirrorMall"));
-		Assert.Equal(0, currency.GetCurrencyAmount(Currency.HARD));
 
 		Buy("MysteryBoxTutorial");
 		World.Run(0.1f);
+		Assert.Equal(soft - 100 - 150 - 300, currency.GetCurrencyAmount(Currency.SOFT));
 		Assert.True(tutorialBought);
 		Assert.True(map.IsMysteryBoxTutorialShown());
 		Assert.DoesNotContain(shop.GetComponentsInChildren<ShopListItem>(true), i => i.itemGroupConfigData.id == "MysteryBoxTutorial");
