@@ -37,7 +37,7 @@ var ageGate = UI("UnderAgeScreen", canvas);
 ageGate.SetActive(false);
 ageGate.AddComponent<ModalUnderAgeScreenPopup>();
 loader.underAgeScreen = ageGate;
-loader.tapToPlayButton.onClick.AddListener(() => loader.OnClickHandlerLoadLevel("Corridor"));
+loader.tapToPlayButton.onClick.AddListener(() => loader.OnClickHandlerLoadLevel("CorridorCT5"));
 canvas.AddComponent<TapToPlayController>();
 
 var kickOff = new GameObject("KickOff").AddComponent<KickOff>();

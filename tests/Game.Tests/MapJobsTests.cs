@@ -40,8 +40,8 @@ public class MapJobsTests
 		Assert.False(loader.loadingBar.activeSelf);
 		Assert.True(loader.tapToPlayButton.gameObject.activeSelf);
 
-		loader.OnClickHandlerLoadLevel("Corridor");
-		Assert.Equal("Corridor", RunUntilScene("Corridor"));
+		loader.OnClickHandlerLoadLevel("CorridorCT5");
+		Assert.Equal("CorridorCT5", RunUntilScene("CorridorCT5"));
 	}
 
 	[Fact]
@@ -49,14 +49,14 @@ public class MapJobsTests
 	{
 		var context = Started();
 		PlayerPrefs.SetInt("FirstTimeStart", 1);
-		TapToPlay().OnClickHandlerLoadLevel("Corridor");
+		TapToPlay().OnClickHandlerLoadLevel("CorridorCT5");
 		Assert.Equal("Game", RunUntilScene("Game"));
 		Assert.Equal("1", context.Get<MatchStateModel>().GetLevel());
 		Assert.Equal(1, LevelLoader.doorConfigData.index);
 
 		Stars(context, "1", 2);
 		context.Get<MapStateModel>().AddToUnlockedDoors("CorridorDoor_CelebAward");
-		TapToPlay().OnClickHandlerLoadLevel("Corridor");
+		TapToPlay().OnClickHandlerLoadLevel("CorridorCT5");
 		Assert.Equal("Map", RunUntilScene("Map"));
 		Assert.True(SceneManager.GetSceneByName("MapUI").isLoaded);
 		Assert.Equal("CorridorDoor_CelebAward", LevelLoader.doorConfigData.id);
@@ -74,7 +74,7 @@ public class MapJobsTests
 		LevelLoader.Loader.PlayIntroVideo();
 
 		Assert.True(context.Get<MapStateModel>().IntroVideoIsDisplayed());
-		Assert.Equal("Corridor", RunUntilScene("Corridor"));
+		Assert.Equal("CorridorCT5", RunUntilScene("CorridorCT5"));
 		Assert.Equal(1, loads);
 	}
 
@@ -310,10 +310,14 @@ public class MapJobsTests
 	public void OnTheFirstVisitTheCorridorAsksForTheHeroThenRidesToTheFirstDoor()
 	{
 		var context = Started();
-		var corridor = Corridor();
+		CorridorController corridor = null;
+		UnityEngine.Events.UnityAction<Scene, LoadSceneMode> build = (scene, mode) => { if (scene.name == "CorridorCT5") corridor = Corridor(); };
 		bool tutorial = false;
 		context.Get<TutorialClickOnFirstDoorInCorridorStart>().AddListener(() => tutorial = true);
-		context.Get<LastAdditiveSceneLoaded>().Dispatch();
+		SceneManager.sceneLoaded += build;
+		try { TapToPlay().OnClickHandlerLoadLevel("CorridorCT5"); RunUntilScene("CorridorCT5"); }
+		finally { SceneManager.sceneLoaded -= build; }
+		Assert.True(SceneManager.GetSceneByName("UIMap").isLoaded);
 		Assert.Equal(50, corridor.Camera.transform.position.x);
 		World.Run(1.1f);
 
@@ -391,7 +395,7 @@ public class MapJobsTests
 		Assert.Equal(10, context.Get<CurrencyStateModel>().GetCurrencyAmount(Currency.HARD));
 		Assert.False(context.Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_FashionWeek"));
 		Assert.False(context.Get<InventoryStateModel>().HasItem("CorridorDoor_FashionWeek"));
-		Assert.Equal("Corridor", RunUntilScene("Corridor"));
+		Assert.Equal("CorridorCT5", RunUntilScene("CorridorCT5"));
 	}
 
 	[Fact]
@@ -449,6 +453,43 @@ public class MapJobsTests
 			// The pin's arrival opens the current level's pre-level popup.
 			Assert.True(Object.FindObjectOfType<ModalPopupPreLevel>().gameObject.activeInHierarchy);
 		}
+	}
+
+	[Fact]
+	public void OnTheDaysFirstVisitTheMapShowsItsDailyRewardAndThePinWaitsUntilThePopupCloses()
+	{
+		var context = Started();
+		new GameObject("LoadingDefinitions").AddComponent<LoadingDefinitions>();
+		Stars(context, "1", 1);
+		var currency = context.Get<CurrencyStateModel>();
+		int coins = currency.GetCurrencyAmount(Currency.SOFT);
+		var map = MapScene(context, "CorridorDoor_BarberShop");
+		var home = map.hudButtons.Single(b => b.enumValue == UIMap.UIMapButtons.HOME_GO_TO_CORRIDOR).button.gameObject;
+		World.Run(3);
+		var reward = Object.FindObjectOfType<ModalPopupDailyReward>();
+		Assert.Equal(new[] { "DAY 1", "x50 SOFT" }, new[] { reward.dayText.text, reward.rewardText.text });
+		Assert.Equal(coins + 50, currency.GetCurrencyAmount(Currency.SOFT));
+		Assert.Equal(Stations(map)[0].transform.position.y + 0.2f, map.mapPinPointer.transform.position.y, 2);
+		Assert.False(home.activeSelf);
+		Assert.Null(Object.FindObjectOfType<ModalPopupPreLevel>());
+
+		// The back button plays the out animation, whose event closes the popup and lets the pin go on.
+		Assert.True(context.Get<IBackButtonService>().HandleBackButtonPress());
+		Assert.True(reward.GetComponent<Animator>().GetBool("AnimationOut"));
+		reward.GetComponent<MapUIAnimEvents>().AnimEventDailyRewardAnimationOutFinished();
+		World.Run(1.5f);
+		Assert.Null(Object.FindObjectOfType<ModalPopupDailyReward>());
+		Assert.Equal(Stations(map)[1].transform.position.y + 0.2f, map.mapPinPointer.transform.position.y, 2);
+		Assert.True(home.activeSelf);
+		Assert.True(Object.FindObjectOfType<ModalPopupPreLevel>().gameObject.activeInHierarchy);
+
+		// The next visit the same day gives nothing more.
+		LevelLoader.LoadMap();
+		RunUntilScene("Map");
+		MapScene(context, "CorridorDoor_BarberShop");
+		World.Run(1);
+		Assert.Null(Object.FindObjectOfType<ModalPopupDailyReward>());
+		Assert.Equal(coins + 50, currency.GetCurrencyAmount(Currency.SOFT));
 	}
 
 	// ---- 8. Pre-level popup and starting a level ----

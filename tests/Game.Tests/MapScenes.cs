@@ -87,13 +87,13 @@ public static class MapScenes
 		ui.Middle = UI("Middle", sign);
 		foreach (var number in new[] { ui.GreenStationNumber, ui.RedStationNumber }) UI<Text>("Digit", number);
 		ui.IndexLabels = Enumerable.Range(0, 6).Select(i => new StationStruct { StationName = "Station " + i, FromLevel = i * 20 + 1, ToLevel = i * 20 + 20 }).ToArray();
-		World.Run(0.1f);
 		return corridor;
 	}
 
-	/// <summary>A tap on a station's door: the door the engine's raycast resolves from the station's collider.</summary>
+	/// <summary>A tap on a station's door once the corridor has started: the door the engine's raycast resolves from the station's collider.</summary>
 	public static void TapDoor(CorridorController corridor, int station)
 	{
+		World.Run(0.1f);
 		var doors = Get<Dictionary<Transform, ItemConfigData>>(corridor, "_stations");
 		Set(corridor, "_currentDoorConfigData", doors[corridor.StationsPositions[station].transform]);
 		corridor.ClickOnDoor();
@@ -131,15 +131,28 @@ public static class MapScenes
 		return station;
 	}
 
+	/// <summary>The map of a door (MapScene) with the day's reward popup, when it shows, closed as a player closes it.</summary>
+	public static MapUI Map(GameContext context, string door, params int[] gatesAfter)
+	{
+		var map = MapScene(context, door, gatesAfter);
+		// Closed from its button, then its out animation's event; the pin then goes on.
+		var reward = Object.FindObjectOfType<ModalPopupDailyReward>();
+		if (reward != null)
+		{
+			reward.OnClickHandlerClose();
+			reward.GetComponent<MapUIAnimEvents>().AnimEventDailyRewardAnimationOutFinished();
+			World.Run(1.1f);
+		}
+		return map;
+	}
+
 	/// <summary>
 	/// The map of a door as its two scenes hold it: the map UI with its HUD, pin and tutorial UI, and
 	/// the door's two hills of ten stations (a gate station after the given level numbers of a hill).
 	/// </summary>
-	public static MapUI Map(GameContext context, string door, params int[] gatesAfter)
+	public static MapUI MapScene(GameContext context, string door, params int[] gatesAfter)
 	{
 		LevelLoader.doorConfigData = context.Get<ItemConfigModel>().GetItem(door);
-		// Today's daily reward is taken, so the pin does not wait for its popup.
-		context.Get<DailyRewardStateModel>().SetReward(DateTime.Now.ToString("yyyy-MM-dd"), 1);
 		var assets = new GameObject("Assets");
 		assets.SetActive(false);
 		var hills = new List<GameObject>();

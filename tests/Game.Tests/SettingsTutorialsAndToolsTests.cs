@@ -226,7 +226,7 @@ public class SettingsTutorialsAndToolsTests
 		Assert.True(context.Get<IBackButtonService>().HandleBackButtonPress());
 		Assert.False(map.HandleBackButtonPress());
 		World.Run(5);
-		Assert.Equal("Corridor", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal("CorridorCT5", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 
 		var level = new GameObject("BackHandler").AddComponent<LevelNativeBackHandler>();
 		Level("1");
