@@ -101,7 +101,9 @@ public class CostumeTests
 		World.Run(0.1f);
 		Assert.False(inventory.HasItem("CostumeTaffyStar"));
 		Assert.Equal(300, context.Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
-		context.Get<BuyNotificationPopupAnimationOutFinished>().Dispatch(BuyItemResultCode.InsufficientCurrency, "SOFT");
+		var notice = Object.FindObjectOfType<ModalBuyNotificationPopup>();
+		notice.OnClickHandlerOkButton();
+		notice.GetComponent<MapUIAnimEvents>().AnimEventShopNotificationAnimationOutFinished();
 		World.Run(1);
 		var shop = (ShopWindow)context.Get<IGUIManager>().GetWindowController("Shop");
 		Assert.True(shop.Active);

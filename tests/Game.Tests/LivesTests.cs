@@ -149,7 +149,7 @@ public class LivesTests
 		Assert.True(energy.IsEnergyFull);
 		Assert.NotNull(Popup("NotificationMaxEnergyPopup"));
 		World.Run(0.1f);
-		context.Get<EnergyRestoredPopupAnimationOutFinished>().Dispatch();
+		Popup("NotificationMaxEnergyPopup").GetComponent<MapUIAnimEvents>().AnimEventEnergyRestoredNotificationAnimationOutFinished();
 		World.Run(0.1f);
 		Assert.Null(Popup("NotificationMaxEnergyPopup"));
 	}

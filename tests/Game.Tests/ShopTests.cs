@@ -51,21 +51,20 @@ public class ShopTests
 	public void UpgradingAPowerUpRaisesItsLevelAndChargesTheCoins()
 	{
 		var context = Boot();
-		context.Get<MapStateModel>().AddToUnlocked("Odie");
 		var gui = context.Get<IGUIManager>();
 		gui.ShowWindow("Shop");
 		World.Run(1);
 		var shop = (ShopWindow)gui.GetWindowController("Shop");
-		var odie = shop.GetComponentsInChildren<UpgradeItemController>().First(i => i.Title.text == "Odie level 1");
+		var invisibility = shop.GetComponentsInChildren<UpgradeItemController>().First(i => i.Title.text == "Invisibility level 1");
 		var currency = context.Get<CurrencyStateModel>();
 		int coins = currency.GetCurrencyAmount(Currency.SOFT);
 
-		odie.OnPurchaseButtonClicked();
+		invisibility.OnPurchaseButtonClicked();
 		World.Run(1);
 
-		Assert.True(context.Get<InventoryStateModel>().HasItem("Odie_1"));
+		Assert.True(context.Get<InventoryStateModel>().HasItem("Invisibility_1"));
 		Assert.Equal(coins - 100, currency.GetCurrencyAmount(Currency.SOFT));
-		Assert.Equal("Odie level 2", odie.Title.text);
+		Assert.Equal("Invisibility level 2", invisibility.Title.text);
 	}
 
 	[Fact]
@@ -109,11 +108,8 @@ public class ShopTests
 	public void AnUpgradeNeedsItsUnlockEnoughCoinsAndALevelLeft()
 	{
 		var context = Boot();
-		var map = context.Get<MapStateModel>();
 		var inventory = context.Get<InventoryStateModel>();
 		var currency = context.Get<CurrencyStateModel>();
-		map.AddToUnlocked("Odie");
-		for (int level = 1; level <= 5; level++) inventory.IncreaseQuantity("Invisibility_" + level, 1);
 		currency.DecreaseCurrency(Currency.SOFT, 250);
 		var gui = context.Get<IGUIManager>();
 		gui.ShowWindow("Shop");
@@ -123,15 +119,18 @@ public class ShopTests
 		UnityEngine.UI.Text Price(string title) => rows.First(r => r.Title.text.StartsWith(title)).Price;
 
 		Assert.Equal("Level 6", Price("Pookie").text);
-		Assert.Equal("Max Level", Price("Invisibility").text);
-		Assert.False(Price("Invisibility").GetComponentInParent<UnityEngine.UI.Button>().interactable);
-		Assert.Equal("100", Price("Odie").text);
+		Assert.Equal("100", Price("Invisibility").text);
 
-		rows.First(r => r.Title.text.StartsWith("Odie")).OnPurchaseButtonClicked();
+		rows.First(r => r.Title.text.StartsWith("Invisibility")).OnPurchaseButtonClicked();
 		World.Run(3);
 		Assert.Equal("Coins", shop.CurrentTab.Id);
-		Assert.False(inventory.HasItem("Odie_1"));
+		Assert.False(inventory.HasItem("Invisibility_1"));
 		Assert.Equal(50, currency.GetCurrencyAmount(Currency.SOFT));
+
+		for (int level = 1; level <= 5; level++) inventory.IncreaseQuantity("Invisibility_" + level, 1);
+		shop.transform.Find("TabButtons/Upgrades").GetComponent<TabButton>().OnClick();
+		Assert.Equal("Max Level", Price("Invisibility").text);
+		Assert.False(Price("Invisibility").GetComponentInParent<UnityEngine.UI.Button>().interactable);
 	}
 
 	[Fact]
@@ -177,8 +176,8 @@ public class ShopTests
 		var map = context.Get<MapStateModel>();
 		var inventory = context.Get<InventoryStateModel>();
 		var currency = context.Get<CurrencyStateModel>();
-		map.AddToUnlocked("Odie");
-		map.AddToUnlocked("SummonTom");
+		var energy = context.Get<EnergySystemService>();
+		energy.ConsumeEnergy(1);
 		bool tutorialBought = false;
 		context.Get<MysteryBoxTutorialBought>().AddListener(() => tutorialBought = true);
 
@@ -192,8 +191,6 @@ public class ShopTests
 			Assert.True(Row(row).interactable);
 			Row(row).onClick.Invoke();
 		}
-		Assert.False(Row("MaxOutHearts").interactable);
-
 		Buy("CorridorDoors");
 		World.Run(0.2f);
 		var notice = Object.FindObjectOfType<ModalBuyNotificationPopup>();
@@ -204,19 +201,22 @@ public class ShopTests
 		Assert.False(inventory.HasItem("CorridorDoor_MirrorMall"));
 
 		((BillingService)context.Get<IBillingService>()).Paid = true;
-		Buy("Odie");
-		Buy("SummonTom");
+		Buy("Invisibility");
+		Buy("MaxOutHearts");
 		Buy("CorridorDoors");
 		World.Run(0.2f);
 
-		Assert.True(inventory.HasItem("Odie_1"));
-		Assert.Equal(1, inventory.GetQuantity("SummonTom"));
-		Assert.Equal(soft - 100 - 150, currency.GetCurrencyAmount(Currency.SOFT));
+		Assert.True(inventory.HasItem("Invisibility_1"));
+		Assert.Equal(energy.MaxEnergy, energy.Energy);
+		Assert.Equal(2, currency.GetCurrencyAmount(Currency.HARD));
+		Assert.False(Row("MaxOutHearts").interactable);
+		Assert.Equal("MAX \n HEARTS", shop.GetComponentsInChildren<ShopListItem>(true).Single(i => i.itemGroupConfigData.id == "MaxOutHearts").statusLabel.text);
+		Assert.Equal(soft - 100, currency.GetCurrencyAmount(Currency.SOFT));
 		Assert.True(inventory.HasItem("CorridorDoor_MirrorMall"));
 
 		Buy("MysteryBoxTutorial");
 		World.Run(0.1f);
-		Assert.Equal(soft - 100 - 150 - 300, currency.GetCurrencyAmount(Currency.SOFT));
+		Assert.Equal(soft - 100 - 300, currency.GetCurrencyAmount(Currency.SOFT));
 		Assert.True(tutorialBought);
 		Assert.True(map.IsMysteryBoxTutorialShown());
 		Assert.DoesNotContain(shop.GetComponentsInChildren<ShopListItem>(true), i => i.itemGroupConfigData.id == "MysteryBoxTutorial");
