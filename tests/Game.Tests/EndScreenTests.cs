@@ -28,7 +28,7 @@ public class EndScreenTests
 	[Fact]
 	public void NextOnAWinsEndScreenPaysTheStarBonusWithTheCollectedCoinsStoresTheStarsAndGoesToTheMap()
 	{
-		var context = LevelScene.Load("1");
+		var context = LevelScene.Load("10");
 		var currency = context.Get<CurrencyStateModel>();
 		var coins = currency.GetCurrencyAmount(Currency.SOFT);
 		LevelScene.StartGameplay();
@@ -39,16 +39,16 @@ public class EndScreenTests
 		var end = Press(e => e.OnClickHandlerNextLevel());
 		Assert.Equal((10 + 20 + 30 + collected).ToString(), end.earnedCoinsText.text);
 		Assert.Equal(coins + 10 + 20 + 30 + collected, currency.GetCurrencyAmount(Currency.SOFT));
-		Assert.Equal(3, context.Get<LevelStateModel>().GetLevelProgress("1", Game.LevelProgress.LEVEL_STARS).value);
+		Assert.Equal(3, context.Get<LevelStateModel>().GetLevelProgress("10", Game.LevelProgress.LEVEL_STARS).value);
 		Assert.Equal("Map", LevelLoader.Loader.toLoad);
 	}
 
 	[Fact]
 	public void AReplayPaysOnlyTheNewStarsAndTheOutfitThenTheDoublerScaleTheCoins()
 	{
-		var context = LevelScene.Load("1", c =>
+		var context = LevelScene.Load("10", c =>
 		{
-			var stars = new LevelStateData { id = "1" };
+			var stars = new LevelStateData { id = "10" };
 			stars.SetProgress(Game.LevelProgress.LEVEL_STARS.ToString(), 1);
 			c.Get<LevelStateModel>().SetLevel(stars);
 			c.Get<InventoryStateModel>().IncreaseQuantity("PirateOutfit", 1);

@@ -30,6 +30,10 @@ public class GraffitiTests
 		Assert.Equal(new[] { (1, patron) }, completed);
 		Assert.Contains((patron, 25), drops);
 		Assert.True(patron.isBlocking());
+		Assert.Null(won);
+
+		LevelScene.WalkToPatron(1);
+		World.Run(3);
 		Assert.True(won);
 	}
 }

@@ -72,7 +72,7 @@ public class GameModeTests
 	[Fact]
 	public void BellyRumblesHungerIsFedByMealsUpToItsStartAndFailsWhenEmpty()
 	{
-		var context = LevelScene.Load("7");
+		var context = LevelScene.Load("16");
 		var failed = LevelScene.Failures(context);
 		var hunger = new System.Collections.Generic.List<float>();
 		context.Get<HungerChanged>().AddListener(hunger.Add);
@@ -110,7 +110,7 @@ public class GameModeTests
 	[Fact]
 	public void TimeOutWithTheFirstStarsMealsIsAFeebleWin()
 	{
-		var context = LevelScene.Load("1");
+		var context = LevelScene.Load("10");
 		bool? won = null;
 		context.Get<LevelWon>().AddListener(massive => won = massive);
 		LevelScene.StartGameplay();

@@ -7,7 +7,7 @@ public class LevelPlayTests
 	[Fact]
 	public void PlayingALevelFeedsPatronsForMealsTimesScoreAndStarsAtTheLevelsThresholds()
 	{
-		var context = LevelScene.Load("1");
+		var context = LevelScene.Load("10");
 		var game = Game.game;
 		Assert.Equal(2, game.allPatrons.Count);
 		Assert.Equal(3, game.allSeats.Count);

@@ -82,6 +82,11 @@ public static class LevelScene
 			Child(image, images.transform, typeof(Image));
 		var notification = Child("BoosterNotification", canvas.transform, typeof(Animator)).AddComponent<ModalBoosterNotification>();
 		notification.iconImage = Child("Icon", notification.transform, typeof(Image)).GetComponent<Image>();
+		// The level's tutorial, its overlay hidden until a step shows it.
+		var tutorial = Child("TutorialLevel", canvas.transform, typeof(RectTransform));
+		tutorial.SetActive(false);
+		SettingsTutorialsAndToolsTests.Fill(tutorial.AddComponent<TutorialLevel>(), typeof(Pulsar), typeof(Button)).overlayMask.gameObject.SetActive(false);
+		tutorial.SetActive(true);
 		World.Run(0.2f);
 		return context;
 	}

@@ -457,7 +457,6 @@ public class MapJobsTests
 	static ModalPopupPreLevel PreLevelOfLevelTwo(GameContext context)
 	{
 		new GameObject("LoadingDefinitions").AddComponent<LoadingDefinitions>();
-		Level(context, "2");
 		Stars(context, "1", 3);
 		context.Get<MapStateModel>().AddLevelWithFinishedPinAnimation(1);
 		var map = Map(context, "CorridorDoor_BarberShop");
@@ -527,6 +526,34 @@ public class MapJobsTests
 		Assert.Same(map.gateSprite, gate.button.image.sprite);
 		Assert.True(gate.button.interactable);
 		Assert.False(Stations(map)[5].button.interactable);
+	}
+
+	[Fact]
+	public void AClosedGatesPopupShowsItsStarsAndOpensTheGateForItsPriceOnlyWhenThePlayerCanPay()
+	{
+		var context = Started();
+		foreach (var level in new[] { "1", "2", "3", "4", "5" }) Stars(context, level, 1);
+		var map = Map(context, "CorridorDoor_BarberShop", 5);
+		var behind = Stations(map)[5];
+		var cash = context.Get<CurrencyStateModel>();
+		Stations(map, true).Single().OnClickHandlerShowPreLevelPopup();
+		var popup = Object.FindObjectOfType<ModalPopupGate>();
+		Assert.Equal("7/10", popup.starsText.text);
+		Assert.Equal("20", popup.priceText.text);
+
+		popup.OnClickHandlerUnlock();
+		Assert.Equal(10, cash.GetCurrencyAmount(Currency.HARD));
+		Assert.False(context.Get<MapStateModel>().IsGateUnlockedWithCurrency(0));
+		Assert.False(behind.button.interactable);
+
+		cash.IncreaseCurrency(Currency.HARD, 15);
+		popup.OnClickHandlerUnlock();
+		Assert.Equal(5, cash.GetCurrencyAmount(Currency.HARD));
+		Assert.True(context.Get<MapStateModel>().IsGateUnlockedWithCurrency(0));
+		Assert.Same(map.currentLevelSprite, behind.button.image.sprite);
+		Assert.True(behind.button.interactable);
+		World.Run(0.1f);
+		Assert.Null(Object.FindObjectOfType<ModalPopupGate>());
 	}
 
 	// ---- 10. Map gift box ----

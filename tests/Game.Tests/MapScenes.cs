@@ -99,17 +99,6 @@ public static class MapScenes
 		corridor.ClickOnDoor();
 	}
 
-	/// <summary>
-	/// The level's row of level_config. That table ships with the level-play jobs; until their branch
-	/// joins this one, a level it lacks gets the plain row the map's popups read.
-	/// </summary>
-	public static LevelConfigData Level(GameContext context, string id)
-	{
-		var levels = context.Get<LevelConfigModel>();
-		if (levels.GetLevelConfigById(id) == null) levels.GetAllLevelConfigs().Add(new LevelConfigData { id = id, oneStarScore = 2, twoStarsScore = 4, threeStarsScore = 6 });
-		return levels.GetLevelConfigById(id);
-	}
-
 	public static Sprite Art(string name) { return Resources.Load<Sprite>(name); }
 
 	/// <summary>A station of the map: its level button with the number, stars, inner image and gift box spawn point.</summary>

@@ -43,6 +43,8 @@ public class MysteryBoxTests
 
 		var balance = (coins.GetCurrencyAmount(Currency.SOFT), coins.GetCurrencyAmount(Currency.HARD), inventory.GetQuantity("SummonTom"));
 		LevelScene.WalkToPatron(0);
+		World.Run(3);
+		LevelScene.WalkToPatron(1);
 		World.Run(8.5f);
 		Assert.Equal(0, inventory.GetQuantity("MysteryBox"));
 		Assert.Equal(1, inventory.GetQuantity("MysteryBoxPremium"));

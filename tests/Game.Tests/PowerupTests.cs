@@ -68,7 +68,7 @@ public class PowerupRuleTests
 	[InlineData("Lasagna")]
 	public void EachPowerHasItsEffectUntilItsTimeRunsOut(string name)
 	{
-		var context = LevelScene.Load("1", c => c.Get<MapStateModel>().AddToUnlocked(name));
+		var context = LevelScene.Load("10", c => c.Get<MapStateModel>().AddToUnlocked(name));
 		LevelScene.StartGameplay();
 		var game = Game.game;
 		var patron = LevelScene.WalkToPatron(0);

@@ -20,7 +20,7 @@ public class ReviveTests
 	[Fact]
 	public void ContinuingWithAVideoRevivesTheLevelWithTheReviveTime()
 	{
-		var context = TimedOut("3", true);
+		var context = TimedOut("12", true);
 		Assert.Equal(Game.State.WAITING_FOR_REVIVE, Game.game.state);
 		var revive = Object.FindObjectOfType<ModalPopupRevive>();
 		Assert.Equal("Time out!", revive.reviveTitle.text);
@@ -49,7 +49,7 @@ public class ReviveTests
 	[Fact]
 	public void ClosingTheReviveFailsTheLevelForGood()
 	{
-		TimedOut("3", true);
+		TimedOut("12", true);
 		Object.FindObjectOfType<ModalPopupRevive>().CloseButton();
 		Object.FindObjectOfType<LevelUIAnimEvents>().AnimEventReviveAnimationOutFinished();
 		Assert.Equal(Game.State.SHOWING_ENDSCREEN, Game.game.state);
@@ -59,7 +59,7 @@ public class ReviveTests
 	[Fact]
 	public void TheKingsCostumeRevivesForFreeOnceALevel()
 	{
-		TimedOut("3", false, c =>
+		TimedOut("12", false, c =>
 		{
 			c.Get<InventoryStateModel>().IncreaseQuantity("CostumeKing", 1);
 			c.Get<InventoryStateModel>().SetItemInUse("CostumeKing");

@@ -240,30 +240,24 @@ public class SettingsTutorialsAndToolsTests
 	[Fact]
 	public void TheLevelTutorialShowsItsStepsOverAnOverlayThatPausesTheGame()
 	{
-		var context = World.Start();
-		context.Get<TutorialLevelStorage>().Initialize();
-		var game = Level("7");
-		game.AddListeners();
-		game.level.tutorialType = TutorialLevel.TutorialLevelType.SUMMON_TOM;
-		game.level.tutorialSteps = new List<TutorialLevel.TutorialStep> { TutorialLevel.TutorialStep.SUMMON_TOM_STEP_1, TutorialLevel.TutorialStep.SUMMON_TOM_STEP_2 };
-		var go = new GameObject("Tutorial");
-		go.SetActive(false);
-		var tutorial = Fill(go.AddComponent<TutorialLevel>(), typeof(Pulsar), typeof(Button));
-		go.SetActive(true);
-		World.Run(0.1f);
+		LevelScene.Load("1");
+		var tutorial = Object.FindObjectOfType<TutorialLevel>();
+		var game = Game.game;
+		LevelScene.StartGameplay();
+		Assert.Equal(GameDefinitions.tutorialLevelSteps[TutorialLevel.TutorialStep.MAIN_STEP_1], tutorial.baloonText.text);
+		Assert.False(tutorial.overlayMask.gameObject.activeSelf);
 
-		context.Get<SetupTutorialInLevel>().Dispatch(game.level);
-		context.Get<GameplayStarted>().Dispatch();
-		World.Run(1.5f);
-		Assert.Equal(GameDefinitions.tutorialLevelSteps[TutorialLevel.TutorialStep.SUMMON_TOM_STEP_1], tutorial.baloonText.text);
+		LevelScene.WalkToPatron(0);
+		World.Run(4);
+		Assert.Equal(GameDefinitions.tutorialLevelSteps[TutorialLevel.TutorialStep.MAIN_STEP_2], tutorial.baloonText.text);
 		Assert.True(tutorial.overlayMask.gameObject.activeSelf);
 		Assert.True(game.isPaused);
 
-		context.Get<TomRunStarted>().Dispatch();
-		World.Run(1.5f);
+		tutorial.OnClickHandlerOverlay();
+		World.Run(4);
 		Assert.False(game.isPaused);
-		Assert.Equal(GameDefinitions.tutorialLevelSteps[TutorialLevel.TutorialStep.SUMMON_TOM_STEP_2], tutorial.baloonText.text);
-		Assert.True(tutorial.tailStreight.activeSelf);
+		Assert.False(tutorial.overlayMask.gameObject.activeSelf);
+		Assert.Equal(GameDefinitions.tutorialLevelSteps[TutorialLevel.TutorialStep.MAIN_STEP_3], tutorial.baloonText.text);
 	}
 
 	/// <summary>The corridor scene's doors: six stations, the camera and the station sign.</summary>

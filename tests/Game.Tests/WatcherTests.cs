@@ -17,7 +17,7 @@ public class WatcherTests
 	[Fact]
 	public void TheWatchersBeamWarnsSpreadsAndSweepsAndAHeroInItIsCaught()
 	{
-		var context = LevelScene.Load("3");
+		var context = LevelScene.Load("12");
 		var failed = LevelScene.Failures(context);
 		LevelScene.StartGameplay();
 		LevelScene.WalkToPatron(0);
