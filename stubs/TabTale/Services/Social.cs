@@ -152,35 +152,4 @@ namespace TabTale
 			return null;
 		}
 	}
-
-	/// <summary>One row of a friends' leaderboard.</summary>
-	public class FBFriendListElement : MonoBehaviour
-	{
-		public Text rank;
-		public new Text name;
-		public Text score;
-		public Image avatar;
-		public Image background;
-		public GameObject rewardButton;
-		public int scoreNumber;
-		public string ID;
-		public MonoBehaviour leaderboardView;
-
-		public void DisableRewardButton()
-		{
-			if (rewardButton != null) rewardButton.SetActive(false);
-		}
-	}
-
-	/// <summary>The list of friends to ask for lives; with no friends it lists nobody.</summary>
-	public class AskForLivesView : MonoBehaviour
-	{
-		public void CheckLoginAndShowleaderboard()
-		{
-			Debug.Log("Ask for lives: not signed in, no friends to list");
-		}
-	}
 }
-
-/// <summary>One friend in the ask-for-lives list.</summary>
-public class AskForLivesElement : MonoBehaviour { }

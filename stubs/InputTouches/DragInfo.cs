@@ -1,3 +1,4 @@
+// Stand-in for the touch-gesture library's DragInfo, the data of a finished gesture.
 using UnityEngine;
 
 /// <summary>

@@ -1,3 +1,4 @@
+// Stand-in for the debug console's options class (SROptions): the QA cheats the corridor's UI reads.
 using System;
 
 /// <summary>
