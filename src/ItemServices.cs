@@ -77,7 +77,6 @@ public class ItemServices
             }
             return _mapImagesHolder;
         }
-        set { _mapImagesHolder = value; }
     }
 
     /// <summary>
@@ -94,7 +93,6 @@ public class ItemServices
             }
             return _levelImagesHolder;
         }
-        set { _levelImagesHolder = value; }
     }
 
     /// <summary>

@@ -5,8 +5,8 @@ using strange.extensions.signal.impl;
 using TabTale;
 
 /// <summary>
-/// Popup telling the player that energy was restored. It has no out animation: close, back press
-/// and focus changes all close it at once.
+/// Popup telling the player that energy was restored. Close, back press and focus changes all
+/// close it at once; the end of its out animation closes it as well.
 /// </summary>
 public class ModalPopupEnergyRestored : BaseModalView, IBackButtonListener
 {	

@@ -2,8 +2,7 @@ using TabTale;
 
 /// <summary>
 /// The level's pause popup. Resume closes it and counts the level back in with the big countdown;
-/// quit charges a life, reports the quit and goes back to the map; the sound and music buttons
-/// toggle their layers.
+/// quit charges a life, reports the quit and goes back to the map.
 /// </summary>
 public class ModalPopupPausePanel : BaseModalView, IBackButtonListener
 {
@@ -39,16 +38,6 @@ public class ModalPopupPausePanel : BaseModalView, IBackButtonListener
 		goToMap.Dispatch(GoToMap.ReasonForLeavingLevel.QUIT);
 	}
 
-	public void OnClickHandlerSound()
-	{
-		ToggleLayer(SoundLayer.Main);
-	}
-
-	public void OnClickHandlerMusic()
-	{
-		ToggleLayer(SoundLayer.Music);
-	}
-
 	/// <summary>
 	/// The back button resumes, as the resume button does.
 	/// </summary>
@@ -56,18 +45,5 @@ public class ModalPopupPausePanel : BaseModalView, IBackButtonListener
 	{
 		OnClickHandlerResume();
 		return true;
-	}
-
-	private void ToggleLayer(SoundLayer layer)
-	{
-		soundManager.PlaySound(CustomSoundMapping.Map.MenuTap, SoundLayer.Main, false);
-		if (soundManager.IsLayerMuted(layer))
-		{
-			soundManager.UnMuteSoundLayer(layer);
-		}
-		else
-		{
-			soundManager.MuteSoundLayer(layer);
-		}
 	}
 }

@@ -47,11 +47,6 @@ public class PowerFxController : MonoBehaviour
 		}
 	}
 
-	public bool IsPlaying
-	{
-		get { return _timer != null; }
-	}
-
 	/// <summary>
 	/// Plays every effect from its start. A call while the effect still plays starts it over.
 	/// </summary>
@@ -97,14 +92,6 @@ public class PowerFxController : MonoBehaviour
 			_timer = null;
 			PutBack();
 		});
-	}
-
-	/// <summary>
-	/// Stops the effect and puts every lifted object back where it was.
-	/// </summary>
-	public void Stop()
-	{
-		PutBack();
 	}
 
 	private LiftedFx Remember(Transform fx)

@@ -36,11 +36,6 @@ public class SprayingLoading : GameView
     private float _progress;
     private bool _spraying;
 
-    public bool IsSpraying
-    {
-        get { return _spraying; }
-    }
-
     /// <summary>
     /// Starts spraying from a clean screen and calls onCovered once the paint covers it. A call
     /// while spraying keeps the running spray and only replaces the callback, so the load starts

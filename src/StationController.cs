@@ -26,8 +26,6 @@ public class StationController : MonoBehaviour
     /// </summary>
     public float Duration = 0.5f;
 
-    public bool IsOpen { get; private set; }
-
     private Vector3 _leftClosed;
     private Vector3 _rightClosed;
     private GoTween _leftTween;
@@ -78,7 +76,6 @@ public class StationController : MonoBehaviour
         StopMoves();
         RememberClosedPositions();
 
-        IsOpen = open;
         _onMoveFinished = onFinished;
 
         Vector3 slide = Vector3.right * OpenDistance;

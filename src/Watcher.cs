@@ -50,10 +50,6 @@ public class Watcher : GameView
 		get { return watcherBeam != null && (watcherBeam.isPrincipal || watcherBeam.warningAnimator == null); }
 	}
 
-	public bool IsWarning { get { return _isWarning; } }
-	public bool IsDistracted { get { return _isDistracted; } }
-	public bool IsDancing { get { return _isDancing; } }
-
 	protected override void Awake()
 	{
 		// The references are filled before the injection, because Game reads watcherBeam right

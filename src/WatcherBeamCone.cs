@@ -33,11 +33,6 @@ public class WatcherBeamCone : MonoBehaviour
 	private WatcherBeam _owner;
 	private WatcherBeamConeAndSpotlight _pair;
 
-	public float TipRadius
-	{
-		get { return tipRadius; }
-	}
-
 	/// <summary>
 	/// The beam this cone belongs to; its isPrincipal tells the hero who caught it.
 	/// </summary>

@@ -6,6 +6,7 @@ using Common;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using TabTale;
+using UniRx;
 using RSG;
 using strange.extensions.command.api;
 using strange.extensions.command.impl;
