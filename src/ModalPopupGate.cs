@@ -74,7 +74,7 @@ public class ModalPopupGate : BaseModalView, IBackButtonListener
 		animator.SetTrigger("AnimationOut");
 	}
 
-	public bool HandleBackButtonPress()
+	public override bool HandleBackButtonPress()
 	{
 		OnClickHandlerClose();
 		return true;
