@@ -1381,7 +1381,10 @@ public class MapUI : GameView
         if (showStartingPinAnim(_currentGlobalLevelIndex))
         {
             ScrollMapOnCurrentLevelButton();
-            StartWithPinAnimation(1f);
+            if (!_waitWithPinAnim)
+            {
+                StartWithPinAnimation(1f);
+            }
         }
         else
         {

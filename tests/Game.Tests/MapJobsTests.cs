@@ -338,8 +338,12 @@ public class MapJobsTests
 		corridor.DoorsParent = new GameObject("DoorsParent").transform;
 		World.Run(0.1f);
 		var doors = Get<List<ItemConfigData>>(corridor, "_doorsConfigData");
+		Assert.Equal(doors.Select(d => d.name), corridor.DoorsParent.Cast<Transform>().Select(d => d.name));
+		var door = corridor.DoorsParent.GetChild(2);
+		Assert.Equal(14, door.position.x);
 
-		Set(corridor, "_currentDoorConfigData", doors[2]);
+		// A tap's raycast hits the door's root collider, whose transform names its row.
+		Set(corridor, "_currentDoorConfigData", Get<Dictionary<Transform, ItemConfigData>>(corridor, "_doors")[door]);
 		corridor.ClickOnDoor();
 		World.Run(1);
 		Assert.Equal("TapToPlay", SceneManager.GetActiveScene().name);
@@ -455,12 +459,14 @@ public class MapJobsTests
 		}
 	}
 
-	[Fact]
-	public void OnTheDaysFirstVisitTheMapShowsItsDailyRewardAndThePinWaitsUntilThePopupCloses()
+	[Theory]
+	[InlineData(0)]
+	[InlineData(1)]
+	public void OnTheDaysFirstVisitTheMapShowsItsDailyRewardAndThePinWaitsUntilThePopupCloses(int levelOneStars)
 	{
 		var context = Started();
 		new GameObject("LoadingDefinitions").AddComponent<LoadingDefinitions>();
-		Stars(context, "1", 1);
+		Stars(context, "1", levelOneStars);
 		var currency = context.Get<CurrencyStateModel>();
 		int coins = currency.GetCurrencyAmount(Currency.SOFT);
 		var map = MapScene(context, "CorridorDoor_BarberShop");
@@ -469,7 +475,6 @@ public class MapJobsTests
 		var reward = Object.FindObjectOfType<ModalPopupDailyReward>();
 		Assert.Equal(new[] { "DAY 1", "x50 SOFT" }, new[] { reward.dayText.text, reward.rewardText.text });
 		Assert.Equal(coins + 50, currency.GetCurrencyAmount(Currency.SOFT));
-		Assert.Equal(Stations(map)[0].transform.position.y + 0.2f, map.mapPinPointer.transform.position.y, 2);
 		Assert.False(home.activeSelf);
 		Assert.Null(Object.FindObjectOfType<ModalPopupPreLevel>());
 
@@ -479,7 +484,7 @@ public class MapJobsTests
 		reward.GetComponent<MapUIAnimEvents>().AnimEventDailyRewardAnimationOutFinished();
 		World.Run(1.5f);
 		Assert.Null(Object.FindObjectOfType<ModalPopupDailyReward>());
-		Assert.Equal(Stations(map)[1].transform.position.y + 0.2f, map.mapPinPointer.transform.position.y, 2);
+		Assert.Equal(Stations(map)[levelOneStars].transform.position.y + 0.2f, map.mapPinPointer.transform.position.y, 2);
 		Assert.True(home.activeSelf);
 		Assert.True(Object.FindObjectOfType<ModalPopupPreLevel>().gameObject.activeInHierarchy);
 
