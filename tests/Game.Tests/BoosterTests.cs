@@ -27,7 +27,7 @@ public class BoosterTests
 		Assert.Equal(1, context.Get<ItemServices>().GetQuantityForItem("SummonTom"));
 		Assert.Equal(Game.State.SHOWING_PRE_BOOSTER, Game.game.state);
 
-		Object.FindObjectOfType<LevelUIAnimEvents>().AnimEventPreLevelBoosterAnimOutFinised();
+		booster.GetComponent<LevelUIAnimEvents>().AnimEventPreLevelBoosterAnimOutFinised();
 		World.Run(0.4f);
 		Object.FindObjectOfType<ModalBoosterNotification>().AnimaOutFinish();
 		Assert.Equal(Game.State.PLAYING, Game.game.state);

@@ -16,8 +16,8 @@ public class EndScreenTests
 	/// <summary>The end screen slides in, counts up, then the player presses a button and it slides out (the animation events).</summary>
 	static ModalPopupEndScreen Press(System.Action<ModalPopupEndScreen> button)
 	{
-		var events = Object.FindObjectOfType<LevelUIAnimEvents>();
 		var end = Object.FindObjectOfType<ModalPopupEndScreen>();
+		var events = end.GetComponent<LevelUIAnimEvents>();
 		events.AnimEventEndScreenSlideInFinished();
 		World.Run(3);
 		button(end);

@@ -24,7 +24,7 @@ public class ReviveTests
 		Assert.Equal(Game.State.WAITING_FOR_REVIVE, Game.game.state);
 		var revive = Object.FindObjectOfType<ModalPopupRevive>();
 		Assert.Equal("Time out!", revive.reviveTitle.text);
-		var events = Object.FindObjectOfType<LevelUIAnimEvents>();
+		var events = revive.GetComponent<LevelUIAnimEvents>();
 		events.AnimEventReviveAnimationInFinished();
 		GameElementData requested = null;
 		context.Get<RequestRewardedAdsSignal>().AddListener(reward => requested = reward);
@@ -50,8 +50,9 @@ public class ReviveTests
 	public void ClosingTheReviveFailsTheLevelForGood()
 	{
 		TimedOut("12", true);
-		Object.FindObjectOfType<ModalPopupRevive>().CloseButton();
-		Object.FindObjectOfType<LevelUIAnimEvents>().AnimEventReviveAnimationOutFinished();
+		var revive = Object.FindObjectOfType<ModalPopupRevive>();
+		revive.CloseButton();
+		revive.GetComponent<LevelUIAnimEvents>().AnimEventReviveAnimationOutFinished();
 		Assert.Equal(Game.State.SHOWING_ENDSCREEN, Game.game.state);
 		Assert.Equal("Time out!", Object.FindObjectOfType<ModalPopupEndScreen>().loseTitle.GetComponent<UnityEngine.UI.Text>().text);
 	}

@@ -95,13 +95,17 @@ public class SettingsTutorialsAndToolsTests
 		World.Run(0.1f);
 		context.Get<NetworkCheck>().Online = true;
 
-		Popup<ModalPopupSettings>().OnClickHandlerRestorePurchase();
+		var settings = Popup<ModalPopupSettings>();
+		settings.OnClickHandlerRestorePurchase();
 		World.Run(0.1f);
 
 		Assert.Equal(1, PlayerPrefs.GetInt("PurchasesRestored"));
 		Assert.True(ModalPopupShop.refreshAfterPurchasesRestored);
 		Assert.True(map.IsTutorialFirstPowerupUpgradeShown());
 		Assert.Null(Popup<ModalPopupRestoringPurchases>());
+		settings.OnClickHandlerClose();
+		settings.GetComponent<MapUIAnimEvents>().AnimEventSettingsPopupAnimationOutFinished();
+		Assert.Null(Popup<ModalPopupSettings>());
 	}
 
 	[Fact]
@@ -153,7 +157,7 @@ public class SettingsTutorialsAndToolsTests
 		World.Run(0.1f);
 		var rateUs = Popup<ModalPopupRateUs>();
 		rateUs.OnLaterClicked();
-		context.Get<RateUsAnimationOutFinished>().Dispatch();
+		rateUs.GetComponent<MapUIAnimEvents>().AnimEventRateUsAnimationOutFinished();
 
 		Assert.Equal(RateUsDialogResult.Later, ((RateUsService)context.Get<IRateUsService>()).lastResult);
 		Assert.True(map.RateUsShowedAtLevel(5) && !map.RateUsShowedAtLevel(6));
@@ -176,7 +180,7 @@ public class SettingsTutorialsAndToolsTests
 		context.Get<NetworkCheck>().Online = true;
 		rateUs.OnRateUsClicked();
 		Assert.Equal(RateUsDialogResult.Rate, rateService.lastResult);
-		context.Get<RateUsAnimationOutFinished>().Dispatch();
+		rateUs.GetComponent<MapUIAnimEvents>().AnimEventRateUsAnimationOutFinished();
 
 		context.Get<ShowRateUsPanel>().Dispatch(25);
 		Assert.Null(Popup<ModalPopupRateUs>());

@@ -31,6 +31,9 @@ public class SocialTests
 		Assert.Equal(soft + 500, currency.GetCurrencyAmount(Currency.SOFT));
 		Assert.Equal(3, inventory.GetQuantity("SummonTom"));
 		Assert.True(inventory.HasItem("CostumeAgentTom"));
+		World.Run(0.1f);
+		prompt.GetComponent<MapUIAnimEvents>().AnimEventPromptPopupAnimationOutFinished();
+		Assert.Null(prompt.GetComponent<AppModalView>().Handle);
 	}
 
 	[Fact]
