@@ -18,7 +18,7 @@ public class BoosterTests
 	[Fact]
 	public void BuyingThePreLevelBoosterForCoinsChargesItsCostAndGrantsTheTokenThenTheLevelStarts()
 	{
-		var context = LevelScene.Load("3");
+		var context = LevelScene.Load("3", c => c.Get<ProgressStateModel>().SetMaxLevel(2));
 		var coins = context.Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT);
 		var booster = Offer(context);
 
@@ -36,7 +36,7 @@ public class BoosterTests
 	[Fact]
 	public void TheBoostersWatchButtonAsksForAVideoWhoseRewardIsTheToken()
 	{
-		var context = LevelScene.Load("3");
+		var context = LevelScene.Load("3", c => c.Get<ProgressStateModel>().SetMaxLevel(2));
 		((RewardedAdsService)context.Get<IRewardedAds>()).Ready = true;
 		var coins = context.Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT);
 		GameElementData requested = null;

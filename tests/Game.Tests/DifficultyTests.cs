@@ -20,7 +20,7 @@ public class DifficultyTests
 	[Fact]
 	public void APlayerBehindAtAnInterventionPointGetsTheBeamLaterOrThePowerUpsSooner()
 	{
-		var context = LevelScene.Load("6");
+		var context = LevelScene.Load("15");
 		LevelScene.StartGameplay();
 		var (intervention, beam, powerups) = RunToTheFirstIntervention();
 		Assert.Equal(60 * 0.7f, Game.game.levelTimeLeft, 0.1);
@@ -35,7 +35,7 @@ public class DifficultyTests
 	[Fact]
 	public void APlayerAheadAtAnInterventionPointGetsTheBeamSoonerOrThePowerUpsLater()
 	{
-		var context = LevelScene.Load("6");
+		var context = LevelScene.Load("15");
 		LevelScene.StartGameplay();
 		LevelScene.WalkToPatron(0);
 		var (intervention, beam, powerups) = RunToTheFirstIntervention();

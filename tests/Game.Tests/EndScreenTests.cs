@@ -81,7 +81,7 @@ public class EndScreenTests
 
 	[Theory]
 	[InlineData("4", 0, 0)]
-	[InlineData("5", 1, 1)]
+	[InlineData("14", 1, 1)]
 	public void AFinalFailCostsALifeOnlyOnTheMapsLevelsThatUseEnergy(string level, int patron, int lives)
 	{
 		var context = LevelScene.Load(level);

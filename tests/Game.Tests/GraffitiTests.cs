@@ -8,7 +8,7 @@ public class GraffitiTests
 	[Fact]
 	public void EachFinishedFeedAddsALayerAndTheLastCompletesThePhaseAndPaysItsReward()
 	{
-		var context = LevelScene.Load("2");
+		var context = LevelScene.Load("11");
 		var completed = new List<(int, Patron)>();
 		context.Get<PhaseCompleted>().AddListener((count, p) => completed.Add((count, p)));
 		var drops = new List<(Patron, int)>();

@@ -48,7 +48,7 @@ public class GameModeTests
 	[Fact]
 	public void APatronLeavingFailsFirstToFinishsObjective()
 	{
-		var context = LevelScene.Load("5");
+		var context = LevelScene.Load("14");
 		var failed = LevelScene.Failures(context);
 		LevelScene.StartGameplay();
 		World.Run(6);
@@ -93,7 +93,7 @@ public class GameModeTests
 	[Fact]
 	public void AngerXClientsIsMetOnceEnoughPatronsAreAngry()
 	{
-		var context = LevelScene.Load("8");
+		var context = LevelScene.Load("17");
 		var angry = 0;
 		context.Get<AngryPatronsNewCount>().AddListener((count, patron) => angry = count);
 		LevelScene.StartGameplay();

@@ -477,11 +477,12 @@ public class MapJobsTests
 		Assert.True(context.Get<IBackButtonService>().HandleBackButtonPress());
 		Assert.True(reward.GetComponent<Animator>().GetBool("AnimationOut"));
 		reward.GetComponent<MapUIAnimEvents>().AnimEventDailyRewardAnimationOutFinished();
-		World.Run(1.5f);
+		World.Run(2.5f);
 		Assert.Null(Object.FindObjectOfType<ModalPopupDailyReward>());
 		Assert.Equal(Stations(map)[1].transform.position.y + 0.2f, map.mapPinPointer.transform.position.y, 2);
 		Assert.True(home.activeSelf);
-		Assert.True(Object.FindObjectOfType<ModalPopupPreLevel>().gameObject.activeInHierarchy);
+		// Level 2's gift box pops up over the map for the player to open.
+		Assert.Same(map.transform, Stations(map)[1].unlockGiftBox.transform.parent);
 
 		// The next visit the same day gives nothing more.
 		LevelLoader.LoadMap();
@@ -494,15 +495,16 @@ public class MapJobsTests
 
 	// ---- 8. Pre-level popup and starting a level ----
 
-	/// <summary>The map of the first door with level 1 done and its pin already arrived at level 2, as the first scene leaves it.</summary>
+	/// <summary>The map of the first door with level 1 done and its pin already arrived at level 2, as the first scene leaves it; level 2's gift box opens before its popup.</summary>
 	static ModalPopupPreLevel PreLevelOfLevelTwo(GameContext context)
 	{
 		new GameObject("LoadingDefinitions").AddComponent<LoadingDefinitions>();
 		Stars(context, "1", 3);
 		context.Get<MapStateModel>().AddLevelWithFinishedPinAnimation(1);
 		var map = Map(context, "CorridorDoor_BarberShop");
-		Stations(map)[1].OnClickHandlerShowPreLevelPopup();
-		World.Run(0.1f);
+		Stations(map)[1].unlockGiftBox.GetComponent<Button>().onClick.Invoke();
+		OpenGiftBox(Object.FindObjectOfType<ModalUnlockPopup>());
+		World.Run(2.5f);
 		return Object.FindObjectsOfType<ModalPopupPreLevel>().Single(p => p.gameObject.activeInHierarchy);
 	}
 
@@ -530,11 +532,12 @@ public class MapJobsTests
 		context.Get<RequestRewardedAdsSignal>().AddListener(reward => asked = reward);
 		popup.OnBoosterClicked();
 		Assert.Equal("SummonTom", asked.key);
-		Assert.False(context.Get<InventoryStateModel>().HasItem("SummonTom"));
+		// Level 2's box gave 3 tokens.
+		Assert.Equal(3, context.Get<InventoryStateModel>().GetQuantity("SummonTom"));
 		Assert.NotEqual(MatchStatus.Playing, context.Get<MatchStateModel>().MatchStatus);
 
 		context.Get<RewardedAdResultSignal>().Dispatch(true, asked);
-		Assert.Equal(1, context.Get<InventoryStateModel>().GetQuantity("SummonTom"));
+		Assert.Equal(4, context.Get<InventoryStateModel>().GetQuantity("SummonTom"));
 		popup.GetComponent<MapUIAnimEvents>().AnimEventPreLevelAnimationOutFinished();
 		Assert.Equal("2", context.Get<MatchStateModel>().GetLevel());
 		Assert.Equal("Game", RunUntilScene("Game"));
@@ -639,12 +642,14 @@ public class MapJobsTests
 	public void AnUnlockThatIsNotAnUpgradeGivesItsItemAndAnOpenedBoxIsGoneFromTheMap()
 	{
 		var context = Started();
-		var popup = Open<ModalUnlockPopup>(context, "Prefabs/Popup/Map/UnlockPopup", () => context.Get<UnlockPopupModalStarted>().Dispatch(false, "SummonTom", null, ""));
-		OpenGiftBox(popup);
+		Stars(context, "1", 1);
+		context.Get<MapStateModel>().AddLevelWithFinishedPinAnimation(1);
+		Stations(Map(context, "CorridorDoor_BarberShop"))[1].unlockGiftBox.GetComponent<Button>().onClick.Invoke();
+		OpenGiftBox(Object.FindObjectOfType<ModalUnlockPopup>());
 		Assert.Equal(3, context.Get<InventoryStateModel>().GetQuantity("SummonTom"));
 
-		context.Get<MapStateModel>().AddToUnlocked("Odie");
-		Stars(context, "2", 1);
-		Assert.Null(Stations(Map(context, "CorridorDoor_BarberShop"))[2].unlockGiftBox);
+		LevelLoader.LoadMap();
+		RunUntilScene("Map");
+		Assert.Null(Stations(Map(context, "CorridorDoor_BarberShop"))[1].unlockGiftBox);
 	}
 }

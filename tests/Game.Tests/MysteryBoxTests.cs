@@ -25,7 +25,7 @@ public class MysteryBoxTests
 	[Fact]
 	public void ABoxSpawnedInTheLevelIsPickedAndAtTheLevelsEndEachBoxOpensInTurnForAPrize()
 	{
-		var context = LevelScene.Load("2", c => c.Get<InventoryStateModel>().IncreaseQuantity("MysteryBoxPremium", 1));
+		var context = LevelScene.Load("11", c => c.Get<InventoryStateModel>().IncreaseQuantity("MysteryBoxPremium", 1));
 		var inventory = context.Get<InventoryStateModel>();
 		var coins = context.Get<CurrencyStateModel>();
 		LevelScene.StartGameplay();

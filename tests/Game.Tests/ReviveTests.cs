@@ -5,7 +5,7 @@ using Xunit;
 
 public class ReviveTests
 {
-	static GameContext TimedOut(string level, bool adReady, System.Action<GameContext> before = null)
+	static GameContext TimedOut(string level, bool adReady, System.Action<GameContext> before = null, System.Action play = null)
 	{
 		var context = LevelScene.Load(level, c =>
 		{
@@ -13,6 +13,7 @@ public class ReviveTests
 			if (before != null) before(c);
 		});
 		LevelScene.StartGameplay();
+		if (play != null) play();
 		World.Run(Game.game.levelTotalTime + 3);
 		return context;
 	}
@@ -41,7 +42,8 @@ public class ReviveTests
 	[Fact]
 	public void TheFirstTwoLevelsNeverOfferARevive()
 	{
-		TimedOut("2", true);
+		// Level 2's summon tutorial waits until the friend is called.
+		TimedOut("2", true, play: () => Object.FindObjectOfType<LevelUI>().OnClickHandlerPowerUp());
 		Assert.Null(Object.FindObjectOfType<ModalPopupRevive>());
 		Assert.Equal(Game.State.SHOWING_ENDSCREEN, Game.game.state);
 	}

@@ -142,6 +142,8 @@ public class ShopTests
 		World.Run(0.5f);
 		var shop = Object.FindObjectOfType<ModalPopupShop>();
 		Assert.True(shop.GetComponentsInChildren<ShopListItem>(true).Single(i => i.itemGroupConfigData.id == "Invisibility").buyButton.interactable);
+		// The summon token comes with level 2's gift box.
+		Assert.Equal("FINISH \n LEVEL 2", shop.GetComponentsInChildren<ShopListItem>(true).Single(i => i.itemGroupConfigData.id == "SummonTom").statusLabel.text);
 		Assert.False(shop.closeButton.interactable);
 	}
 

@@ -41,7 +41,7 @@ public class WatcherTests
 	[Fact]
 	public void AnAngryPatronAlertsTheWatcherWhoseAlertBeamAimsAtIt()
 	{
-		var context = LevelScene.Load("8");
+		var context = LevelScene.Load("17");
 		var failed = LevelScene.Failures(context);
 		LevelScene.StartGameplay();
 		Patron alerting = null;
