@@ -60,7 +60,7 @@ public class GameModeTests
 	[Fact]
 	public void AllPatronsGoneFailsTheLevel()
 	{
-		var context = LevelScene.Load("9");
+		var context = LevelScene.Load("18");
 		var failed = LevelScene.Failures(context);
 		LevelScene.StartGameplay();
 		World.Run(15);

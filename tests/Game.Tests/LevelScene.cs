@@ -85,7 +85,11 @@ public static class LevelScene
 		// The level's tutorial, its overlay hidden until a step shows it.
 		var tutorial = Child("TutorialLevel", canvas.transform, typeof(RectTransform));
 		tutorial.SetActive(false);
-		SettingsTutorialsAndToolsTests.Fill(tutorial.AddComponent<TutorialLevel>(), typeof(Pulsar), typeof(Button)).overlayMask.gameObject.SetActive(false);
+		var steps = SettingsTutorialsAndToolsTests.Fill(tutorial.AddComponent<TutorialLevel>(), typeof(Pulsar), typeof(Button));
+		steps.overlayMask.gameObject.SetActive(false);
+		// The pointers' places, which the steps look up by name.
+		steps.tutorialPointersPosHolders = new[] { "BEAM_1", "BEAM_2", "BEAM_3", "ANGER_STEP_3" }
+			.Select(step => Child(step + "_pointer_locator", tutorial.transform, typeof(RectTransform)).GetComponent<RectTransform>()).ToList();
 		tutorial.SetActive(true);
 		World.Run(0.2f);
 		return context;

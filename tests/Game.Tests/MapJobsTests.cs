@@ -603,7 +603,7 @@ public class MapJobsTests
 	// ---- 10. Map gift box ----
 
 	/// <summary>Opens the gift box of the unlock popup and takes its reward, playing the box's and the popup's animation events.</summary>
-	static void OpenGiftBox(ModalUnlockPopup popup)
+	internal static void OpenGiftBox(ModalUnlockPopup popup)
 	{
 		World.Run(0.7f);
 		popup.OnTapHandler();

@@ -261,6 +261,43 @@ public class SettingsTutorialsAndToolsTests
 		Assert.Equal(GameDefinitions.tutorialLevelSteps[TutorialLevel.TutorialStep.MAIN_STEP_3], tutorial.baloonText.text);
 	}
 
+	/// <summary>Each shipped tutorial level played as a player does (time passes, the watcher's warning plays as its animator would, the hero feeds the first patron where asked) until its first step shows; level 9 after Odie's gift box was opened on the map.</summary>
+	[Theory]
+	[InlineData("1", TutorialLevel.TutorialStep.MAIN_STEP_1, false)]
+	[InlineData("2", TutorialLevel.TutorialStep.SUMMON_TOM_STEP_1, false)]
+	[InlineData("3", TutorialLevel.TutorialStep.TIMER_STEP_1, false)]
+	[InlineData("4", TutorialLevel.TutorialStep.BEAM_1, false)]
+	[InlineData("5", TutorialLevel.TutorialStep.STOP_LEAVING_STEP_1, false)]
+	[InlineData("6", TutorialLevel.TutorialStep.INTRODUCING_POWERUP_STEP_1, false)]
+	[InlineData("7", TutorialLevel.TutorialStep.HUNGER_STEP_1, false)]
+	[InlineData("8", TutorialLevel.TutorialStep.ANGER_STEP_1, true)]
+	[InlineData("9", TutorialLevel.TutorialStep.POWERUP_ODIE_STEP_1, false)]
+	public void EachTutorialLevelShowsItsFirstStepWhenItsPlayComesToIt(string level, TutorialLevel.TutorialStep first, bool feed)
+	{
+		var context = LevelScene.Load(level, level != "9" ? null : c =>
+		{
+			MapScenes.Stars(c, "2", 1);
+			c.Get<MapStateModel>().AddLevelWithFinishedPinAnimation(2);
+			MapScenes.Stations(MapScenes.Map(c, "CorridorDoor_BarberShop"))[2].unlockGiftBox.GetComponent<Button>().onClick.Invoke();
+			MapJobsTests.OpenGiftBox(Object.FindObjectOfType<ModalUnlockPopup>());
+		});
+		var started = new List<TutorialLevel.TutorialStep>();
+		context.Get<TutorialStepStarted>().AddListener(started.Add);
+		using (var log = new LogCapture())
+		{
+			LevelScene.StartGameplay();
+			if (feed) LevelScene.WalkToPatron(0);
+			for (int frame = 0; frame < 20 * 30 && started.Count == 0; frame++)
+			{
+				if (Game.game.watcherBeam.state == WatcherBeam.State.WARNING_OPEN) WatcherTests.PlayWarning(Game.game.watcherBeam);
+				Engine.RunFrames(1);
+			}
+			Assert.Empty(log.Errors);
+		}
+		Assert.Equal(new[] { first }, started);
+		Assert.Equal(GameDefinitions.tutorialLevelSteps[first], Object.FindObjectOfType<TutorialLevel>().baloonText.text);
+	}
+
 	/// <summary>The corridor scene's doors: six stations, the camera and the station sign.</summary>
 	internal static CorridorController CorridorDoors()
 	{

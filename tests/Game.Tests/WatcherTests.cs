@@ -5,7 +5,7 @@ using Xunit;
 public class WatcherTests
 {
 	/// <summary>The warning bubble's animation, as its animator would play it: the mark appears, blinks, and the bubble hides.</summary>
-	static void PlayWarning(WatcherBeam beam)
+	internal static void PlayWarning(WatcherBeam beam)
 	{
 		foreach (var state in new[] { "Mark Appearing", "Decide", "Bubble Hidden" })
 		{
