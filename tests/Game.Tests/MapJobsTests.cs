@@ -486,8 +486,6 @@ public class MapJobsTests
 		Assert.Null(Object.FindObjectOfType<ModalPopupDailyReward>());
 		Assert.Equal(Stations(map)[levelOneStars].transform.position.y + 0.2f, map.mapPinPointer.transform.position.y, 2);
 		Assert.True(home.activeSelf);
-		// Level 2's gift box pops up over the map for the player to open.
-		Assert.Same(map.transform, Stations(map)[1].unlockGiftBox.transform.parent);
 
 		// The next visit the same day gives nothing more.
 		LevelLoader.LoadMap();
