@@ -505,8 +505,7 @@ public class MapJobsTests
 		Stars(context, "1", 3);
 		context.Get<MapStateModel>().AddLevelWithFinishedPinAnimation(1);
 		var map = Map(context, "CorridorDoor_BarberShop");
-		Stations(map)[1].unlockGiftBox.GetComponent<Button>().onClick.Invoke();
-		OpenGiftBox(Object.FindObjectOfType<ModalUnlockPopup>());
+		OpenGiftBox(Stations(map)[1]);
 		World.Run(2.5f);
 		return Object.FindObjectsOfType<ModalPopupPreLevel>().Single(p => p.gameObject.activeInHierarchy);
 	}
@@ -605,9 +604,11 @@ public class MapJobsTests
 
 	// ---- 10. Map gift box ----
 
-	/// <summary>Opens the gift box of the unlock popup and takes its reward, playing the box's and the popup's animation events.</summary>
-	internal static void OpenGiftBox(ModalUnlockPopup popup)
+	/// <summary>Taps the station's gift box and opens it in the unlock popup, taking its reward and playing the box's and the popup's animation events.</summary>
+	internal static void OpenGiftBox(LevelStation station)
 	{
+		station.unlockGiftBox.GetComponent<Button>().onClick.Invoke();
+		var popup = Object.FindObjectOfType<ModalUnlockPopup>();
 		World.Run(0.7f);
 		popup.OnTapHandler();
 		popup.giftBox.GetComponent<MysteryBoxAnimatorDispatch>().UnlockGiftBoxAnimFinish();
@@ -629,10 +630,9 @@ public class MapJobsTests
 		var box = station.unlockGiftBox;
 		Assert.True(box.GetComponent<Button>().interactable);
 
-		box.GetComponent<Button>().onClick.Invoke();
 		using (var log = new LogCapture())
 		{
-			OpenGiftBox(Object.FindObjectOfType<ModalUnlockPopup>());
+			OpenGiftBox(station);
 			Assert.Empty(log.Errors);
 		}
 		Assert.True(context.Get<MapStateModel>().ItemIsUnlocked("Odie"));
@@ -647,8 +647,7 @@ public class MapJobsTests
 		var context = Started();
 		Stars(context, "1", 1);
 		context.Get<MapStateModel>().AddLevelWithFinishedPinAnimation(1);
-		Stations(Map(context, "CorridorDoor_BarberShop"))[1].unlockGiftBox.GetComponent<Button>().onClick.Invoke();
-		OpenGiftBox(Object.FindObjectOfType<ModalUnlockPopup>());
+		OpenGiftBox(Stations(Map(context, "CorridorDoor_BarberShop"))[1]);
 		Assert.Equal(3, context.Get<InventoryStateModel>().GetQuantity("SummonTom"));
 
 		LevelLoader.LoadMap();

@@ -282,8 +282,7 @@ public class SettingsTutorialsAndToolsTests
 		{
 			MapScenes.Stars(c, "2", 1);
 			c.Get<MapStateModel>().AddLevelWithFinishedPinAnimation(2);
-			MapScenes.Stations(MapScenes.Map(c, "CorridorDoor_BarberShop"))[2].unlockGiftBox.GetComponent<Button>().onClick.Invoke();
-			MapJobsTests.OpenGiftBox(Object.FindObjectOfType<ModalUnlockPopup>());
+			MapJobsTests.OpenGiftBox(MapScenes.Stations(MapScenes.Map(c, "CorridorDoor_BarberShop"))[2]);
 		});
 		var started = new List<TutorialLevel.TutorialStep>();
 		context.Get<TutorialStepStarted>().AddListener(started.Add);
