@@ -470,6 +470,8 @@ public class DoorsController : GameView
 		{
 			_swipeEnabled = false;
 			_tapEnabled = false;
+			modalityManager.Add(new AppModalHandle("Prefabs/Popup/UnlockDoor", IModalMaskType.Masked));
+			unlockDoorModalPopupStarted.Dispatch(_currentDoorConfigData, _currentDoorConfigData);
 		}
 	}
 

@@ -116,11 +116,15 @@ public class CostumeTests
 		var context = ShopTests.Boot();
 		context.Get<ProgressStateModel>().SetMaxLevel(7);
 		var gui = context.Get<IGUIManager>();
-		gui.ShowWindow("Catalog");
+		SettingsTutorialsAndToolsTests.Corridor().OnClickHandlerYearBook();
 		World.Run(1);
-		var phases = gui.GetWindowController("Catalog").GetComponentsInChildren<CatalogItemController>();
+		var catalog = gui.GetWindowController("Catalog");
+		var phases = catalog.GetComponentsInChildren<CatalogItemController>();
 
 		Assert.Equal(new[] { false, false, true }, phases.Select(p => p.Padlock.gameObject.activeSelf));
 		Assert.Equal(new[] { "", "", "Level 10" }, phases.Select(p => p.Level.text));
+		Assert.True(context.Get<IBackButtonService>().HandleBackButtonPress());
+		World.Run(1);
+		Assert.False(catalog.Active);
 	}
 }

@@ -35,6 +35,13 @@ public class LivesTests
 		var rows = messages.parentMessages.GetComponentsInChildren<MessageAndPrizeItem>();
 		Assert.Equal(new[] { "Ann sent you a life!", "Ann asks you to send a life!" }, rows.Select(r => r.messageText.text));
 
+		rows[0].OnClickHandlerOpenMessage();
+		World.Run(0.1f);
+		var read = Popup("ReadMessagePopup");
+		read.GetComponent<ModalPopupReadMessage>().OnClickHandlerClose();
+		read.GetComponent<MapUIAnimEvents>().AnimEventReadMessagePopupAnimationOutFinished();
+		World.Run(0.1f);
+		Assert.Null(Popup("ReadMessagePopup"));
 		rows[0].OnClickHandlerAcceptEnergy();
 		rows[1].OnClickHandlerSendEnergy();
 		Application.logMessageReceived -= log;
@@ -92,6 +99,8 @@ public class LivesTests
 		ui.tutorialMap = tutorial.AddComponent<TutorialMapUI>();
 		ui.tutorialMap.MessageButton = Child(tutorial, "Message");
 		ui.tutorialMap.DailyRewardButton = Child(tutorial, "DailyReward");
+		ui.tutorialMap.tutorialDarkOverlay = Child(tutorial, "DarkOverlay");
+		ui.tutorialMap.tutorialDarkOverlay.SetActive(false);
 		tutorial.SetActive(true);
 		ui.unlockAllLevels = Child(go, "UnlockAll");
 		ui.scrollRect = Child(go, "Scroll").AddComponent<ScrollRect>();
@@ -169,6 +178,12 @@ public class LivesTests
 		context.Get<RewardedAdResultSignal>().Dispatch(true, requests[0]);
 		Assert.Equal(1, context.Get<InventoryStateModel>().GetQuantity("SummonTom"));
 		Assert.False(map.getMoneyButton.activeSelf);
+		World.Run(0.1f);
+		var notice = Popup("RewardNotificationPopup");
+		notice.GetComponent<ModalPopupRewardNotification>().OnClickHandlerClose();
+		notice.GetComponent<MapUIAnimEvents>().AnimEventRewardNotificationAnimationOutFinished();
+		World.Run(0.1f);
+		Assert.Null(Popup("RewardNotificationPopup"));
 
 		map.OnClickHandlerWatchRewardVideo();
 		Assert.Single(requests);

@@ -336,6 +336,7 @@ public class MapJobsTests
 		var context = Started();
 		var corridor = new GameObject("Doors").AddComponent<DoorsController>();
 		corridor.DoorsParent = new GameObject("DoorsParent").transform;
+		new GameObject("MapImagesHolder").AddComponent<MapImagesHolder>().shopImages = new List<Image>();
 		World.Run(0.1f);
 		var doors = Get<List<ItemConfigData>>(corridor, "_doorsConfigData");
 		Assert.Equal(doors.Select(d => d.name), corridor.DoorsParent.Cast<Transform>().Select(d => d.name));
@@ -347,6 +348,11 @@ public class MapJobsTests
 		corridor.ClickOnDoor();
 		World.Run(1);
 		Assert.Equal("TapToPlay", SceneManager.GetActiveScene().name);
+		var unlock = Object.FindObjectOfType<ModalPopupUnlockDoor>();
+		Assert.False(Get<bool>(corridor, "_tapEnabled"));
+		unlock.OnClickHandlerClose();
+		unlock.GetComponent<MapUIAnimEvents>().AnimModalUnlockDoorAnimOutFinished();
+		Assert.True(Get<bool>(corridor, "_tapEnabled"));
 
 		context.Get<MapStateModel>().AddToUnlockedDoors(doors[2].id);
 		corridor.ClickOnDoor();

@@ -78,7 +78,10 @@ public class SettingsTutorialsAndToolsTests
 		Assert.Equal(1, PlayerPrefs.GetInt("soundMute/Music"));
 
 		settings.OnCreditsButtonCliced();
-		Assert.NotNull(Popup<ModalCreditsPanel>());
+		var credits = Popup<ModalCreditsPanel>();
+		credits.OnCloseClickButton();
+		credits.GetComponent<MapUIAnimEvents>().AnimCreditsPanelOutFinished();
+		Assert.Null(Popup<ModalCreditsPanel>());
 		settings.OnClickHandlerDailyReward();
 		Assert.Contains(Object.FindObjectsOfType<AppModalView>(), v => v.Handle != null && v.Handle.PrefabPath.EndsWith("DailyRewardPopUp"));
 		Assert.Contains(Logged(settings.OnClickReplayButton), l => l.Contains("IntroVideo/"));

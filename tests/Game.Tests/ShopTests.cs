@@ -27,7 +27,11 @@ public class ShopTests
 	{
 		var context = Boot();
 		var gui = context.Get<IGUIManager>();
-		gui.ShowWindow("Shop");
+		int quits = 0;
+		context.Get<QuitAppModalOpen>().AddListener(() => quits++);
+		new GameObject("BackHandler").AddComponent<CorridorNativeBackHandler>();
+		var corridor = SettingsTutorialsAndToolsTests.Corridor();
+		corridor.OnClickHandlerShop();
 		World.Run(1);
 		var shop = (ShopWindow)gui.GetWindowController("Shop");
 		Assert.Same(shop, ((GUIManager)gui).CurrentWindow);
@@ -45,6 +49,26 @@ public class ShopTests
 		shop.transform.Find("TabButtons/Special").GetComponent<TabButton>().OnClick();
 		Assert.Equal(new[] { "Coin doubler", "Mystery box" }, Titles<SpecialItemSingle>(shop.CurrentTab, i => i.Title));
 		Assert.Equal(new[] { "3 tokens" }, Titles<SpecialItemSimplePack>(shop.CurrentTab, i => i.Title));
+
+		// Back hides the window, over the corridor and over the map, instead of acting on the scene below it.
+		Assert.True(context.Get<IBackButtonService>().HandleBackButtonPress());
+		World.Run(1);
+		Assert.False(shop.Active);
+		Assert.Equal(0, quits);
+		Object.Destroy(corridor.gameObject);
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Map");
+		World.Run(0.1f);
+		new GameObject("BackHandler").AddComponent<MapNativeBackHandler>();
+		MapScenes.Stars(context, "1", 1);
+		var map = LivesTests.MapScene(context);
+		World.Run(2.5f);
+		map.OnClickHandlerShop();
+		World.Run(1);
+		Assert.True(shop.Active);
+		Assert.True(context.Get<IBackButtonService>().HandleBackButtonPress());
+		World.Run(1);
+		Assert.False(shop.Active);
+		Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 	}
 
 	[Fact]
