@@ -145,6 +145,8 @@ public class ShopTests
 		// The summon token comes with level 2's gift box.
 		Assert.Equal("FINISH \n LEVEL 2", shop.GetComponentsInChildren<ShopListItem>(true).Single(i => i.itemGroupConfigData.id == "SummonTom").statusLabel.text);
 		Assert.False(shop.closeButton.interactable);
+		// The coin '+' opens the Store tab, shown with the coin packs.
+		Assert.Equal(new[] { "PocketChange", "BagOfCoins", "HandfulOfCash" }, shop.contentStore.GetComponentsInChildren<ShopListItem>().Select(i => i.title.text));
 	}
 
 	[Fact]
