@@ -982,7 +982,7 @@ public class CharactersWindow : BaseWindow
         // If item already in inventory:
         if (InventoryStateModel.HasItem(itemData.id) && InventoryStateModel.ItemInUse(itemData.id))
         {
-            buyPartInUse.SetActive(false);
+            buyPartInUse.SetActive(true);
         }
         else if (InventoryStateModel.HasItem(itemData.id) && !InventoryStateModel.ItemInUse(itemData.id))
         {
