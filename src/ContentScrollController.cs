@@ -120,11 +120,12 @@ public class ContentScrollController : GameView
 		}
 
 		// The callback fires only when the nearest item changes, and the first frame always fires
-		// because the index starts at -1. It is called without a null check.
+		// because the index starts at -1. It is skipped when no callback was given.
 		if (_currentItemIndex != _minItemIndex)
 		{
 			_currentItemIndex = _minItemIndex;
-			OnItemSelectedAction(ItemControllers[_currentItemIndex]);
+			if (OnItemSelectedAction != null)
+				OnItemSelectedAction(ItemControllers[_currentItemIndex]);
 		}
 	}
 
@@ -157,7 +158,8 @@ public class ContentScrollController : GameView
 			{
 				LerpToItem (i);
 				FocusSelectedItem (i);
-				OnItemSelectedAction(ItemControllers[i]);
+				if (OnItemSelectedAction != null)
+					OnItemSelectedAction(ItemControllers[i]);
 			}
 		}
 	}
