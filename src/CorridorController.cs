@@ -604,6 +604,8 @@ public class CorridorController : TabTale.GameView {
             Go.to(Camera.transform, 2, new GoTweenConfig().position(new Vector3(_positionsX[1], 0, Camera.transform.position.z)).setEaseType(GoEaseType.SineOut)).setOnCompleteHandler(c =>
             {
                 mapStateModel.SetTutorialCheckNextDoorInCorridorShown();
+                _currentStation = StationsPositions[1];
+                _currentStationId = 1;
                 
                 CheckNextDoorTutorialInCorridorStart.Dispatch();
                 _tapEnabled = true;
@@ -641,6 +643,8 @@ public class CorridorController : TabTale.GameView {
             _moveToNextDoorTween = Go.to(Camera.transform, 2.5f, new GoTweenConfig().vector3Prop("position", new Vector3(_positionsX[id], 0, Camera.transform.position.z)).setEaseType(GoEaseType.SineInOut));
             _moveToNextDoorTween.setOnCompleteHandler(c =>
             {
+                _currentStation = StationsPositions[id];
+                _currentStationId = id;
                 _swipeEnabled = true;
                 _tapEnabled = true;
             });
