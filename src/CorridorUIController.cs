@@ -89,6 +89,10 @@ public class CorridorUIController : TabTale.GameView
 
 		if (animation)
 		{
+			if (_textFxJob != null)
+			{
+				_textFxJob.Kill();
+			}
 			_textFxJob = Job.Make(TextEffect(stationName));
 			_textFxJob.Start();
 		}
