@@ -348,7 +348,7 @@ public class DoorsController : GameView
 	}
 
 	/// <summary>
-	/// Tweens this object by offset along x. A duration of 0 means MaxSpeed - Speed is used
+	/// Tweens this object by offset along x. A duration of 0 means MaxSpeed / Speed is used
 	/// instead.
 	/// </summary>
 	private void Move(float offset, float duration = 0)
@@ -360,7 +360,7 @@ public class DoorsController : GameView
 		
 		_moveVector = gameObject.transform.position;
 		_moveVector.x += offset;
-		_duration = duration != 0 ? duration : MaxSpeed - Speed;
+		_duration = duration != 0 ? duration : MaxSpeed / Speed;
 
 		_tweenConfig.clearProperties();
 		_tweenConfig.position(_moveVector, false).setEaseType(GoEaseType.QuartInOut).onComplete(OnComplete);
