@@ -74,6 +74,9 @@ public class Food : GameView
 		if (fraction > 1f && !arcEnded)
 		{
 			arcEnded = true;
+			// The fall starts at endPos with the arc's downward slope at its end.
+			currentY = 0f;
+			currentSpeed = -maxHeight * Mathf.PI * Time.deltaTime / maxFlightTime;
 			bool heroReadyForFood = Game.game.hero.isFeeding() || Game.game.hero.isStanding() || Game.game.hero.hasWon();
 			// The miss is decided once, when the arc ends; only the hero's active piece can be
 			// eaten.
@@ -90,12 +93,12 @@ public class Food : GameView
 					// Height peaks at maxHeight at fraction 0.5 and returns to zero at 1.
 					currentY = maxHeight * Mathf.Sin(fraction * Mathf.PI);
 					transform.position = Vector3.Lerp(startPos, endPos, fraction) + new Vector3(0f, currentY, 0f);
-					// Per-frame height change, carried into the fall once the arc ends.
+					// Per-frame height change along the arc.
 					currentSpeed = currentY - lastY;
 				}
 				else
 				{
-					// Keeps the last arc velocity, which is downward, so a missed piece drops
+					// Keeps the arc's end velocity, which is downward, so a missed piece drops
 					// until below floorY.
 					currentY += currentSpeed;
 					transform.position = endPos + new Vector3(0f, currentY, 0f);
