@@ -1049,6 +1049,7 @@ public class Game : GameView
             // The hunger value is truncated before scaling. Example: 37.9 becomes 37, so the bonus
             // is 37 times the configured amount. No bonus is dispatched when the value is zero or
             // below.
+            currentHungerAmmount = levelTimeLeft;
             int currentHunger = (int)currentHungerAmmount;
             int eventScoreBonus = currentHunger * generalParameterConfig.GetInt("scoreByRemainingHungerFraction", 0);
             if (currentHunger > 0)
