@@ -136,7 +136,7 @@ public class GeneralServices
 					itemServices.SetImageOnItemHolder(rewardTokenImgHolder, itemServices.GetPropertyFromItemDataById(item, singleUseImg));
 					rewardTokenNumberText.text = "x" + e.value.ToString();
 				}
-				else if (item.category == "Costumes")
+				else if (item.category == "Costumes" || item.category == "TaffyCostumes" || item.category == "TomCostumes")
 				{
 					// check costumeImageName
 					itemServices.SetImageOnItemHolder(rewardUnlockItemImageHolder, itemServices.GetPropertyFromItemDataById(item, costumeImageName));
