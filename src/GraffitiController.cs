@@ -179,6 +179,7 @@ public class GraffitiController : MonoBehaviour
 				}
 				else
 				{
+					HideLastLevel();
 					layers.Clear();
 				}
 			};
