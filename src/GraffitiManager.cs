@@ -102,6 +102,7 @@ public class GraffitiManager : IGraffitiManager
     {
         if (targetPosition != null)
         {
+            var lastLevelNotified = false;
             if (targetPosition.Occupied == false)
             {
 
@@ -144,8 +145,9 @@ public class GraffitiManager : IGraffitiManager
                 Debug.Log("Target is occupied! level:" + targetPosition.GraffitiController.GetGraffitiLevel());
                 targetPosition.GraffitiController.ShowNextLevel(() =>
                 {
-                    if (onLastLevel != null)
+                    if (onLastLevel != null && !lastLevelNotified)
                     {
+                        lastLevelNotified = true;
                         onLastLevel();
                     }
                 });
@@ -153,12 +155,13 @@ public class GraffitiManager : IGraffitiManager
 
             // Any level at or above difficulty forces completion; with the default -1 this is
             // always true.
-            if (targetPosition.GraffitiController.GetGraffitiLevel() >= difficulty)
+            if (targetPosition.GraffitiController != null && targetPosition.GraffitiController.GetGraffitiLevel() >= difficulty)
             {
                 targetPosition.GraffitiController.ForceCompleteGraffiti(() =>
                 {
-                    if (onLastLevel != null)
+                    if (onLastLevel != null && !lastLevelNotified)
                     {
+                        lastLevelNotified = true;
                         onLastLevel();
                     }
                 });
