@@ -306,10 +306,9 @@ public class Hero : TabTale.GameView {
 					costumes[i].animator.gameObject.SetActive (true);
 				if(costumes[i].hoverboardAnimator != null)
 					costumes[i].hoverboardAnimator.gameObject.SetActive (true);
-				// costumeName comes from the animator's object name even when that animator is
-				// null, so a costume with only a hoverboard animator throws here. If no costume
-				// matches the power type, an empty name is returned.
-				costumeName = costumes[i].animator.gameObject.name;
+				// costumeName comes from the animator's object name, and is empty when that animator
+				// is null. If no costume matches the power type, an empty name is returned.
+				costumeName = costumes[i].animator != null ? costumes[i].animator.gameObject.name : string.Empty;
 				return costumeName;
 			}
 		}
@@ -1266,14 +1265,15 @@ public class Hero : TabTale.GameView {
 			UnwearCostume();
 		}
 		for(int i = 0; i < costumes.Count; i++) {
-			// This assumes every costume has an animator, and a costume without one throws here.
+			// A costume without an animator never matches here.
 			// Every costume whose object name matches is toggled, so duplicate names would leave
 			// more than one shown.
-			_thisOne =	(costumeName == costumes[i].animator.gameObject.name);
+			_thisOne =	(costumes[i].animator != null && costumeName == costumes[i].animator.gameObject.name);
 			if(_thisOne == true) {
 				activeCostume = costumes[i];
 				ToggleVisibility(activeCostume.animator);
-				ToggleVisibility(activeCostume.hoverboardAnimator);
+				if(activeCostume.hoverboardAnimator != null)
+					ToggleVisibility(activeCostume.hoverboardAnimator);
 				if(activeCostume.replacesHero) {
 					DecideWhatToToggle();
 				}
@@ -1309,7 +1309,8 @@ public class Hero : TabTale.GameView {
 		}
 		
 		ToggleVisibility(activeCostume.animator);
-		ToggleVisibility(activeCostume.hoverboardAnimator);
+		if(activeCostume.hoverboardAnimator != null)
+			ToggleVisibility(activeCostume.hoverboardAnimator);
 		activeCostume = null;
 		playCostumeChangeFX();
 		visual.localScale = new Vector3(visual.localScale.x, 1, visual.localScale.z);
