@@ -223,9 +223,9 @@ public class LevelLoader : GameView
             mapData = mapConfigModel.GetMapConfigById ("Default");
         }
         _startingLevelIndex = 0;
-        // With no door chosen, this falls back to the first map. The fallback of 20 is one past
-        // that map's last index of 19.
-        _lastLevelIndex = 20;
+        // With no door chosen, this falls back to the first map, whose last index is
+        // LevelsPerMap - 1.
+        _lastLevelIndex = LevelsPerMap - 1;
 
 
         if (doorConfigData != null)
@@ -405,6 +405,7 @@ public class LevelLoader : GameView
     {
         Loader.RefreshTip();
         Loader.toLoad = sceneName;
+        Loader._currentMainScene = sceneName;
         // Unused assets are released before the masked scene is loaded, to keep memory low during
         // the transition.
         Resources.UnloadUnusedAssets();
