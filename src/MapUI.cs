@@ -1480,7 +1480,7 @@ public class MapUI : GameView
         if (lastFinishedLevelStation != null)
         {
             int currentLevelEarnedStars =
-                levelStateModel.GetLevelProgress(mapConfigData.levelNames[lastFinishedLevelIndex],
+                levelStateModel.GetLevelProgress(mapConfigData.levelNames[lastFinishedLevelStation.levelindex],
                     (System.Enum)Game.LevelProgress.LEVEL_STARS).value;
             lastFinishedLevelStation.stars.SetActive(true);
             lastFinishedLevelStation.star1.gameObject.SetActive(false);
