@@ -205,6 +205,7 @@ public class ModalMysteryBoxPrizeListView : BaseModalView, IBackButtonListener
         RemoveChildrenFromPanel(list);
 
         GameObject prefabInHierarcProForScal = root.transform.FindChild("ScrollView/ViewPort/ListOfItems/item").gameObject;
+        prefabInHierarcProForScal.SetActive(listOfItems.Count > 0);
 
         ScrollRect scroll = root.transform.FindChild("ScrollView").gameObject.GetComponent<ScrollRect>();
 
@@ -212,8 +213,7 @@ public class ModalMysteryBoxPrizeListView : BaseModalView, IBackButtonListener
 
         for (int i = 0; i < listOfItems.Count; i++)
         {
-            // Entry 0 fills the template itself, so an empty list leaves the template showing its
-            // previous contents.
+            // Entry 0 fills the template itself; with an empty list the template is hidden.
             if(i > 0)
             {
                 GameObject item = (GameObject)GameObject.Instantiate(prefabInHierarcProForScal);
