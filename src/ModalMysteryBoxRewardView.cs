@@ -717,6 +717,7 @@ public class ModalMysteryBoxRewardView : BaseModalView, IBackButtonListener, IMo
 
 
 	private void OnAdIsReady(bool active){
+		if (isDoubled) return;
 		btnGreenDouble.GetComponent<UnityEngine.UI.Button> ().interactable = active;
 		btnGreenDouble.SetActive (active);
 	}
