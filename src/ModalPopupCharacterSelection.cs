@@ -1211,7 +1211,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 
 		contactingStoreOverlay.SetActive(true);
 
-		// The store overlay stays up on any result other than Ok or InsufficientCurrency. A
+		// The store overlay is hidden once any result arrives. A
 		// notification popup is shown for every result, and its dismissal continues in
 		// OnBuyNotificationPopupAnimationOutFinished.
 		storeManager.BuyItem(currentItemID, CurrencyType.AutoDetect).Done(result =>
@@ -1264,7 +1264,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 					_closeAfterTutorial = true;
 				}
 			}
-			else if (result.resultCode == BuyItemResultCode.InsufficientCurrency)
+			else
 			{
 				contactingStoreOverlay.SetActive(false);
 			}
