@@ -382,7 +382,7 @@ public class ModalPopupPreLevel : TabTale.GameView
 
 		levelFriendsLeaderboardView.CheckLoginAndShowleaderboard(levelIndex);
 
-		bottomPart.gameObject.SetActive(false);
+		bottomPart.gameObject.SetActive(true);
 
 		if (PlayerPrefs.GetInt("isSocialNetworkAllowed") == 0)
 		{
