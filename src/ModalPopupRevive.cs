@@ -252,9 +252,9 @@ public class ModalPopupRevive : BaseModalView, IBackButtonListener
     }
 
 	public void OnClickHandlerContinue() {
-		// The countdown stops only when an ad is ready. Otherwise it keeps running while the
-		// rewarded ad request is sent.
-		if (iRewaredAds.IsAdReady()) {
+		// The countdown stops when a free revive is available or an ad is ready. Otherwise it
+		// keeps running while the rewarded ad request is sent.
+		if (hasFreeRevive || iRewaredAds.IsAdReady()) {
 			updater-=TickingReviveTimer;
 		}
 
