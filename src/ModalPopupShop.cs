@@ -1868,8 +1868,8 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 
 	void ReportAchievementData()
 	{
-		// This recounts from scratch every time. The Power_Cheater check runs inside the loop, so
-		// it can fire before every powerup has been visited, and can fire more than once.
+		// This recounts from scratch every time. The Power_Cheater check runs after the loop, once
+		// every powerup has been visited.
 		numberOfPowerups = 0;
 		powerupsWithFiveStars = 0;
 
@@ -1903,12 +1903,12 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 					}
 				}
 
-				if(numberOfPowerups == powerupsWithFiveStars)
-				{
-					achievementManager.IncreaseProgress("Power_Cheater", 1);
-				}
             }
         }
+		if(numberOfPowerups == powerupsWithFiveStars)
+		{
+			achievementManager.IncreaseProgress("Power_Cheater", 1);
+		}
     }
 
     private void OnShopModalStarted(ShopTabs forcedTab, string insufficientCurrencyType)
