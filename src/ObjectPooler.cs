@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Pre-creates pooledAmount inactive copies of pooledObject in Start. Callers borrow an inactive
+/// Pre-creates pooledAmount inactive copies of pooledObject in Start, or on the first request if
+/// that comes earlier. Callers borrow an inactive
 /// one and return it by deactivating it.
 /// </summary>
 public class ObjectPooler : MonoBehaviour
@@ -24,6 +25,7 @@ public class ObjectPooler : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        if (pooledObjects != null) return;
         pooledObjects = new List<GameObject>();
 
         for (int i = 0; i < pooledAmount; i++)
@@ -41,6 +43,7 @@ public class ObjectPooler : MonoBehaviour
     /// </summary>
     public GameObject GetPooledObject()
     {
+        if (pooledObjects == null) Start();
         for (int i = 0; i < pooledObjects.Count; i++)
         {
             if (!pooledObjects[i].activeInHierarchy)
