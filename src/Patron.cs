@@ -914,11 +914,10 @@ public class Patron : GameView
 		        }
 		        else
 		        {
-                    // This uses exact equality. If succesiveFeedsCount ever passes the threshold,
-                    // for example while Pookie is active and no reset happens, the mood change
-                    // never fires. A threshold of 0 is logged as an error in Initialize for this
-                    // reason.
-                    if (data.succesiveFeedsCount == config.numMealsCalmToAnnoyed)
+                    // This uses an at-least comparison. If succesiveFeedsCount ever passes the
+                    // threshold, for example while Pookie is active and no reset happens, the mood
+                    // change still fires. A threshold of 0 is logged as an error in Initialize.
+                    if (data.succesiveFeedsCount >= config.numMealsCalmToAnnoyed)
                     {
                         data.succesiveFeedsCount = 0;
 
@@ -935,7 +934,7 @@ public class Patron : GameView
 		        {
                     // Becoming angry also arms the alert timer, so the first alert comes
                     // angryAlertDelay seconds into the next feeding.
-                    if (data.succesiveFeedsCount == config.numMealsAnnoyedToAngry)
+                    if (data.succesiveFeedsCount >= config.numMealsAnnoyedToAngry)
                     {
                         data.succesiveFeedsCount = 0;
 
