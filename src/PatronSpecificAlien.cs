@@ -123,20 +123,22 @@ public class PatronSpecificAlien : IPatronSpecific
             Seat oldSeat;
 
             oldSeat = patron.seat;
+            Seat newSeat = oldSeat;
             // Loops until the picked seat differs from the old one. The alien's own seat is still
             // occupied, so it never counts as free, and the loop normally ends after one pick.
-            while (patron.seat == oldSeat)
+            while (newSeat == oldSeat)
             {
-                patron.seat = PickEmptySeat();
+                newSeat = PickEmptySeat();
 
                 // With no free seat the method returns without resetting the timer or the state,
                 // so the pick is retried on every frame.
-                if (patron.seat == null)
+                if (newSeat == null)
                 {
                     Debug.LogError("LEVEL DESIGN ERROR: No free seats for alien to teleport to!");
                     return;
                 }
             }
+            patron.seat = newSeat;
 
             // The old seat is released before the new seat is claimed, so each seat keeps at most
             // one patron reference.
