@@ -175,6 +175,10 @@ public class PatronSpecificBaby : IPatronSpecific
         if (babyState == BabyState.ANNOUNCING)
         {
             CalmDown();
+            if (patron.cryingFX != null)
+            {
+                patron.cryingFX.gameObject.SetActive(false);
+            }
             patron.ReportAchievementsData();
             return false;
         }
@@ -219,13 +223,13 @@ public class PatronSpecificBaby : IPatronSpecific
         if (babyState != BabyState.DEFAULT)
         {
             CalmDown();
-            ToggleUpdater(new Updater(DefaultUpdater));
             if (patron.cryingFX != null)
             {
                 patron.cryingFX.gameObject.SetActive(false);
             }
             patron.StopSpecificPatronSound(CustomSoundMapping.Map.BabyCry);
         }
+        ToggleUpdater(new Updater(DefaultUpdater));
     }
 
     public bool allowedChangingFullPoints()
