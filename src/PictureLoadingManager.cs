@@ -41,7 +41,7 @@ public class PictureLoadingManager
 			WWW www = remoteImageService.getCachedWWW(photoUrl);
 			yield return www;
 
-			if (www != null)
+			if (www != null && string.IsNullOrEmpty(www.error))
 			{
 				Texture2D tex = www.texture;
 				loadedSprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height),new Vector2(0.5f,0.5f));
@@ -49,7 +49,7 @@ public class PictureLoadingManager
 
 			if( loadingFinishedCallback != null )
 			{
-				// May pass a null sprite when no request object was returned.
+				// May pass a null sprite when no request object was returned or the download failed.
 				loadingFinishedCallback( loadedSprite, index );
 			}
 		}

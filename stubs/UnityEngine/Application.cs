@@ -184,6 +184,7 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         public Texture2D texture => new Texture2D(8, 8) { name = "" };
+        public string error => null;
         public override bool keepWaiting => false;
         public void Dispose() { }
     }
