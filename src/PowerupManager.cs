@@ -705,9 +705,10 @@ public class PowerupManager : GameView
                             freeSeats.Add(seat);
                         }
                     }
-                    // With no free seat, hasPowerPickup stays true and no pickup is placed. The
-                    // stay timer below then acts on a null powerOnScreen.
+                    // With no free seat, hasPowerPickup is cleared and no pickup is placed, so the
+                    // stay timer below does not run.
                     if (freeSeats.Count < 1) {
+                        hasPowerPickup = false;
                         return;
                     }
                     int seatRand = UnityEngine.Random.Range(0, freeSeats.Count);
