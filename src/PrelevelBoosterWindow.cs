@@ -206,6 +206,8 @@ public class PrelevelBoosterWindow : BaseWindow
 		Inventory.IncreaseQuantity("SummonTom", 1);
 
 		CurrencyStateChanged.Dispatch();
+
+		ClosePanelAndStartGame();
 	}
 
 	private void ClosePanelAndStartGame()
