@@ -163,6 +163,8 @@ public class ReviveWindow : BaseWindow
 
 			yield return null;
 		}
+
+		ReviveTimerFinished();
 	}
 
 	private void ReviveTimerFinished()
