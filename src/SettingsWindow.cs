@@ -95,6 +95,9 @@ public class SettingsWindow : BaseWindow
 	public override void OnInit()
 	{
 		base.OnInit();
+		UpdateSoundButtonGraphic ();
+		UpdateMusicButtonGraphic ();
+		CheckSocialButtonsGraphic ();
 	}
 
 	protected override void OnEnable()
