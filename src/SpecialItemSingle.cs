@@ -101,9 +101,9 @@ public class SpecialItemSingle : ItemController
             }
         }
 
-        // Runs on every Initialize, OnRefresh and OnFocusRefresh for this tile, whether or not it
-        // is owned, so progress is added each time.
-        if (ItemGroup.id == "AllCostumesUnlock")
+        // Runs on every Initialize, OnRefresh and OnFocusRefresh for this tile once it is owned,
+        // so progress is added each time.
+        if (ItemGroup.id == "AllCostumesUnlock" && InventoryStateModel.HasItem(ItemGroup.id))
         {
             achievementManager.IncreaseProgress("New_Look", 1);
             achievementManager.IncreaseProgress("Lookin_Good", 3);
