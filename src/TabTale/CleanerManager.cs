@@ -216,6 +216,11 @@ namespace TabTale
             Job wait = Job.Make(Wait(Game.game.cleanerCleaningTime));
             wait.OnJobComplete += (wasKilled) =>
             {
+                if (_currentPatronMood == PatronConfigData.Mood.ANGRY)
+                {
+                    return;
+                }
+
                 if (_cleanerController != null)
                 {
                     _cleanerController.Happy();
@@ -224,6 +229,11 @@ namespace TabTale
                 Job job = Job.Make(Wait(Game.game.cleanerHappyTime));
                 job.OnJobComplete += (wasKilledInHappyState) =>
                 {
+                    if (_currentPatronMood == PatronConfigData.Mood.ANGRY)
+                    {
+                        return;
+                    }
+
                     if (_cleanerController != null)
                     {
                         _cleanerController.Idle();
@@ -322,7 +332,13 @@ namespace TabTale
             {
                 if (_currentPatronMood != PatronConfigData.Mood.ANGRY && newMood == PatronConfigData.Mood.ANGRY)
                 {
-                    CleanerGoInside(CleanerHasComeAngry);
+                    if (_cleanerController != null && _cleanerController.onInsidePosition)
+                    {
+                        CleanerHasComeAngry();
+                    } else
+                    {
+                        CleanerGoInside(CleanerHasComeAngry);
+                    }
                 }
 
                 if (_currentPatronMood == PatronConfigData.Mood.ANGRY && newMood != PatronConfigData.Mood.ANGRY)
