@@ -342,6 +342,8 @@ namespace TabTale
 
 				_patron.data.mood = _patron.config.initialMood;
 
+				_updater += RespawnCooldownUpdater;
+
 				SoundManager.PlaySound(CustomSoundMapping.Map.HeroCuttingHairEnd, SoundLayer.Main, false);
 			}
 		}

@@ -31,6 +31,9 @@ public class GraffitiTests
 		Assert.Contains((patron, 25), drops);
 		Assert.True(patron.isBlocking());
 		Assert.Null(won);
+		Game.game.hero.StartWalkingToSeat(Game.game.hero.data.startSeat);
+		World.Run(5.5f);
+		Assert.False(patron.isBlocking());
 
 		LevelScene.WalkToPatron(1);
 		World.Run(3);

@@ -85,6 +85,7 @@ public class GameModeTests
 		Assert.NotEmpty(hunger);
 		Assert.True(Object.FindObjectOfType<LevelUI>().cheatBarSliderPointer.transform.localPosition.x > 100);
 
+		Game.game.hero.StartWalkingToSeat(Game.game.hero.data.startSeat);
 		World.Run(25);
 		Assert.Equal(new[] { Game.LevelEndCause.FAIL_TIME_OUT }, failed);
 		Assert.False(Game.game.levelRequirementsMet());

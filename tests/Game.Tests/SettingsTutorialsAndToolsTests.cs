@@ -626,6 +626,8 @@ public class SettingsTutorialsAndToolsTests
 		Assert.Equal(40, Game.game.eventScoreEarnedTillNow);
 		Assert.False(Game.game.levelRequirementsMet());
 		LevelScene.WalkToPatron(0);
+		World.Run(5);
+		Game.game.hero.StartWalkingToSeat(Game.game.hero.data.startSeat);
 		World.Run(70);
 		Assert.True(Game.game.mealsEaten > 0);
 		Assert.Equal(40 + Game.game.mealsEaten, context.Get<EventSystemService>().Events[0].score);
