@@ -29,14 +29,14 @@ public class TogglePanelController : MonoBehaviour
 		Debug.Log("_startPosition: " + _startPosition);
 		// Both targets are absolute positions, built once from the anchored position read in
 		// Awake. Changes to Delta or EaseType after Awake are not picked up. For example, start
-		// (0,0) and Delta (200,0) give open at (200,0) and close at (-200,0).
+		// (0,0) and Delta (200,0) give open at (200,0) and close at (0,0).
 		if (_openPanel == null)
 		{
 			_openPanel = new GoTweenConfig().anchoredPosition(new Vector2(_startPosition.x + Delta.x, _startPosition.y + Delta.y), false).setEaseType(EaseType);
 		}
 		if (_closePanel == null)
 		{
-			_closePanel = new GoTweenConfig().anchoredPosition(new Vector2(_startPosition.x - Delta.x, _startPosition.y - Delta.y), false).setEaseType(EaseType);
+			_closePanel = new GoTweenConfig().anchoredPosition(new Vector2(_startPosition.x, _startPosition.y), false).setEaseType(EaseType);
 		}
 	}
 
