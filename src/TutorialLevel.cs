@@ -969,9 +969,9 @@ public class TutorialLevel : TabTale.GameView {
     private void OnSetupTutorialInLevel(LevelConfigData levelConfData)
     {
         this.steps.Clear();
-        // The config's own list is used, not a copy. Clear runs on the previously held list, which
-        // may be the previous level's config list.
-        this.steps = levelConfData.tutorialSteps;
+        // A copy of the config's list is used, so Clear only ever empties this class's own list
+        // and never the level config's steps.
+        this.steps = new List<TutorialStep>(levelConfData.tutorialSteps);
         this.currentLevelType = levelConfData.tutorialType;
     }
 
