@@ -38,7 +38,7 @@ public class UpgradeLevelController : MonoBehaviour
 
 		// Animates only on a rise; after ResetUpgradeLevels the stored level is unchanged, so
 		// redrawing the same level does not replay the animation.
-		if(_currentUpgradeLevel < newUpgradeLevel)
+		if(_currentUpgradeLevel < newUpgradeLevel && newUpgradeLevel <= UpgradeLevelStar.Length)
 			AnimateUpgradeLevel(newUpgradeLevel);
 
 		_currentUpgradeLevel = newUpgradeLevel;
