@@ -1085,6 +1085,7 @@ public class WatcherBeam : GameView
 				else if (feedingAtAngryPatron())
 				{
 					lastTargetedPatron = null;
+					alertBeamTarget = new Vector2(Game.game.hero.data.patron.transform.position.x, Game.game.hero.data.patron.transform.position.y);
 					SwitchState(State.PREPARE_ALERT_BEAM);
 				}
 				else
@@ -1125,6 +1126,7 @@ public class WatcherBeam : GameView
 		// The delegate is removed before being added so that repeated starts or revives never call
 		// the updater twice per frame.
 		updater -= Empty;
+		updater -= EndAnimationUpdater;
 		updater -= GamePlayUpdater;
 		updater += GamePlayUpdater;
 	}
@@ -1194,6 +1196,7 @@ public class WatcherBeam : GameView
 			state == State.SWEEPING ||
 			state == State.DELAY_BETWEEN_SWEEPS ||
 			state == State.DELAY_BEFORE_CLOSE ||
+			state == State.CLOSING ||
 			state == State.DANCING ||
 			state == State.DISTRACTED)
 		{
