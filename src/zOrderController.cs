@@ -13,9 +13,9 @@ public class zOrderController : UnityEngine.MonoBehaviour
 	{
 		if (this.sprite)
 		{
-			int num = this.FloatToInt(base.transform.position.y);
+			int num = UnityEngine.Mathf.RoundToInt(base.transform.position.y * 100f);
 			// Negated so lower sprites draw in front.
-			this.sprite.sortingOrder = -this.TrailZeros(num, 100);
+			this.sprite.sortingOrder = -num;
 		}
 	}
 
