@@ -1439,8 +1439,8 @@ public class CharactersWindow : BaseWindow
 	public void OnclickHandlerBuy()
 	{
 		SoundManager.PlaySound(CustomSoundMapping.Map.MenuTap);
-        // The overlay blocks input while the store works. It is hidden on success or insufficient
-        // currency, and the notification popup is shown for every result.
+        // The overlay blocks input while the store works. It is hidden once any result arrives,
+        // and the notification popup is shown for every result.
         contactingStoreOverlay.SetActive(true);
 		StoreManager.BuyItem(currentItemID).Done(result =>
 		{
@@ -1455,7 +1455,7 @@ public class CharactersWindow : BaseWindow
                 IncreaseAchievementItems();
 				SwitchItem();
             }
-            else if (result.resultCode == BuyItemResultCode.InsufficientCurrency)
+            else
 			{
                 contactingStoreOverlay.SetActive(false);
                 
