@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using static MapScenes;
 
-/// <summary>Issue 8's jobs: the start screens, the corridor and its doors, and the map of levels.</summary>
+/// <summary>The jobs of the start screens, the corridor and its doors, and the map of levels.</summary>
 public class MapJobsTests
 {
 	/// <summary>The tap-to-play canvas with the loading bar, as the first scene holds it.</summary>

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The jobs of issue 11: settings, prompts, tutorials, achievements, events, analytics and tools.</summary>
+/// <summary>The jobs of settings, prompts, tutorials, achievements, events, analytics and tools.</summary>
 public class SettingsTutorialsAndToolsTests
 {
 	/// <summary>The corridor scene's UI (with the level loader the first scene keeps).</summary>
