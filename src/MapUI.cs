@@ -1724,11 +1724,10 @@ public class MapUI : GameView
         ItemConfigData mysteryBoxItemConfigData = itemConfigModel.GetConfig("MysteryBox");
 
         int currentFirstCheaperMysteryBoxCost = mysteryBoxItemConfigData.costs[0].value;
-        // True when soft currency covers the cheapest mystery box, despite the name.
-        bool notEnoughMoneyForFirstMysteryBox = currencyStateModel.GetCurrencyAmount((System.Enum)Currency.SOFT) >= currentFirstCheaperMysteryBoxCost;
+        bool enoughMoneyForFirstMysteryBox = currencyStateModel.GetCurrencyAmount((System.Enum)Currency.SOFT) >= currentFirstCheaperMysteryBoxCost;
         bool nextLevelIsBeyondTutorial = lastFoundLevel >= TutorialMapUI.UNLOCK_ME_SHOP_BUTTONS;
 
-        if (notEnoughMoneyForFirstMysteryBox)
+        if (enoughMoneyForFirstMysteryBox)
         {
             if (nextLevelIsBeyondTutorial)
             {

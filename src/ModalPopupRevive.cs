@@ -172,12 +172,11 @@ public class ModalPopupRevive : BaseModalView, IBackButtonListener
         additionalTimeTwoButtonsNum.gameObject.transform.parent.gameObject.SetActive(showCacheButtonRevive);
 
         hasFreeRevive = false;
-        // Despite its name, this flag is true when the free revive has already been used on this
-        // level, so the free revive is offered only when it is false.
-        bool isFreeReviveAvailableForLevel = mapStateModel.IsFreeReviveUsedInLevel(Game.game.level.id);
+        // The free revive is offered only when it has not been used on this level yet.
+        bool isFreeReviveUsedInLevel = mapStateModel.IsFreeReviveUsedInLevel(Game.game.level.id);
         bool isCostumeKingActive = inventory.ItemInUse("CostumeKing");
 
-        if (!isFreeReviveAvailableForLevel && isCostumeKingActive)
+        if (!isFreeReviveUsedInLevel && isCostumeKingActive)
         {
             hasFreeRevive = true;
             freeReviveText.gameObject.SetActive(true);
