@@ -1480,7 +1480,7 @@ public class MapUI : GameView
         if (lastFinishedLevelStation != null)
         {
             int currentLevelEarnedStars =
-                levelStateModel.GetLevelProgress(mapConfigData.levelNames[lastFinishedLevelIndex],
+                levelStateModel.GetLevelProgress(mapConfigData.levelNames[lastFinishedLevelStation.levelindex],
                     (System.Enum)Game.LevelProgress.LEVEL_STARS).value;
             lastFinishedLevelStation.stars.SetActive(true);
             lastFinishedLevelStation.star1.gameObject.SetActive(false);
@@ -1724,11 +1724,10 @@ public class MapUI : GameView
         ItemConfigData mysteryBoxItemConfigData = itemConfigModel.GetConfig("MysteryBox");
 
         int currentFirstCheaperMysteryBoxCost = mysteryBoxItemConfigData.costs[0].value;
-        // True when soft currency covers the cheapest mystery box, despite the name.
-        bool notEnoughMoneyForFirstMysteryBox = currencyStateModel.GetCurrencyAmount((System.Enum)Currency.SOFT) >= currentFirstCheaperMysteryBoxCost;
+        bool enoughMoneyForFirstMysteryBox = currencyStateModel.GetCurrencyAmount((System.Enum)Currency.SOFT) >= currentFirstCheaperMysteryBoxCost;
         bool nextLevelIsBeyondTutorial = lastFoundLevel >= TutorialMapUI.UNLOCK_ME_SHOP_BUTTONS;
 
-        if (notEnoughMoneyForFirstMysteryBox)
+        if (enoughMoneyForFirstMysteryBox)
         {
             if (nextLevelIsBeyondTutorial)
             {

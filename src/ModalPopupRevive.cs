@@ -172,12 +172,11 @@ public class ModalPopupRevive : BaseModalView, IBackButtonListener
         additionalTimeTwoButtonsNum.gameObject.transform.parent.gameObject.SetActive(showCacheButtonRevive);
 
         hasFreeRevive = false;
-        // Despite its name, this flag is true when the free revive has already been used on this
-        // level, so the free revive is offered only when it is false.
-        bool isFreeReviveAvailableForLevel = mapStateModel.IsFreeReviveUsedInLevel(Game.game.level.id);
+        // The free revive is offered only when it has not been used on this level yet.
+        bool isFreeReviveUsedInLevel = mapStateModel.IsFreeReviveUsedInLevel(Game.game.level.id);
         bool isCostumeKingActive = inventory.ItemInUse("CostumeKing");
 
-        if (!isFreeReviveAvailableForLevel && isCostumeKingActive)
+        if (!isFreeReviveUsedInLevel && isCostumeKingActive)
         {
             hasFreeRevive = true;
             freeReviveText.gameObject.SetActive(true);
@@ -252,9 +251,9 @@ public class ModalPopupRevive : BaseModalView, IBackButtonListener
     }
 
 	public void OnClickHandlerContinue() {
-		// The countdown stops only when an ad is ready. Otherwise it keeps running while the
-		// rewarded ad request is sent.
-		if (iRewaredAds.IsAdReady()) {
+		// The countdown stops when a free revive is available or an ad is ready. Otherwise it
+		// keeps running while the rewarded ad request is sent.
+		if (hasFreeRevive || iRewaredAds.IsAdReady()) {
 			updater-=TickingReviveTimer;
 		}
 

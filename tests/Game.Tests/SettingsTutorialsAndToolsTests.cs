@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The jobs of issue 11: settings, prompts, tutorials, achievements, events, analytics and tools.</summary>
+/// <summary>The jobs of settings, prompts, tutorials, achievements, events, analytics and tools.</summary>
 public class SettingsTutorialsAndToolsTests
 {
 	/// <summary>The corridor scene's UI (with the level loader the first scene keeps).</summary>
@@ -626,6 +626,8 @@ public class SettingsTutorialsAndToolsTests
 		Assert.Equal(40, Game.game.eventScoreEarnedTillNow);
 		Assert.False(Game.game.levelRequirementsMet());
 		LevelScene.WalkToPatron(0);
+		World.Run(5);
+		Game.game.hero.StartWalkingToSeat(Game.game.hero.data.startSeat);
 		World.Run(70);
 		Assert.True(Game.game.mealsEaten > 0);
 		Assert.Equal(40 + Game.game.mealsEaten, context.Get<EventSystemService>().Events[0].score);
