@@ -80,14 +80,15 @@ public class KickOff : GameView
 				.Then(() => ShopManager.Initialize())
 				.Then(() => ItemManager.Initialize())
 				.Then(() => TutorialLevelStorage.Initialize())
+		        .Then(() =>
+					Debug.Log("Managers Initialized")
+		        )
 		        .Catch((ex) =>
 		        {
 					// A failed step is only logged here, so later services stay uninitialized and
 					// nothing is retried.
 					Debug.Log ("[KickOff] Not properly Initialized! " + ex.Message + " ");
 		        })
-		        .Done(() =>
-					Debug.Log("Managers Initialized")
-		        );
+		        .Done();
     }
 }

@@ -242,7 +242,7 @@ public class LevelWindow : BaseWindow
 			{
 				objectiveController.SetText = "Eat ";
 			} else {
-				objectiveController.SetText = GameDefinitions.objectives [GameDefinitions.GameModes.BASIC];
+				objectiveController.SetText = string.Format(GameDefinitions.objectives [GameDefinitions.GameModes.BASIC], levelConfig.oneStarScore);
 			}
 		}
 		
@@ -250,7 +250,7 @@ public class LevelWindow : BaseWindow
 		if (levelConfig.gameMode != GameDefinitions.GameModes.BASIC)
 		{	
 			//Other Goal
-			string text = GameDefinitions.objectives [levelConfig.gameMode];
+			string text = string.Format(GameDefinitions.objectives [levelConfig.gameMode], (levelConfig.gameMode == GameDefinitions.GameModes.ANGER_X_CLIENTS) ? levelConfig.minAngeredClients : levelConfig.minFinishedPhases);
 
 			GameObject anotherGoalObject = Instantiate (GameStorage.Get("UI_Item_Goal"), Vector3.zero, new Quaternion (0, 0, 0, 0)) as GameObject;
 			if (anotherGoalObject != null)

@@ -41,6 +41,9 @@ public class ReviveWindow : BaseWindow
 
 	[Inject]
 	public RewardedAdResultSignal RewardedAdResultSignal { get; set; }
+
+	[Inject]
+	public GeneralParameterConfigModel GeneralParameterConfigModel { get; set; }
 	#endregion
 
 	public override void OnInit()
@@ -101,6 +104,7 @@ public class ReviveWindow : BaseWindow
     public void PrepareScreen(ModalPopupRevive.ReasonForRevive reviveReason, float reviveTime, bool showCacheButtonRevive)
     {
 		_reviveTime = reviveTime;
+		_additionalTimeRevive = GeneralParameterConfigModel.GetInt("additionalTimeRevive", 0);
 
 		_reviveReason = reviveReason;
 		if (reviveReason == ModalPopupRevive.ReasonForRevive.LEVEL_TIME_OUT)
